@@ -1,0 +1,4 @@
+public enum PointerRelativePos {
+	right	=	0,
+	left	=	1,
+}

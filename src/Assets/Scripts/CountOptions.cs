@@ -1,0 +1,4 @@
+public enum CountOptions {
+	AllTargets,
+	EnemiesMinusAllies = 10,
+}

@@ -1,0 +1,12 @@
+public enum ChatMessage {
+	Intro = 0,
+	MirrorMatch = 1,
+	Concede = 2,
+	Greet = 3,
+	Threat = 4,
+	WellPlayed = 5,
+	Common = 6,
+	Rare = 7,
+	Epic = 8,
+	Unusued = 9,
+}

@@ -1,0 +1,16 @@
+public enum ChatMessageType {
+	Practice = 0,
+	DeletePractice = 10,
+	Join = 20,
+	Leave = 30,
+	AskLeadership = 40,
+	Message = 50,
+	KickPlayer = 60,
+	InvitePlayer = 70,
+	Promoted = 80,
+	Demoted = 90,
+	Announcement =	100,
+	PracticeMatchStarted = 110,
+	PracticeMatchEnd = 120,
+	Rally = 130,
+}

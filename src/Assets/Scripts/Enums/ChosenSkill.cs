@@ -1,0 +1,5 @@
+public enum ChosenSkill {
+	First,
+	Second,
+	Third,
+}

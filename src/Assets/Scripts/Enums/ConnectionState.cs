@@ -1,0 +1,7 @@
+public enum ConnectionState {
+	Disconnected,
+	Connecting,
+	Connected,
+	Disconnecting,
+	InitializingApplication
+}

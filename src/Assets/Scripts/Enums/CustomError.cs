@@ -1,0 +1,20 @@
+public enum CustomError
+{
+	Undefined = 0,
+	UnhandledError = 5,
+	InternetUnreachable = 10,
+	CantLoadMainMenuObjects = 20,
+	ExcededMaxSessionLength = 30,
+	InsuffientTickets = 40,
+	ErrorDataSync = 50,
+	ErrorItemsNotGranted = 60,
+	GuildPermissionError = 70,
+	PlayerCantBeInvitedFullGuild = 80,
+	PlayerCantBeInvitedAlreadyInGuild = 81,
+	PlayerCantBeInvitedNotAccepting = 82,
+	PlayerCantBeInvitedAlreadyInvited = 83,
+	PendingMatch = 90,
+	CloudscriptCallError = 100,
+	ErrorCurrentEventOnTime = 110,
+	MissingEventData = 120,
+}

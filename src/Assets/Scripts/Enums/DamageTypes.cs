@@ -1,0 +1,11 @@
+public enum DamageType {
+	Normal,
+	Sneak,
+	Undersupplied,
+	Magic,
+	Attack,
+	Random,
+	Cleave,
+    Sentenced,
+    SentencedCombat
+}

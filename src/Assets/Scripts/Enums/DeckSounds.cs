@@ -1,0 +1,6 @@
+public enum DeckSounds
+{
+	Undefined		=	0,
+
+	SelectItem		=	40,
+}

@@ -1,0 +1,4 @@
+public enum HealType {
+	Normal = 0,
+	Syphon = 1
+}

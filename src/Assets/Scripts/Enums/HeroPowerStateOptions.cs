@@ -1,0 +1,6 @@
+public enum HeroPowerStateOptions {
+	inactive,
+	active,
+	used,
+	waitingToResolve
+}

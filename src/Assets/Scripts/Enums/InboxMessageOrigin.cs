@@ -1,0 +1,4 @@
+public enum InboxMessageOrigin {
+	News = 0,
+	Lodge = 1
+}

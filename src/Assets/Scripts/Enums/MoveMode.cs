@@ -1,0 +1,5 @@
+public enum MoveMode {
+	linear = 0,
+	projectile = 1,
+	volley = 2,
+}

@@ -1,0 +1,5 @@
+public enum NumberColor {
+	baseColor,
+	enhancedColor,
+	damagedColor
+}

@@ -1,0 +1,5 @@
+public enum PositionRelation {
+	Exact	=	0,
+	LeftOf	=	10,
+	RightOf	=	20,
+}

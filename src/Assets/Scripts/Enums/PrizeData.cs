@@ -1,0 +1,5 @@
+public struct PrizeData {
+	public string textMsg;
+	public UnityEngine.Sprite prizeSprite;
+	public int prizeQuantity;
+}

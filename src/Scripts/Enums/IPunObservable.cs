@@ -1,0 +1,6 @@
+using ExitGames.Client.Photon;
+
+public interface IPunObservable
+{
+    void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info);
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IPunPrefabPool
+{
+    GameObject Instantiate(string prefabId, Vector3 position, Quaternion rotation);
+    void Destroy(GameObject gameObject);
+}

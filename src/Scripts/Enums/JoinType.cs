@@ -1,0 +1,7 @@
+enum JoinType
+{
+    CreateRoom,
+    JoinRoom,
+    JoinRandomRoom,
+    JoinOrCreateRoom
+}

@@ -1,0 +1,6 @@
+public enum ServerConnection
+{
+    MasterServer,
+    GameServer,
+    NameServer
+}
