@@ -262,7 +262,7 @@ public partial class BattleManager : MonoBehaviour
         SetupBoardPhase();
         SetupTestButtons();
         SetupErrorHandlers();
-        playerData.chatGlobalManager.SetOnlineStatus(GameStaticData.chatInvisibleModeOn ? ChatPlayerStatus.busy : ChatPlayerStatus.online);        
+        playerData.chatGlobalManager.SetOnlineStatus(GameStaticData.chatInvisibleModeOn ? ChatPlayerStatus.Away : ChatPlayerStatus.Connected);        
         playerData.battleManager = this; //push self to playerData so we can trigger stuff from other scene
     }
 
@@ -551,7 +551,7 @@ public partial class BattleManager : MonoBehaviour
                                     : playerData.GetCosmeticItem(enemyRawBattleData.cardback);
         if (playerCardback != null) return playerCardback.cosmeticSprite;
             
-        return cardSprites.loyalistCardback.Load();
+        return cardSprites.loyalistCardback.Load() as Sprite;
     }
     
     private void SetupFullHero(DeckAndWarlordData fullHero, bool isPlayer){

@@ -184,7 +184,7 @@ public class GameStaticData
 
     public static int GetMaxCopiesObtainableItem(ObtainableItem item)
     {
-        if (item.itemType != ObtainableItem.ObtainableItemType.Card)
+        if (item.itemType != ObtainableItemType.card)
         {
             return 1;
         }

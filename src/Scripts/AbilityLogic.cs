@@ -97,11 +97,11 @@ public class AbilityLogic
         switch (chosenAbility)
         {
             case AbilityEffect.drawCard:
-                if (playersAffected == PlayersAffected.Any || playersAffected == PlayersAffected.Self)
+                if (playersAffected == PlayersAffected.Both || playersAffected == PlayersAffected.Self)
                 {
                     AddDrawCard(manager, abilityData, abilityData.thisCard.isPlayer, multiplierFactor);
                 }
-                if (playersAffected == PlayersAffected.Any || playersAffected == PlayersAffected.Enemy)
+                if (playersAffected == PlayersAffected.Both || playersAffected == PlayersAffected.Enemy)
                 {
                     AddDrawCard(manager, abilityData, !abilityData.thisCard.isPlayer, multiplierFactor);
                 }
@@ -238,7 +238,7 @@ public class AbilityLogic
             case AbilityEffect.destroy:
                 possibleTargets = GetTargets(manager, targetCriteria, abilityData.thisCard, abilityData.actingCard, abilityData.targetCard);
                 PlayAnim(manager, abilityData, possibleTargets);
-                UnitDeathType deathType = abilityData.actingCard != null && !SupportMethods.IsSpellType(abilityData.actingCard.cardType) ? UnitDeathType.Kill : UnitDeathType.Destroy;
+                UnitDeathType deathType = abilityData.actingCard != null && !SupportMethods.IsSpellType(abilityData.actingCard.cardType) ? UnitDeathType.ability : UnitDeathType.tactic;
                 for (int i = 0; i < possibleTargets.Count; i++)
                 {
                     manager.DestroyUnit(abilityData.actingCard, possibleTargets[i], abilityData.priority, deathType, abilityData.blockPlayerActions);

@@ -3,7 +3,7 @@ using DG.Tweening;
 using UnityEngine;
 using I2.Loc;
 
-public class SupportMethods
+public static class SupportMethods
 {
     //This method sets TextMeshPro sort order into all of its children TMP_SubMesh.
     public static void SetTextSortingOrder(int sortOrder, ref TMPro.TextMeshPro textObj)
@@ -50,7 +50,7 @@ public class SupportMethods
         return baseString;
     }
 
-    public static void SetTerm(TMPro.TextMeshPro textObj, string term)
+    public static void SetTerm(this TMPro.TextMeshPro textObj, string term)
     {
         bool isEmptyTerm = string.IsNullOrEmpty(term) || string.IsNullOrEmpty(I2.Loc.LocalizationManager.GetTranslation(term));
 
@@ -217,7 +217,7 @@ public class SupportMethods
 
     public static bool IsUnitType(CardTypeOptions thisCardType)
     {
-        if (thisCardType == CardTypeOptions.Unit || thisCardType == CardTypeOptions.Hero)
+        if (thisCardType == CardTypeOptions.Minion || thisCardType == CardTypeOptions.Hero)
         {
             return true;
         }
@@ -266,7 +266,7 @@ public class SupportMethods
 
     public static bool ShowRacePlaque(RawCardScript card)
     {
-        if (card.cardType == CardTypeOptions.Unit && card.keyword != KeywordOptions.Summoned) 
+        if (card.cardType == CardTypeOptions.Minion && card.keyword != Keyword.Summoned) 
         {
             return true;
         }
@@ -300,14 +300,14 @@ public class SupportMethods
         }
     }
 
-    public static void SetSpriteAlpha(SpriteRenderer image, float newAlpha)
+    public static void SetSpriteAlpha(this SpriteRenderer image, float newAlpha)
     {
         var tempColor = image.color;
         tempColor.a = newAlpha;
         image.color = tempColor;
     }
 
-    public static void SetTextAlpha(TMPro.TextMeshPro text, float newAlpha)
+    public static void SetTextAlpha(this TMPro.TextMeshPro text, float newAlpha)
     {
         var tempColor = text.color;
         tempColor.a = newAlpha;

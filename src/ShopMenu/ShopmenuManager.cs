@@ -333,7 +333,7 @@ public class ShopmenuManager : BaseMenu
             return;
         }
         DelayedAsset asset = commonItemAnim;
-        switch (cardBought.rarity)
+        switch ((EnumCardQuality)cardBought.rarity)
         {
             case EnumCardQuality.VERY_RARE:
                 asset = legendaryItemAnim;

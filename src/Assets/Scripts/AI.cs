@@ -620,7 +620,7 @@ public class AI {
         float value = targetCard != null && targetCard.isPlayer != thisCard.isPlayer ? criteria.baseValueEnemy : criteria.baseValueFriend;
         float multiplier = 1;
 
-        int numberOfTargets = criteria.multiplierCriteria.targetsAffected == FilterTargetsAffectedOptions.mySelf ? 1 : AbilityLogic.GetTargets(manager, criteria.multiplierCriteria, thisCard, thisCard, targetCard).Count;
+        int numberOfTargets = criteria.multiplierCriteria.targetsAffected == TargetsAffected.self ? 1 : AbilityLogic.GetTargets(manager, criteria.multiplierCriteria, thisCard, thisCard, targetCard).Count;
         List<CardScript> possibleTargets = AbilityLogic.GetTargets(manager, criteria.targetCriteria, thisCard, thisCard, targetCard);
 
         switch (criteria.scoringOption)

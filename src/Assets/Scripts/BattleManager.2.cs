@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using BattleDirectory;
 using Photon.Pun;
 using Photon.Realtime;
 using I2.Loc;
@@ -196,7 +195,7 @@ public partial class BattleManager : MonoBehaviour {
 
     private IEnumerator ResolvePlayActiveAbility(BattleAction battleAction) {
 
-        if (!ReadyToUseActiveAbility(battleAction.actingCard, battleAction.isPlayer, checkEnemyUnit: false)) {
+        if (!ReadyToUseActiveAbility(battleAction.actingCard, battleAction.isPlayer, showTips: false)) {
             CustomDebug.Log("Trying to resolve active ability, but card no longer ready " + battleAction.actingCard.cardName + ", matchType " + matchType);
             if (IsNetworkedGame() && !battleAction.isPlayer) {
                 CancelMatchWithVictory("Need to cancel active ability " + battleAction.actingCard.cardName);
@@ -295,7 +294,7 @@ public partial class BattleManager : MonoBehaviour {
 
     private void ResolveChangeMaxHealth(CardScript targetCard, int newHealth) {
         CustomDebug.Log("Changing maxHealth for " + targetCard.cardName + " to " + newHealth);
-        targetCard.ChangeMaxHealth(newHealth, resetHealth: false);
+        targetCard.ChangeMaxHealth(newHealth, healToMax: false);
         FinishResolvingAction();
     }
 
@@ -364,7 +363,7 @@ public partial class BattleManager : MonoBehaviour {
 
         if (bestAttack != null && bestAttack.targetCard != null && IsValidAttackTarget(battleAction.targetCard, bestAttack.targetCard, false)) {
             CustomDebug.Log("Adding attack action by " + battleAction.targetCard.cardName + " to " + bestAttack.targetCard.cardName);
-            AddAttackAction(battleAction.targetCard, bestAttack.targetCard, priority: globalVars.instantPriority, spawnedByArmy: false);
+            AddAttackAction(battleAction.targetCard, bestAttack.targetCard, priority: globalVars.instantPriority, blockPlayerActions: false);
             if (battleAction.targetCard.currentBerzerk) {
                 battleAction.targetCard.HighlightIcon(DefinedTrait.berzerk);
                 battleAction.targetCard.PlayTriggerAnim(battleAnims.berzerkAnim);

@@ -56,7 +56,7 @@ public partial class BattleManager : MonoBehaviour
 
         AddAutoActionToQueue(recallToHand, priority);
 
-        if (recalledCard.cardType == CardTypeOptions.Unit)
+        if (recalledCard.cardType == CardTypeOptions.Minion)
         {
             recalledCard.SetAsUnitDestroyed();
         }
@@ -241,7 +241,7 @@ public partial class BattleManager : MonoBehaviour
         AddAutoActionToQueue(stun, priority);
     }
 
-    public void AddForceAttack(CardScript targetCard, int priority, bool checkIfCasterInPlay, CardScript casterCard, bool blockPlayerActions = false)
+    public void AddForceAttack(CardScript targetCard, int priority = 0, bool checkIfCasterInPlay = false, CardScript casterCard = null, bool blockPlayerActions = false)
     {
         BattleAction forceAttack = new BattleAction(BattleActionType.forceAttack, checkIfCasterInPlay, casterCard, blockPlayerActions);
         forceAttack.targetCard = targetCard;
@@ -259,7 +259,7 @@ public partial class BattleManager : MonoBehaviour
         AddAutoActionToQueue(disappearUnit, priority);
     }
 
-    public void AddDrawCard(bool isPlayer, int priority, bool checkIfCasterInPlay, CardScript casterCard, bool blockPlayerActions = false)
+    public void AddDrawCard(bool isPlayer, int priority, bool checkIfCasterInPlay = false, CardScript casterCard = null, bool blockPlayerActions = false)
     {
         var playerDraw = new BattleAction(BattleActionType.drawCard, checkIfCasterInPlay, casterCard, blockPlayerActions);
         playerDraw.isPlayer = isPlayer;
@@ -321,7 +321,7 @@ public partial class BattleManager : MonoBehaviour
         AddAutoActionToQueue(playActiveAnim, priority);
     }
 
-    public void DealMultiDamage(DamageInfo damageInfo, List<CardScript> targetList, int priority, bool checkIfCasterInPlay, CardScript casterCard, bool blockPlayerActions = false)
+    public void DealMultiDamage(DamageInfo damageInfo, List<CardScript> targetList, int priority, bool checkIfCasterInPlay = false, CardScript casterCard = null, bool blockPlayerActions = false)
     {
         BattleAction dealDamageAction = new BattleAction(BattleActionType.doMultiDamage, checkIfCasterInPlay, casterCard, false);
         dealDamageAction.multiTargetCard = targetList;
@@ -568,7 +568,7 @@ public partial class BattleManager : MonoBehaviour
             return false;
         }
 
-        if (!inclMinions && card.cardType == CardTypeOptions.Unit)
+        if (!inclMinions && card.cardType == CardTypeOptions.Minion)
         {
             return false;
         }

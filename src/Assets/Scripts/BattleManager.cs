@@ -2,70 +2,6 @@ using System; using System.Collections; using System.Collections.Generic; using 
 
 public partial class BattleManager : MonoBehaviour {
 
-	public BattleCommsManager commsManager;
-	public CameraShake camShake;
-	public FadingAudioSource bgAudioSource;
-	public PlayerHand playerHand;
-	public PlayerHand enemyHand;
-	public ClockManager clockManager;
-	public ChatPopupMenu chatPopup;
-	public TextMeshPro startText;
-	public ActiveSkillDisplay activeSkillDesc;
-	public PopupMenu disconnectPopup;
-	public TextMeshPro disconnectTimerText;
-	[Header("Settings")]
-	public BattleSettingsPopup settingsPopup;
-	[Header("Mulligan")]
-	public MulliganManager mulliganManager;
-	[Header("Tutorial")]
-	public TutorialTipScript tutorialTip;
-	public RadioMessageScript radioMessage;
-	public TutorialPointer tutorialPointer;
-	[Header("Shade")]
-	public Shade shade;
-
-	bool duringBattleFlag;
-	UIstateOptions UIstate;
-	UIstateOptions savedUIState;
-	bool receivedEnemyMulligan;
-	bool receivedMulliganAck;
-	List<CardScript> playerShuffledDeck;
-	List<CardScript> enemyShuffledDeck;
-	DateTime matchStartTime;
-	bool waitingForTutorialTipFlag;
-	int playerDisconnects;
-	int enemyDisconnects;
-	BattleDoor battleDoor;
-	bool finishedOwnMulligan;
-	bool finishedRecordMatchResult;
-	RankedMatchResult _rankedMatchResult;
-	bool alreadyCancelledMatch;
-	AI aiManager;
-	List<string> tipQueue;
-	bool chatAvailable;
-	List<CardScript> allCardsInGame;
-
-	public PlayerDataManager playerData{get{return PlayerDataManager.playerDataManager;}}
-	public ScenarioVariables scenarioVariables{ get{ return ScenarioVariables.scenarioVariables;}}
-	public VarsGlobal globalVars{get{ return VarsGlobal.globalVars;}}
-	public MatchType matchType{get{ return GameMenuManager.matchType;}}
-	public DeckAndWarlordData playerRawBattleData{ get{ return MatchTypeHelpers.GetDeckAndWarlordData(true); } }
-	public DeckAndWarlordData enemyRawBattleData{ get{ return MatchTypeHelpers.GetDeckAndWarlordData(false); } }
-	BattleNetworkManager battleNetworkManager{ get{ return BattleNetworkManager.battleNetworkManager;} }
-	string playerName { get { return PlayerPrefs.GetString("nickname"); }}
-	WaitForSeconds oneSecDelay = new WaitForSeconds(1f);
-	WaitForSeconds secFractionDelay = new WaitForSeconds(0.1f);
-	public BlockingOverlay blockingOverlay {
-		get {
-			if(BlockingOverlay.blockingOverlay == null) {
-				return null;
-			}
-
-			return BlockingOverlay.blockingOverlay;
-		}
-	}
-	public MatchData matchData{ get { return commsManager.matchData; } }
-
 	IEnumerator AttemptReconnect() {
 		int secLeft = Math.Max(10, globalVars.maxSecToReconnect - 5 * (playerDisconnects + 1));
 		playerDisconnects++;
@@ -199,7 +135,7 @@ public partial class BattleManager : MonoBehaviour {
 		}
 
 		if(IsPremulliganScriptAvailable()) {
-			StepByStepTutorialData stepByStep = GetPremulliganScriptedData();
+			TurnScriptedData stepByStep = GetPremulliganScriptedData();
 			yield return StartCoroutine(ExecuteScriptedTurn(stepByStep, true, false));
 			if(this == null) {
 				yield break;

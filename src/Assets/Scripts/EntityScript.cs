@@ -614,7 +614,7 @@ public class EntityScript : MonoBehaviour
         List<MarkOfChaosType> markList = new List<MarkOfChaosType>();
         for (int i = 0; i < activeEffects.Count; i++)
         {
-            if (activeEffects[i].markOfChaosType != MarkOfChaosType.None)
+            if (activeEffects[i].markOfChaosType != MarkOfChaosType.none)
             markList.Add(activeEffects[i].markOfChaosType);
         }
         return markList;

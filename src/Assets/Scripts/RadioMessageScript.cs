@@ -1,5 +1,4 @@
 using UnityEngine;
-using EvvaNo.BattleShaders;
 using DG.Tweening;
 using System.Collections;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using PlayFab;
-using DatabaseControl;
 
 public class CardsMenuManager : BaseMenu, ICardMenuManager
 {
@@ -470,7 +469,7 @@ public class CardsMenuManager : BaseMenu, ICardMenuManager
         SetTemporaryDeck();
         editingDeckFlag = true;
         cardAlbum.DisplayDeckAlbum(temporaryEditableDeck.deckHero.cardArmy, cardSprites);
-        cardAlbum.UpdateCardsInDeck(immediate: true, currentDeck: temporaryEditableDeck);
+        cardAlbum.UpdateCardsInDeck(true, temporaryEditableDeck);
         if (UsingAllcollection())
             AllDecksButton.inactiveState = true;
 

@@ -1,6 +1,4 @@
 using System;
-using GameDefinition;
-using GameDefinition.Match.Animations;
 using LitJson;
 
 [Serializable]

@@ -1,5 +1,4 @@
 using System;
-using GameDefinition;
 using UnityEngine;
 
 public class AdsHandler

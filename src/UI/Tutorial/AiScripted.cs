@@ -40,7 +40,7 @@ public class AiScripted {
 
     #region action priority checks
 
-    public float GetDelay(BattleManager manager, TurnScriptedData turnData, bool delayBefore) {
+    public float GetDelay(BattleManager manager, TurnScriptedData turnData, bool delayBefore = true) {
         int attemptCounter = actionCounter; // sometimes we need to check the current action's delay and sometimes the previous action's response. Use this to keep track of both cases
         if (!delayBefore && actionCounter > 0) {
             attemptCounter--; // the wait after action is the same as the wait before the next action
@@ -231,7 +231,7 @@ public class AiScripted {
                 break;
             case ScriptedActionType.Attack:
                 CardScript actingCard = GetActingCard(manager, action.scriptedActionData[0], true);
-                CardScript targetCard = action.scriptedActionData[0].targetUnitType > ScriptedActionUnit.Neither ? GetActingCard(manager, action.scriptedActionData[0], false) : null;
+                CardScript targetCard = action.scriptedActionData[0].targetUnitType > ScriptedActionUnit.None ? GetActingCard(manager, action.scriptedActionData[0], false) : null;
 
                 manager.AddAttackAction(actingCard, targetCard, manager.globalVars.playerActionPriority);
                 break;
@@ -239,7 +239,7 @@ public class AiScripted {
             case ScriptedActionType.PlayCard:
                 thisAction.actionType = BattleActionType.playCardFromHand;
                 thisAction.actingCard = GetActingCard(manager, action.scriptedActionData[0], true);
-                if (action.scriptedActionData[0].targetUnitType > ScriptedActionUnit.Neither) {
+                if (action.scriptedActionData[0].targetUnitType > ScriptedActionUnit.None) {
                     thisAction.targetCard = GetActingCard(manager, action.scriptedActionData[0], false);
                 }
 
@@ -285,7 +285,7 @@ public class AiScripted {
                 thisAction.actingCard.SetupActiveAbility();
                 thisAction.isPlayer = false;
                 thisAction.displayInCemeteryFlag = true;
-                if (action.scriptedActionData[0].targetUnitType > ScriptedActionUnit.Neither) {
+                if (action.scriptedActionData[0].targetUnitType > ScriptedActionUnit.None) {
                     thisAction.targetCard = GetActingCard(manager, action.scriptedActionData[0], false);
                 }
                 manager.AddAutoActionToQueue(thisAction, manager.globalVars.playerActionPriority);

@@ -69,7 +69,7 @@ public class PlayerAction
     public PlayerAction()
     {
     }
-    public PlayerAction(int actionType, int actingCardID, int targetCardID, bool targeted, int cardPlayedPos, int actionCounter, int priority)
+    public PlayerAction(int actionType, int actingCardID, int targetCardID, bool targeted, int cardPlayedPos, int actionCounter, int priority = 0)
     {
         this.typ = actionType;
         this.act = actingCardID;

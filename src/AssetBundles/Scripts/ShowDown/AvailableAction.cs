@@ -9,7 +9,7 @@ public class AvailableAction
     public float actionScore;
     public int manaCost;
 
-    public AvailableAction(PlayerActions actionType, CardScript actingCard, CardScript targetCard, int manaCost)
+    public AvailableAction(PlayerActions actionType, CardScript actingCard, CardScript targetCard, int manaCost = 0)
     {
         this.actionType = actionType;
         this.actingCard = actingCard;

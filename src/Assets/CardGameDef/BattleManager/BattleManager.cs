@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using I2.Loc;
 using TMPro;
 using DG.Tweening;
-using PackageTouch;
 using System.Linq;
 using System;
 
@@ -30,7 +29,7 @@ public partial class BattleManager : MonoBehaviour {
     }
     IEnumerator ChooseUnitTarget(CardScript actingCard) {
         clockManager.UnpauseForAnim();
-        UIstate = BattleManager.UIstateOptions.choosingUnitTarget;
+        UIstate = UIstateOptions.choosingUnitTarget;
         targetingText.text = actingCard.rawCardData.GetLocalizedTargetted();
         targetingText.transform.position = new Vector2(actingCard.cardImage.transform.position.x, actingCard.cardImage.transform.position.y + 1.5f);
         targetingText.gameObject.SetActive(true);
@@ -80,7 +79,7 @@ public partial class BattleManager : MonoBehaviour {
     }
     public void StartTargetedActiveAbility() {
         StartTrackingFrom(cardSelected.cardImage.transform.position);
-        UIstate = BattleManager.UIstateOptions.targetedActiveAbility;
+        UIstate = UIstateOptions.targetedActiveAbility;
         if (cardSelected.isPlayer) {
             ShowPotentialTargets(cardSelected, TargetingReason.ActiveAbility);
         }
@@ -130,7 +129,7 @@ public partial class BattleManager : MonoBehaviour {
     public UIstateOptions GetUIState() {
         return UIstate;
     }
-    public bool IsDuringBattle(bool includeMulligan) {
+    public bool IsDuringBattle(bool includeMulligan = false) {
         switch (UIstate) {
             case UIstateOptions.inactive:
                 return false;
@@ -228,7 +227,7 @@ public partial class BattleManager : MonoBehaviour {
         return false;
     }
 
-    public bool CanPlayCard(CardScript card, bool showTips, bool initiateAction, bool actionAlreadyStarted) {
+    public bool CanPlayCard(CardScript card, bool showTips = false, bool initiateAction = false, bool actionAlreadyStarted = false) {
         if (initiateAction && actionQueue.Count > 0) { // Not using WaitingForBlockingAction because it doesn't block graves
             if (card.isPlayer && showTips) {
                 ShowTip(LocalizationManager.GetTranslation("Battle/Tips/PleaseWait"));

@@ -20,7 +20,7 @@ public partial class BattleManager : MonoBehaviour
             menuTipPopup.transform.SetParent(this.gameObject.transform);
         }
         menuTipPopup.Setup(this, tipText);
-        menuTipPopup.OpenPopupHorizontal();
+        StartCoroutine(menuTipPopup.OpenPopupHorizontal(0.15f));
         StartCoroutine(MenuTipTimer());
     }
 
@@ -427,7 +427,7 @@ public partial class BattleManager : MonoBehaviour
             case MatchType.TutorialReplay:  return playerData.bundlesManager.assetBundleLinks["uibundle"].LoadAsset<Sprite>(playerData.currentTutorialStage.bg);
             case MatchType.Campaign:        return playerData.bundlesManager.assetBundleLinks["uibundle"].LoadAsset<Sprite>(playerData.currentCampaignStage.bg);
             case MatchType.EventAI:         {
-                if (GameMenuManager.eventStageData != null && GameMenuManager.eventStageData.GetStageBg() != EventBattleBg.None)
+                if (GameMenuManager.eventStageData != null && GameMenuManager.eventStageData.GetStageBg() != EventBattleBg.RandomBg)
                     return playerData.eventSprites.GetBgSprite(GameMenuManager.eventStageData.GetStageBg());
                 return playerData.eventSprites.GetRandomBgSprite(matchData);
             }

@@ -627,7 +627,7 @@ public class BattleMenuManager : BaseMenu
         int cardsAdded = 0;
         for (int i = 0; i < rewards.Count; i++)
         {
-            if (rewards[i].originalItem.itemType == ItemTypeEnum.card && manager.playerData.currentPlayerDeck.EmptySlotsCount() > 0)
+            if (rewards[i].originalItem.itemType == ObtainableItemType.card && manager.playerData.currentPlayerDeck.EmptySlotsCount() > 0)
             {
                 manager.playerData.currentPlayerDeck.AddCard(rewards[i].originalItem as RawCardScript);
                 cardsAdded++;

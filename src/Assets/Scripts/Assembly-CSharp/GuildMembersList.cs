@@ -106,7 +106,7 @@ public class GuildMembersList : MonoBehaviour
         if (manager.playerData.chatGlobalManager.lodgeFriendStates != null &&
             manager.playerData.chatGlobalManager.lodgeFriendStates.ContainsKey(memberId))
         {
-            returnState = isMe ? ChatPlayerStatus.Online : manager.playerData.chatGlobalManager.lodgeFriendStates[memberId];
+            returnState = isMe ? ChatPlayerStatus.Connected : manager.playerData.chatGlobalManager.lodgeFriendStates[memberId];
         }
         return returnState;
     }

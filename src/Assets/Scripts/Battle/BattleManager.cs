@@ -796,7 +796,7 @@ public partial class BattleManager : MonoBehaviour
         cemeteryManager.DisplayCemeteryActions();
     }
 
-    public float DisplayChatMessage(ChatMessage chatMsgIndex, bool isPlayer, bool ignoreUiState = false)
+    public float DisplayChatMessage(ChatMessage chatMsgIndex, bool isPlayer = false, bool ignoreUiState = false)
     {
         CustomDebug.Log($"DisplayChatMessage to send chat message {chatMsgIndex} from player {isPlayer}");
         if (!ignoreUiState && !CanChat(isPlayer)) 
@@ -891,7 +891,7 @@ public partial class BattleManager : MonoBehaviour
     /////////////////////////////
 
     //Add triggered actions to the queue
-    public void AddAutoActionToQueue(BattleAction battleAction, int priority)
+    public void AddAutoActionToQueue(BattleAction battleAction, int priority = 0)
     {
         if(IsTutorialMatch() && IsPlayerTurn())
         {

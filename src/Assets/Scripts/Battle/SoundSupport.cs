@@ -1,4 +1,3 @@
-using CommonAssets.Scripts.SoundSupport;
 using UnityEngine;
 
 public class SoundSupport

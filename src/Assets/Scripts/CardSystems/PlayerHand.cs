@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using TMPro;
 
@@ -371,7 +372,7 @@ public class PlayerHand : MonoBehaviour {
         }
     }
 
-    public void UpdateCardEffects(bool endOfTurn) {
+    public void UpdateCardEffects(bool endOfTurn = false) {
         for (int i = activeEffects.Count - 1; i >= 0; i--) {
             bool removeEffect = false;
             CustomDebug.Log("Enchanting card " + activeEffects[i].cardEffect.enchantingCard.cardName + " id: " + activeEffects[i].cardEffect.enchantingCard.uniqueInGameID + " current status: " + activeEffects[i].cardEffect.enchantingCard.cardState);

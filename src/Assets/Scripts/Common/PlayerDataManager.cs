@@ -11,12 +11,6 @@ using UnityEngine.Purchasing;
 using System;
 using I2.Loc;
 
-public class CrateContainerId
-{
-    public string instanceId;
-    public string itemId;
-}
-
 public partial class PlayerDataManager : MonoBehaviour
 {
     public void LoginToPlayfabWithGoogle(Action<bool, PlayFabError, string> callback)
@@ -455,7 +449,7 @@ public partial class PlayerDataManager : MonoBehaviour
                     FinalizePurchaseRestored(inAppData, result);
                 });
                 break;
-            case InAppPurchaseData.PurchaseState.Finalized:
+            case InAppPurchaseData.PurchaseState.ProductGranted:
                 break;
         }
     }

@@ -13,4 +13,6 @@ public enum CardArmy {
 		IronHands = 80,
 		Salamanders = 90,
 		RavenGuard = 100,
+
+		Legion = 110,
 }

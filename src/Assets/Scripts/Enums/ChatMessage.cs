@@ -1,4 +1,5 @@
 public enum ChatMessage {
+	Undefined = -1,
 	Intro = 0,
 	MirrorMatch = 1,
 	Concede = 2,

@@ -1,4 +1,5 @@
 public enum HealType {
 	Normal = 0,
-	Syphon = 1
+	Syphon = 1,
+	autoHealFullDamage = 2
 }

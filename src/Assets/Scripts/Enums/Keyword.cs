@@ -5,4 +5,5 @@ public enum Keyword{
 	Structure	=	20,
 	Daemon		=	30,
 	Astartes	=	40,
+	Summoned	=	50,
 }

@@ -1,4 +1,5 @@
 public enum PositionOption {
+	none = -1,
 	self = 0,
 	cardTarget = 1,
 	abilityTarget = 2,

@@ -66,7 +66,7 @@ public class GuildChatSubMenu : MonoBehaviour
         chatOrigPos = chatTransform.transform.position;
         
         playerData.guildChatMenu = this;
-        playerData.chatGlobalManager.SetOnlineStatus(GameStaticData.chatInvisibleModeOn ? ChatPlayerStatus.Hidden : ChatPlayerStatus.Connected);
+        playerData.chatGlobalManager.SetOnlineStatus(GameStaticData.chatInvisibleModeOn ? ChatPlayerStatus.Away : ChatPlayerStatus.Connected);
         newMessagesGuild.SetActive(false);
 
         practiceMatches = new List<ChatMessageData>();

@@ -25,7 +25,7 @@ public class EventActiveUI : MonoBehaviour
 		enterEventUI.gameObject.SetActive(false);
 		playEventUI.gameObject.SetActive(false);
 
-		if(state == EventsMenuManager.ActiveEventState.MultiplyEntryFee)
+		if(state == EventsMenuManager.ActiveEventState.NotEntered)
 		{
 			enterEventUI.gameObject.SetActive(true);
 			enterEventUI.Setup(manager, eventData);

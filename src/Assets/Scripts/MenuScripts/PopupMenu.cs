@@ -42,7 +42,7 @@ public class PopupMenu : MonoBehaviour
         }
     }
 
-    public IEnumerator OpenPopup(float timeToOpen, bool specialPrizeSound = false)
+    public IEnumerator OpenPopup(float timeToOpen = 0.15f, bool specialPrizeSound = false)
     {
         this.gameObject.SetActive(true);
         lastOrderWasOpen = true;
@@ -199,7 +199,7 @@ public class PopupMenu : MonoBehaviour
         }
     }
 
-    public IEnumerator ClosePopup(float timeToClose)
+    public IEnumerator ClosePopup(float timeToClose = 0.15f)
     {
         lastOrderWasOpen = false;
         _isOpen = false;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using com.adjust.sdk;
-using DayRoutine;
 using DG.Tweening;
 using Helpshift;
 using PlayFab;

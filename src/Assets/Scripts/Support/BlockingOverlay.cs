@@ -59,7 +59,7 @@ public class BlockingOverlay:MonoBehaviour
     /// Option to autostop the spinner if a set time has elapsed.
     /// </summary>
     /// <param name="autoStopTimer">If set to <c>true</c> auto stop timer for 35 seconds.</param>
-    public void StartSpinning(bool blockScreen, bool showShade, bool autoStopTimer, System.Action onTimeout = null)
+    public void StartSpinning(bool blockScreen = true, bool showShade = true, bool autoStopTimer = true, System.Action onTimeout = null)
     {
         timeoutCallback = onTimeout;
         if (spinningIcon != null)

@@ -145,7 +145,7 @@ public class BattleDoor : MonoBehaviour
         }
     }
 
-    public void DoAnim(bool openingAnim, bool destroyOnFinish, bool showRankAnim)
+    public void DoAnim(bool openingAnim, bool destroyOnFinish = true, bool showRankAnim = false)
     {
         TweenCallback action = DestroyAction;
         if (!destroyOnFinish)

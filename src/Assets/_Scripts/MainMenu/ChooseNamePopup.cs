@@ -2,7 +2,6 @@ using UnityEngine;
 using TMPro;
 using I2.Loc;
 using DG.Tweening;
-using Telrimex;
 
 public class ChooseNamePopup : PopupMenu
 {

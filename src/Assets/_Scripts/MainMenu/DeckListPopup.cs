@@ -9,7 +9,6 @@ using UnityEngine.UI;
 
 using DG.Tweening;
 
-using Telrimex;
 
 public class DeckListPopup : MonoBehaviour
 {

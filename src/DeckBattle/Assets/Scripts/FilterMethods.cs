@@ -512,11 +512,11 @@ public static class FilterMethods
     }
     private static bool MeetsRaceCriteria(Keyword cardRace, TargetCriteria criteria)
     {
-        if (criteria.raceFilter != Keyword.None && !criteria.excludeRace && cardRace != criteria.raceFilter)
+        if (criteria.raceFilter != Keyword.none && !criteria.excludeRace && cardRace != criteria.raceFilter)
         {
             return false;
         }
-        if (criteria.raceFilter != Keyword.None && criteria.excludeRace && cardRace == criteria.raceFilter)
+        if (criteria.raceFilter != Keyword.none && criteria.excludeRace && cardRace == criteria.raceFilter)
         {
             return false;
         }

@@ -784,7 +784,7 @@ public partial class PlayerDataManager : MonoBehaviour
 		);
 	}
 
-    public void CheckGuildArenaPrize(System.Action callbackOnSuccess, System.Action customActionAfterError = null)
+    public void CheckGuildArenaPrize(System.Action callbackOnSuccess = null, System.Action customActionAfterError = null)
     {
         CustomDebug.Log("Trying to check guild reward");
         object methodParams = new EmptyParams();

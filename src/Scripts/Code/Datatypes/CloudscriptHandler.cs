@@ -102,7 +102,7 @@ public class CloudscriptHandler : MonoBehaviour
         return successfulAction;
     }
 
-    public void ExecuteCustomCloudscript(CloudHandle handle, object callParams, Action<ExecuteCloudScriptResult> callback, Action actionAfterError = null)
+    public void ExecuteCustomCloudscript(CloudHandle handle, object callParams, Action<ExecuteCloudScriptResult> callback = null, Action actionAfterError = null)
     {
         if (handle != CloudHandle.onRefreshUserData)
         {

@@ -147,7 +147,7 @@ public class GetCardTexts : MonoBehaviour
             for (int i = 0; i < cardCollections[j].cardLibrary.Count; i++)
             {
                 yield return new WaitForSeconds(0.02f);
-                if(cardCollections[j].cardLibrary[i].cardType != CardTypeOptions.Unit || !cardCollections[j].cardLibrary[i].targeted)
+                if(cardCollections[j].cardLibrary[i].cardType != CardTypeOptions.Minion || !cardCollections[j].cardLibrary[i].targeted)
                 {
                     continue;
                 }

@@ -80,7 +80,7 @@ public partial class BattleManager : MonoBehaviour
         }
     }
 
-    private void BroadcastWhileInPlay(bool unitJustSummoned, CardScript unitExcluded, CardScript unitExcluded2 = null)
+    private void BroadcastWhileInPlay(bool unitJustSummoned, CardScript unitExcluded = null, CardScript unitExcluded2 = null)
     {
         List<CardScript> cardsInPlay = GetAllCardsInPlay();
         for (int i = 0; i < cardsInPlay.Count; i++)
@@ -568,7 +568,7 @@ public partial class BattleManager : MonoBehaviour
 
     //***************************************** -------- Tutorial Scripted Actions Management -------- *****************************************
 
-    private IEnumerator ExecuteScriptedTurn(TurnScriptedData turnScriptedData, bool newScriptedTurn, bool inBattleActions)
+    private IEnumerator ExecuteScriptedTurn(TurnScriptedData turnScriptedData, bool newScriptedTurn, bool inBattleActions = false)
     {
         if (turnScriptedData == null || !turnScriptedData.scriptedTurn)
         {
@@ -831,7 +831,7 @@ public partial class BattleManager : MonoBehaviour
 
     public void AddAttackAction(CardScript actingCard, CardScript targetCard, int priority, bool blockPlayerActions = false)
     {
-        actingCard.SetupAttack();
+        actingCard.SetupAttack(false);
 
         RecordAttackPendingDamage(actingCard, targetCard);
 

@@ -13,7 +13,7 @@ public class MulliganFrame : MonoBehaviour {
 		mulliganText.gameObject.SetActive(targetCard.mulliganOption != MulliganOptions.normal);
 		if (targetCard.mulliganOption == MulliganOptions.whispersOfChaos && targetCard.rawCardData.faction == Faction.Loyalist) {
 			mulliganText.text = LocalizationManager.GetTranslation("Battle/Mulligan/Reckoning");
-		} else if (targetCard.mulliganOption == MulliganOptions.whispersOfChaos && targetCard.rawCardData.faction == Faction.None) {
+		} else if (targetCard.mulliganOption == MulliganOptions.whispersOfChaos && targetCard.rawCardData.faction == Faction.none) {
 			mulliganText.text = LocalizationManager.GetTranslation("Battle/Mulligan/extraWarlord");
 		} else if (targetCard.mulliganOption != MulliganOptions.normal) {
 			mulliganText.text = LocalizationManager.GetTranslation("Battle/Mulligan/" + targetCard.mulliganOption);

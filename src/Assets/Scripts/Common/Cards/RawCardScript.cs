@@ -704,12 +704,12 @@ public class RawCardScript : ObtainableItem {
         TriggerAbilities(trigger, manager, thisCard, actingCard, targetCard, damageInfo);
     }
 
-    public void OnTrigger(AbilityTrigger trigger, BattleManager manager, CardScript thisCard, CardScript actingCard, CardScript targetCard)
+    public void OnTrigger(AbilityTrigger trigger, BattleManager manager, CardScript thisCard, CardScript actingCard, CardScript targetCard = null)
     {
         TriggerAbilities(trigger, manager, thisCard, actingCard, targetCard, new DamageInfo());
     }
 
-    public void TriggerEnchantment(BattleManager manager, CardScript actingCard, CardScript targetCard)
+    public void TriggerEnchantment(BattleManager manager, CardScript actingCard, CardScript targetCard = null)
     {
         TriggerAbilities(AbilityTrigger.ThisCardPlayed, manager, actingCard, actingCard, targetCard, new DamageInfo(), true);
     }

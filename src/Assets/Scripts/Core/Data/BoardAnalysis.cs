@@ -14,7 +14,7 @@ public class BoardAnalysis
         if (boardCriteria.playerTurn == PlayersAffected.Self && manager.IsPlayerTurn() != thisCard.isPlayer) return false;
         if (boardCriteria.playerTurn == PlayersAffected.Enemy && manager.IsPlayerTurn() == thisCard.isPlayer) return false;
 
-        if (boardCriteria.countCriteria.targetsAffected != LocationOptions.None)
+        if (boardCriteria.countCriteria.targetsAffected != TargetsAffected.none)
         {
             List<CardScript> filteredCards = AbilityLogic.GetTargets(
                 manager,

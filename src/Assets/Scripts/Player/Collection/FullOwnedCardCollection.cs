@@ -15,7 +15,7 @@ public class FullOwnedCardCollection
         ownedCards = cards;
     }
 
-    public void AddCard(RawCardScript card, bool newCard, bool notOwned = false)
+    public void AddCard(RawCardScript card, bool newCard = false, bool notOwned = false)
     {
         if (card == null)
         {

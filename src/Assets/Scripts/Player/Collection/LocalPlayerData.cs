@@ -24,7 +24,7 @@ public class OwnedCard
     public int numberOfCopies;
     public bool isNewCard;
 
-    public OwnedCard(RawCardScript cardScript, int numberOfCopies, bool newCard)
+    public OwnedCard(RawCardScript cardScript, int numberOfCopies = 0, bool newCard = false)
     {
         this.cardScript = cardScript;
         this.numberOfCopies = numberOfCopies;

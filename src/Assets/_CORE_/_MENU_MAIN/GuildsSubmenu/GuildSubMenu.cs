@@ -4,7 +4,6 @@ using UnityEngine;
 using PlayFab;
 using PlayFab.ClientModels;
 using Firebase.Database;
-using ComposedEventsQueue;
 using I2.Loc;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;

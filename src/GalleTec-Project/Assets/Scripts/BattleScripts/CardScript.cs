@@ -1120,7 +1120,7 @@ public class CardScript : EntityScript {
 		if(eraIcon != null){
 			eraIcon.DOFade(newAlpha, timeToDissolve);
 		}
-		if(cardRace != CardRace.None){
+		if(cardRace != Keyword.none){
 			raceText.DOFade(newAlpha, timeToDissolve);
 		}
         placeholderArt.gameObject.SetActive(dissolveY && rawCardData.placeholderArt && GameStaticData.showPlaceholderSign);
@@ -1486,7 +1486,7 @@ public class CardScript : EntityScript {
 	public DamageInfo GetAdjustedDamage(DamageInfo grossDamage){
 		int damageValue = (grossDamage.damageType == DamageType.Random) ?
 				manager.GetRandomInt(grossDamage.damageValue, grossDamage.secondaryValue + 1) : grossDamage.damageValue;
-		DamageType damageType = (grossDamage.damageType == DamageType.Random) ? DamageType.Ability : grossDamage.damageType;
+		DamageType damageType = (grossDamage.damageType == DamageType.Random) ? DamageType.Magic : grossDamage.damageType;
 		bool damageAbsorbed = currentDropPod || currentShield || currentInvulnerable;
 		return new DamageInfo(grossDamage.actingCard, damageValue, damageType, 0, damageAbsorbed);
 	}
@@ -1716,7 +1716,7 @@ public class CardScript : EntityScript {
         if(currentSentenced > 0 && !GameStaticData.IsSentencedDamage(damageInfo.damageType)){
         	CustomDebug.Log("Adding sentenced damage " + currentSentenced + " to " + cardName);
         	DamageInfo sentencedDamage = new DamageInfo(damageInfo.actingCard, currentSentenced, 
-				(damageInfo.damageType == DamageType.Attack) ? DamageType.SentencedAttack : DamageType.SentencedAbility, -1, false);
+				(damageInfo.damageType == DamageType.Attack) ? DamageType.SentencedCombat : DamageType.Sentenced, -1, false);
 			List<CardScript> targets = new List<CardScript>();
 			targets.Add(this);
 			manager.DealMultiDamage(sentencedDamage, targets, 2, false, this, false);
@@ -1895,7 +1895,7 @@ public class CardScript : EntityScript {
 		}
 		if(cardState != CardStateOptions.waitingToDie){
 			rawCardData.OnTrigger(AbilityTrigger.UnitDamaged, manager, this, damageInfo.actingCard, damagedCard, damageInfo);
-			if(damageInfo.damageType == DamageType.Ability){
+			if(damageInfo.damageType == DamageType.Magic){
 				rawCardData.OnTrigger(AbilityTrigger.UnitDamagedByAbility, manager, this, damageInfo.actingCard, damagedCard, damageInfo);
 			}
 			if(damagedCard == this && rawCardData.HasRage()){
@@ -2088,7 +2088,7 @@ public class CardScript : EntityScript {
 		}
 	}
 
-	public void UpdateWhileInPlay(bool unitJustSummoned){
+	public void UpdateWhileInPlay(bool unitJustSummoned = false){
 		if(unitJustSummoned){
 			rawCardData.UpdateWhileInPlay(manager, this, this);
 		}
@@ -2455,7 +2455,7 @@ public class CardScript : EntityScript {
 				if(	activeEffects[i].enchantingCard != null && 
 					activeEffects[i].enchantingCard == newEffect.enchantingCard &&
 					activeEffects[i].buffType == newEffect.buffType &&
-					activeEffects[i].markOfChaosType == MarkOfChaosType.undefined &&
+					activeEffects[i].markOfChaosType == MarkOfChaosType.none &&
 					!newEffect.doNotStack &&
                     newEffect.SameTimingAsEffect(activeEffects[i]))
 				{
@@ -2649,7 +2649,7 @@ public class CardScript : EntityScript {
 		List<MarkOfChaosType> activeMarks = GetMarksOfChaos();
 		List<MarkOfChaosType> possibleRolls = new List<MarkOfChaosType>();
 		foreach (MarkOfChaosType markType in System.Enum.GetValues(typeof(MarkOfChaosType))){
-			if(markType != MarkOfChaosType.undefined){
+			if(markType != MarkOfChaosType.none){
 				if(activeMarks.Contains(markType) == false){
 					possibleRolls.Add(markType);
 				}

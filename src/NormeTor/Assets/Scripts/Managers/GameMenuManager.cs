@@ -1709,7 +1709,7 @@ public class GameMenuManager : MonoBehaviour
         }
     }
 
-    public void OpenRewardsMenu(int tier, CardArmy crateArmy, CardExpansionType expansion)
+    public void OpenRewardsMenu(int tier = 0, CardArmy crateArmy = CardArmy.Neutral, CardExpansionType expansion = CardExpansionType.NoExpansion)
     {
         if (menuPrefabs.rewardsPopup != null)
         {

@@ -107,7 +107,7 @@ public class ChatGlobalManager : MonoBehaviour, IChatClientListener
 
     public void SetVisibleMode()
     {
-        SetOnlineStatus(GameStaticData.chatInvisibleModeOn ? ChatPlayerStatus.Invisible : ChatPlayerStatus.Online);
+        SetOnlineStatus(GameStaticData.chatInvisibleModeOn ? ChatPlayerStatus.Away : ChatPlayerStatus.Connected);
     }
 
     public void OnConnected()
@@ -513,7 +513,7 @@ public class ChatGlobalManager : MonoBehaviour, IChatClientListener
 
     public void OnSubscribed(string[] channels, bool[] results)
     {
-        SetOnlineStatus(GameStaticData.chatInvisibleModeOn ? ChatPlayerStatus.Invisible : ChatPlayerStatus.Online);
+        SetOnlineStatus(GameStaticData.chatInvisibleModeOn ? ChatPlayerStatus.Away : ChatPlayerStatus.Connected);
 
         for (int i = 0; i < channels.Length; i++)
         {
@@ -659,7 +659,7 @@ public class ChatGlobalManager : MonoBehaviour, IChatClientListener
 
         List<string> list = new List<string>();
         List<string> list2 = new List<string>();
-        ChatPlayerStatus lodgeStatus = lodgeFriendStates.Count == 0 ? ChatPlayerStatus.Disconnected : ChatPlayerStatus.Online;
+        ChatPlayerStatus lodgeStatus = lodgeFriendStates.Count == 0 ? ChatPlayerStatus.Disconnected : ChatPlayerStatus.Connected;
 
         // Remove all values to the possible remove values list
         foreach (KeyValuePair<string, ChatPlayerStatus> item in lodgeFriendStates)

@@ -1,5 +1,3 @@
-using GameData;
-using GameUpdates;
 using UnityEngine;
 
 public class CouponShopTab : ShopTab

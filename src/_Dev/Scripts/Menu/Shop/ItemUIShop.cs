@@ -1,7 +1,5 @@
 using System;
 using I2.Loc;
-using GameData;
-using GameUpdates;
 using UnityEngine;
 
 public class ItemUIShop : MonoBehaviour
@@ -39,7 +37,7 @@ public class ItemUIShop : MonoBehaviour
 
     public string nextInstanceId = "";
     public int tier = 0;
-    public CardArmy crateArmy = CardArmy.NoArmy;
+    public CardArmy crateArmy = CardArmy.Neutral;
     public CardExpansionType crateExpansion = CardExpansionType.NoExpansion;
 
     private ShopDatabase shopDatabase
@@ -89,11 +87,11 @@ public class ItemUIShop : MonoBehaviour
             specialOfferObj.SetActive(shopItemData.isSpecialOffer);
         }
 
-        if(shopItemData.itemCategory == ShopItemCategory.BasicCrate && shopItemData.basicCrateItem.crateItem.army != CardArmy.NoArmy)
+        if(shopItemData.itemCategory == ShopItemCategory.BasicCrate && shopItemData.basicCrateItem.crateItem.army != CardArmy.Neutral)
         {
             this.itemName.text = this.itemName.text = LocalizationManager.GetTranslation("MenuShop/Item/LegionCardsCrate").Replace("{0}", LocalizationManager.GetTranslation("MainMenu/Collection/ArmyName/" + shopItemData.basicCrateItem.crateItem.army.ToString()));
         }
-        else if(shopItemData.itemCategory == ShopItemCategory.BasicCrate && shopItemData.basicCrateItem.crateItem.expansion != CardExpansionType.NoExpansion && shopItemData.basicCrateItem.crateItem.expansion != CardExpansionType.Base)
+        else if(shopItemData.itemCategory == ShopItemCategory.BasicCrate && shopItemData.basicCrateItem.crateItem.expansion != CardExpansionType.NoExpansion && shopItemData.basicCrateItem.crateItem.expansion != CardExpansionType.Default)
         {
             this.itemName.text = this.itemName.text = LocalizationManager.GetTranslation("MenuShop/Item/ExpansionCardsCrate").Replace("{0}", LocalizationManager.GetTranslation("MainMenu/General/ExpansionName/" + shopItemData.basicCrateItem.crateItem.expansion.ToString()));
         }
@@ -169,7 +167,7 @@ public class ItemUIShop : MonoBehaviour
                 {
                     this.itemImage.sprite = menuSprites.crateSprites[(int)shopItemData.basicCrateItem.crateItem.tier];
 
-                    if (shopItemData.basicCrateItem.crateItem.army != CardArmy.NoArmy)
+                    if (shopItemData.basicCrateItem.crateItem.army != CardArmy.Neutral)
                     {
                         this.crateArmy = shopItemData.basicCrateItem.crateItem.army;
                         this.itemArmyImage.gameObject.SetActive(true);

@@ -5,7 +5,6 @@ using PlayFab.ClientModels;
 using PlayFab;
 using I2.Loc;
 using System;
-using Abilities;
 using Firebase.Messaging;
 using PlayFab.Json;
 
@@ -450,7 +449,7 @@ public partial class PlayerDataManager : MonoBehaviour
 					return;
 				}
 				if (result2.Items != null && result2.Items.Count > 0) {
-					if (shopItem.itemData.itemCategory == ShopItemCategory.DeckBundle)
+					if (shopItem.itemData.itemCategory == ShopItemCategory.DeckIAP)
 					{
 						CustomDebug.Log ("Successful BuyWithGems bundle");
 						for (int item = 0; item < result2.Items.Count; item++) {
@@ -634,7 +633,7 @@ public partial class PlayerDataManager : MonoBehaviour
 			}
 			CustomDebug.Log ("Successful purchase " + shopItem.id);
 			gameAnalytics.SendRealPurchase (shopItem, inAppData);
-			inAppData.purchaseState = (int)InAppPurchaseData.PurchaseState.Validated;
+			inAppData.purchaseState = (int)InAppPurchaseData.PurchaseState.ReceiptValidated;
 			UpdateIapData (
 				(updatePurchaseResult) => {
 					ConsumePurchase (inAppData, shopItem, resultCallback);

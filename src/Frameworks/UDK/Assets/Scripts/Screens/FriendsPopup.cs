@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using TMPro;
 using UnityEngine.EventSystems;
 using PlayFab;
-using General;
 
 public class FriendsPopup : PopupMenu
 {

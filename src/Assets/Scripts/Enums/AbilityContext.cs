@@ -1,0 +1,7 @@
+public enum AbilityContext {
+    Play,
+    Hand,
+    Cemetery,
+    Deck,
+    InPlayOrDying
+}

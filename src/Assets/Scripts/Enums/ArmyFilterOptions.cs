@@ -1,0 +1,6 @@
+public enum ArmyFilterOptions {
+    AnyArmy,
+    OnlyChosenArmy,
+    OnlyChosenArmyOrNeutral,
+    ExcludeChosenArmy
+}

@@ -1,0 +1,5 @@
+public enum BalanceChangeType {
+    activeAbility1,
+    activeAbility2,
+    activeAbility3
+}

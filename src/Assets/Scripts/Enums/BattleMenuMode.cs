@@ -1,0 +1,5 @@
+public enum BattleMenuMode {
+    normal = 0,
+    campaign,
+    tutorial
+}

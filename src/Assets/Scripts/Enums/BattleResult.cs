@@ -1,0 +1,8 @@
+public enum BattleResult {
+    BattleVictory,
+    Forfeit,
+    Disconnect,
+    Cancelled,
+    WinButton,
+    DrawButton
+}

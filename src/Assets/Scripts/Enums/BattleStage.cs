@@ -1,0 +1,6 @@
+public enum BattleStage {
+    Undefined = 0,
+    Mulligan,
+    MatchProper,
+    PostBattle
+}

@@ -1,0 +1,6 @@
+public enum BattleWinner {
+    Undefined = 0,
+    Player,
+    Enemy,
+    Draw
+}

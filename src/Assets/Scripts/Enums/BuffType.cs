@@ -1,0 +1,14 @@
+public enum BuffType {
+    addStats,
+    addTrait,
+    removeTrait,
+    removeExtrinsic,
+    setHealth,
+    swapStats,
+    changeCost,
+    changeAbilityCost,
+    changeRace,
+    enchantment,
+    markOfChaos,
+    skipCardDraw
+}

@@ -1,0 +1,4 @@
+public enum CharacterPower {
+    MidPower = 4,
+    HighPower = 8
+}

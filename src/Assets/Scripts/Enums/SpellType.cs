@@ -1,0 +1,4 @@
+public enum SpellType {
+    None = 0,
+    Reckoning
+}

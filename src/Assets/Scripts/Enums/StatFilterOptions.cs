@@ -1,0 +1,6 @@
+public enum StatFilterOptions {
+    EqualTo,
+    EqualOrHigher,
+    EqualOrLower,
+    EqualOrLowerToThisUnitAttack
+}

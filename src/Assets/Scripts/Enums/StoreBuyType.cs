@@ -1,0 +1,5 @@
+public enum StoreBuyType {
+    Main = 0,
+    Daily,
+    Special
+}

@@ -1,0 +1,5 @@
+public enum SummonSickness {
+    noSickness,
+    summonSickness,
+    flankSickness
+}

@@ -1,0 +1,6 @@
+public enum TargetSelectMethod {
+    lastAdded,
+    highestAttack,
+    highestValueInPlay,
+    lowestValueInPlay
+}

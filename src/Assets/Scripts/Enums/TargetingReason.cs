@@ -1,0 +1,5 @@
+public enum TargetingReason {
+    Attack,
+    CardFromHand,
+    ActiveAbility
+}

@@ -1,0 +1,23 @@
+public enum TargetsAffected {
+    none = 0,
+    Any,
+    self,
+    target,
+    actingCard,
+    abilityOwner,
+    attacker,
+    enemyHero,
+    friendlyHero,
+    allFiltered,
+    inHandFiltered,
+    inDeckFiltered,
+    inCemeteryFiltered,
+    inPlayOrDyingFiltered,
+    previousAbilityTargets,
+    previousAbilityFiltered,
+    targetIfMeetsCriteria,
+    adjacentToSelfIfMeetsCriteria,
+    adjacentToTargetIfMeetsCriteria,
+    adjacentToFriendlyWarlordIfMeetsCriteria,
+    adjacentToEnemyWarlordIfMeetsCriteria
+}

@@ -1,0 +1,5 @@
+public enum TutorialPointerActions {
+    clickInPosition,
+    clickAndDrag,
+    clickAndHold
+}

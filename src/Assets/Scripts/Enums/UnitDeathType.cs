@@ -1,0 +1,8 @@
+public enum UnitDeathType {
+    undefined = 0,
+    combatAttacker,
+    combatDefender,
+    tactic,
+    ability,
+    poison
+}

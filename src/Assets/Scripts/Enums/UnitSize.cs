@@ -1,0 +1,5 @@
+public enum UnitSize {
+    small,
+    medium,
+    big
+}

@@ -1,0 +1,355 @@
+// Stand-in only (no PlayFab counterpart): the title's CloudScript functions that the game calls. Each stores what the
+// client sends and answers with the fields the client reads, filled from the stored state; the real server's game
+// rules (ratings, prizes, prices) are not stood in. An unknown function answers with CloudScript's error shape.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using PlayFab.ClientModels;
+using PlayFab.Json;
+
+namespace PlayFab.Internal
+{
+    public static class CloudScript
+    {
+        class Call
+        {
+            public PlayFabAccount Me;
+            public JToken Args;                       // the game's `param`
+            public JObject Out = new JObject();
+
+            JObject ArgsObject { get { return Args as JObject ?? new JObject(); } }
+            public JToken Arg(string name) { return ArgsObject.GetValue(name, StringComparison.OrdinalIgnoreCase); }
+            public string Str(string name) { var v = Arg(name); return v == null || v.Type == JTokenType.Null ? null : (string)v; }
+            public int Int(string name) { var v = Arg(name); return v == null || v.Type == JTokenType.Null ? 0 : (int)v; }
+
+            public JToken Get(string key) { string s; return Me.ReadOnlyData.TryGetValue(key, out s) && !string.IsNullOrEmpty(s) ? JToken.Parse(s) : null; }
+            public JObject Obj(string key) { return Get(key) as JObject ?? new JObject(); }
+            public JArray List(string key) { return Get(key) as JArray ?? new JArray(); }
+            public JToken Set(string key, JToken value) { Me.ReadOnlyData[key] = value.ToString(Newtonsoft.Json.Formatting.None); return value; }
+            public int Stat(string name) { int v; return name != null && Me.Statistics.TryGetValue(name, out v) ? v : 0; }
+            public void Return(string key, JToken value) { Out[key] = value ?? JValue.CreateNull(); }
+
+            // Guilds: shared group data {membersData:{members:[...]}, clanData:{...}} by guild id; the player's GuildData {guildName, guildID}.
+            public string GuildId { get { return (string)Obj("GuildData")["guildID"]; } }
+            public JObject Guild(string id) { string s; return id != null && PlayFabServer.Guilds.TryGetValue(id, out s) ? JObject.Parse(s) : null; }
+            public void SaveGuild(string id, JObject g) { PlayFabServer.Guilds[id] = g.ToString(Newtonsoft.Json.Formatting.None); }
+            public JArray Members(JObject g) { return (JArray)g["membersData"]["members"]; }
+            public JObject Member(JObject g, string playFabId) { return Members(g).OfType<JObject>().FirstOrDefault(m => (string)m["id"] == playFabId); }
+            public void ReturnGuild() { var id = GuildId; Return("SGDData", Guild(id)); Return("GuildData", id == null ? null : Obj("GuildData")); }
+            public void ChangeMyGuild(Action<JObject> change) { var g = Guild(GuildId); if (g != null) { change(g); SaveGuild(GuildId, g); } ReturnGuild(); }
+            public void Join(string id, int position)
+            {
+                var g = Guild(id);
+                if (g == null) throw new PlayFabRefusal(PlayFabErrorCode.InvalidParams, "Guild " + id + " not found");
+                if (Member(g, Me.PlayFabId) == null)
+                    Members(g).Add(JObject.FromObject(new { id = Me.PlayFabId, name = Me.DisplayName, position, rating = Stat("Rating"), eventrating = Stat("EventRating"), enterDate = PlayFabServer.Now().ToString("o") }));
+                SaveGuild(id, g);
+                Set("GuildData", JObject.FromObject(new { guildName = (string)g["clanData"]["name"], guildID = id }));
+                Set("GuildInvites", new JObject { ["invites"] = new JArray(((JArray)Obj("GuildInvites")["invites"] ?? new JArray()).Where(i => (string)i["guildID"] != id)) });
+                ReturnGuild();
+            }
+            public void Leave(PlayFabAccount who)
+            {
+                var call = new Call { Me = who };
+                var g = call.Guild(call.GuildId);
+                if (g != null) { var m = Member(g, who.PlayFabId); if (m != null) m.Remove(); SaveGuild(call.GuildId, g); }
+                who.ReadOnlyData.Remove("GuildData");
+            }
+
+            public void Items(IEnumerable<ItemInstance> granted)
+            {
+                Return("Items", new JArray(granted.GroupBy(i => i.ItemId).Select(g => JObject.FromObject(new { originalId = g.Key, changedAmount = g.Count() }))));
+            }
+            public void ReturnEvent() { Out = Obj("ActiveEvent"); }
+            public void ReturnMatchResult()
+            {
+                Me.ReadOnlyData.Remove("LastOpponentInfo");
+                Return("XP", Stat("Xp")); Return("NewRating", Stat("Rating")); Return("EarnedRating", 0); Return("Reward", 0);
+                Return("DailyCounters", Obj("DailyCounters")); Return("BattleLogData", List("BattleLogData"));
+            }
+            public void ReturnSeason()
+            {
+                var season = Title("CurrentSeason") as JObject ?? new JObject();
+                var playerSeason = Obj("PlayerSeason");
+                playerSeason["LastSeasonLogin"] = season["SeasonNumber"] ?? 0;
+                if (playerSeason["LastSeasonPrize"] == null) playerSeason["LastSeasonPrize"] = 0;
+                Return("PlayerSeason", Set("PlayerSeason", playerSeason));
+                Return("CurrentSeason", season); Return("UpdateSeason", season);
+                Return("LastPosition", Get("LastSeasonPosition") ?? 0);
+                Return("NewRating", Stat("Rating")); Return("PreviousRating", Stat((string)season["PreviousStatisticName"])); Return("LegendPoints", Stat("LegendPoints"));
+            }
+        }
+
+        static JToken Title(string key) { string s; return PlayFabServer.TitleData.TryGetValue(key, out s) ? JToken.Parse(s) : null; }
+
+        static readonly Action<Call> Nothing = c => { };
+        static readonly Action<Call> NoItems = c => c.Items(new ItemInstance[0]);
+
+        static readonly Dictionary<string, Action<Call>> Functions = new Dictionary<string, Action<Call>>
+        {
+            // start-up and refresh
+            ["onUserConnected"] = c => { c.Return("ServerTime", PlayFabServer.NowMillis()); c.Return("DailyCounters", c.Obj("DailyCounters")); c.Return("SGDData", c.Guild(c.GuildId)); },
+            ["onRefreshUserData"] = c =>
+            {
+                c.ReturnGuild();
+                c.Return("UpdateSeason", Title("CurrentSeason"));
+                c.Return("AssetBundles", Title("AssetBundlesData"));
+            },
+            ["onRefreshUserSeasonData"] = c => c.ReturnSeason(),
+            ["createPlayerSeason"] = c => c.ReturnSeason(),
+            ["onFixGuildNameData"] = c => { c.ChangeMyGuild(g => { var m = c.Member(g, c.Me.PlayFabId); if (m != null) m["name"] = c.Me.DisplayName; }); c.ReturnSeason(); },
+            ["updatePlayerLastMessageRead"] = c => c.Set("LastMessageReadTime", PlayFabServer.NowMillis()),
+            ["onSetPromotion"] = c =>
+            {
+                var list = c.Obj("UserPromotions");
+                var promos = (JArray)list["promotionsData"] ?? new JArray();
+                if (!promos.Any(p => (string)p["promotionId"] == c.Str("PromotionId"))) promos.Add(JObject.FromObject(new { redeemed = false, promotionId = c.Str("PromotionId") }));
+                list["promotionsData"] = promos;
+                c.Return("UserPromotions", c.Set("UserPromotions", list));
+            },
+
+            // decks, cosmetics, cards
+            ["grantStarterDeck"] = c =>
+            {
+                var granted = PlayFabServer.FindItem("StarterDeck") == null ? new List<ItemInstance>() : PlayFabServer.Grant(c.Me, "StarterDeck").Skip(1).ToList();
+                c.Return("Cards", new JArray(granted.Where(i => i.ItemClass == "Card" || i.ItemClass == "Hero").Select(i => i.ItemId)));
+                c.Return("Cosmetics", new JArray(granted.Where(i => i.ItemClass == "Cosmetic").Select(i => i.ItemId)));
+            },
+            ["grantAllCardItems"] = c => { foreach (var i in PlayFabServer.Catalog.Where(i => i.ItemClass == "Card")) PlayFabServer.Grant(c.Me, i.ItemId); },
+            ["grantAllHeroItems"] = c => { foreach (var i in PlayFabServer.Catalog.Where(i => i.ItemClass == "Hero")) PlayFabServer.Grant(c.Me, i.ItemId); },
+            ["updatePlayerDecks"] = c =>
+            {
+                if (string.IsNullOrEmpty(c.Str("deck"))) return;
+                var deck = JObject.Parse(c.Str("deck"));
+                var decks = new JArray(c.List("PlayerDecks").Where(d => (string)d["Id"] != (string)deck["Id"])) { deck };
+                c.Set("PlayerDecks", decks);
+            },
+            ["deletePlayerDeck"] = c =>
+            {
+                var decks = c.List("PlayerDecks");
+                var keep = new JArray(decks.Where(d => (string)d["Id"] != c.Str("id")));
+                c.Set("PlayerDecks", keep);
+                c.Return("Result", keep.Count < decks.Count);
+            },
+            ["validatePlayerDeck"] = c => c.Return("Success", true),
+            ["updateCurrentDeck"] = c =>
+            {
+                c.Me.UserData["CurrentDeck"] = c.Str("deckId");
+                c.Set("CosmeticData", JObject.FromObject(new { currentBadge = c.Str("badgeId"), currentCardback = c.Str("cardbackId"), currentWarcry = c.Str("warcryId") }));
+            },
+            ["changeCosmetics"] = c => c.Return("CosmeticData", c.Set("CosmeticData", JObject.FromObject(new { currentBadge = c.Str("Badge"), currentCardback = c.Str("Cardback"), currentWarcry = c.Str("Warcry") }))),
+            ["sellCard"] = c =>
+            {
+                foreach (var sold in (JObject)c.Arg("CardsToSell") ?? new JObject())
+                {
+                    var item = c.Me.Inventory.Find(i => i.ItemId == sold.Key);
+                    if (item == null) continue;
+                    item.RemainingUses -= (int)sold.Value;
+                    if (item.RemainingUses <= 0) c.Me.Inventory.Remove(item);
+                }
+                c.Return("Amount", 0);
+            },
+            ["onDeckPurchased"] = NoItems,
+            ["UnlockCrateContainer"] = c => c.Items(PlayFabServer.Unlock(c.Me, c.Str("instanceId"))),
+
+            // rewards: the real server's prize tables are not stood in, so nothing is granted
+            ["OnGetLoginBonus"] = c =>
+            {
+                var counters = c.Obj("DailyCounters");
+                counters["LoginBonusLastCollect"] = PlayFabServer.NowMillis();
+                c.Return("DailyCounters", c.Set("DailyCounters", counters));
+                c.Items(new ItemInstance[0]);
+            },
+            ["OnGetDailyQuest"] = c => { c.Return("DailyCounters", c.Obj("DailyCounters")); c.Items(new ItemInstance[0]); },
+            ["claimSeasonPrize"] = c =>
+            {
+                var season = c.Obj("PlayerSeason");
+                season["LastSeasonPrize"] = season["LastSeasonLogin"] ?? 0;
+                c.Return("PlayerSeason", c.Set("PlayerSeason", season));
+                c.Items(new ItemInstance[0]);
+            },
+            ["claimPromoPrize"] = c =>
+            {
+                var list = c.Obj("UserPromotions");
+                foreach (var p in ((JArray)list["promotionsData"] ?? new JArray()).Where(p => (string)p["promotionId"] == c.Str("id"))) p["redeemed"] = true;
+                c.Return("UserPromotions", c.Set("UserPromotions", list));
+                c.Items(new ItemInstance[0]);
+            },
+            ["claimAchievement"] = NoItems,
+            ["redeemCoupon"] = NoItems,
+            ["claimNewLevel"] = NoItems,
+            ["claimArenaPrize"] = NoItems,
+            ["claimGuildArenaPrize"] = NoItems,
+            ["claimRefundTickets"] = NoItems,
+
+            // matches
+            ["onMatchStarted"] = c =>
+            {
+                var info = c.Arg("matchInfo") as JObject ?? new JObject();
+                c.Set("LastOpponentInfo", JObject.FromObject(new
+                {
+                    OpponentId = (string)info["opponentId"], MatchType = (string)info["matchType"], OpponentName = (string)info["opponentName"],
+                    PlayerHeroId = (string)info["playerHeroId"], OpponentHeroId = (string)info["opponentHeroId"], Result = 0,
+                    Season = (int?)Title("CurrentSeason")?["SeasonNumber"] ?? 0
+                }));
+            },
+            ["saveMatchWinner"] = c =>
+            {
+                var last = c.Obj("LastOpponentInfo");
+                if (last.HasValues && c.Arg("matchWon") != null) { last["Result"] = c.Arg("matchWon"); c.Set("LastOpponentInfo", last); }
+                c.Return("Result", true);
+            },
+            ["onRankedMatchFinished"] = c => c.ReturnMatchResult(),
+            ["onUnrankedMatchFinished"] = c => c.ReturnMatchResult(),
+            ["onCampaignMatchFinished"] = c => c.ReturnMatchResult(),
+            ["onPracticeMatchFinished"] = c => c.ReturnMatchResult(),
+            ["onEventMatchFinished"] = c =>
+            {
+                var e = c.Obj("ActiveEvent");
+                c.ReturnMatchResult();
+                c.Return("attempts", e["AttemptsLeft"] ?? 0); c.Return("CurrentStage", e["CurrentStage"] ?? 0);
+                c.Return("EventCompleted", e["EventCompletedFlag"] ?? false); c.Return("Prize", e["PrizeArray"]);
+                c.Return("PrizeQty", e["PrizeQty"] ?? 0); c.Return("GainedEventRating", 0);
+            },
+            ["onMatchCancelled"] = c => c.Me.ReadOnlyData.Remove("LastOpponentInfo"),
+            ["onMatchCancelledByEnemy"] = Nothing,
+            ["onTutorialFinished"] = Nothing,
+            ["onRecordFactionPoints"] = Nothing,
+            ["saveMatchRecording"] = c =>
+            {
+                if (c.Str("recordName") != null && c.Arg("battleRecord") != null)
+                    PlayFabServer.Recordings[c.Me.PlayFabId + "/" + c.Str("recordName")] = c.Arg("battleRecord").ToString(Newtonsoft.Json.Formatting.None);
+            },
+            ["recoverMatchRecording"] = c =>
+            {
+                string record;
+                PlayFabServer.Recordings.TryGetValue((c.Str("playerId") ?? c.Me.PlayFabId) + "/" + c.Str("recordName"), out record);
+                c.Return("Recording", record == null ? null : JToken.Parse(record));
+            },
+
+            // timed events: the player's ActiveEvent record
+            ["payEventEntrance"] = c =>
+            {
+                int paid = ((int?)Title(c.Str("TimedEventId") ?? "")?["CostInGems"] ?? 0) * Math.Max(1, c.Int("Multiplier"));
+                int tickets;
+                c.Me.Currencies.TryGetValue("C3", out tickets);
+                if (tickets < paid) throw new PlayFabRefusal(PlayFabErrorCode.InsufficientFunds, "Insufficient funds");
+                c.Me.Currencies["C3"] = tickets - paid;
+                c.Set("ActiveEvent", JObject.FromObject(new { TimedEventID = c.Str("TimedEventId"), AmountPaid = paid, SelectableHeroes = c.Arg("DeckIds") }));
+                c.ReturnEvent();
+            },
+            ["selectEventHero"] = c =>
+            {
+                var e = c.Obj("ActiveEvent");
+                e["PlayerHeroId"] = c.Str("HeroId"); e["SelectableDecks"] = c.Arg("DeckIds"); e["Faction"] = c.Int("Faction");
+                c.Set("ActiveEvent", e); c.ReturnEvent();
+            },
+            ["selectEventDeck"] = c => { var e = c.Obj("ActiveEvent"); e["PlayerDeckId"] = c.Str("DeckId"); c.Set("ActiveEvent", e); c.ReturnEvent(); },
+            ["resetPlayerEventData"] = c => { c.Set("ActiveEvent", new JObject()); c.ReturnEvent(); },
+            ["resolveEventStagePrize"] = c => c.ReturnEvent(),
+            ["checkGuildArenaPrize"] = c => c.ReturnGuild(),
+
+            // guilds
+            ["createGuild"] = c =>
+            {
+                var id = PlayFabServer.NewId();
+                c.SaveGuild(id, JObject.FromObject(new
+                {
+                    membersData = new { members = new object[0] },
+                    clanData = new { name = c.Str("SgdName"), description = c.Str("SgdDescription"), accesibility = c.Int("Type"), badgeId = c.Int("SgdBadge"), region = c.Int("SgdRegion"), associatedId = id, rating = 0, announcement = "" }
+                }));
+                c.Join(id, 0);
+            },
+            ["joinGuild"] = c => { c.Join(c.Str("SGDID"), 10); c.Return("GuildInvites", c.Obj("GuildInvites")); },
+            ["leaveGuild"] = c => c.Leave(c.Me),
+            ["kickMember"] = c =>
+            {
+                var target = PlayFabServer.Find(a => a.PlayFabId == c.Str("AccountId"));
+                if (target != null) c.Leave(target);
+                c.ReturnGuild();
+            },
+            ["askForGuildLeader"] = c => c.ReturnGuild(),
+            ["changeGuildLeader"] = c => c.ChangeMyGuild(g =>
+            {
+                foreach (var m in c.Members(g)) if ((int?)m["position"] == 0) m["position"] = 1;
+                var me = c.Member(g, c.Me.PlayFabId); if (me != null) me["position"] = 0;
+            }),
+            ["changePlayerRole"] = c => c.ChangeMyGuild(g => { var m = c.Member(g, c.Str("TargetPlayFabId")); if (m != null) m["position"] = c.Int("NewRole"); }),
+            ["changeGuildData"] = c => c.ChangeMyGuild(g =>
+            {
+                var d = (JObject)g["clanData"];
+                d["announcement"] = c.Str("SGDAnnouncement"); d["description"] = c.Str("SGDDescription"); d["badgeId"] = c.Int("SGDBadge");
+                d["region"] = c.Int("SGDRegion"); d["accesibility"] = c.Int("TypeGuild");
+            }),
+            ["onCheckOtherGuild"] = c => c.Return("SGDData", c.Guild(c.Str("SGDID"))),
+            ["invitePlayerToGuild"] = c =>
+            {
+                var g = c.Guild(c.GuildId);
+                var target = PlayFabServer.Find(a => a.PlayFabId == c.Str("AccountId"));
+                if (g == null || target == null) return;
+                var d = g["clanData"];
+                var invite = JObject.FromObject(new
+                {
+                    guildID = c.GuildId, associatedId = (string)d["associatedId"], name = (string)d["name"], badgeId = (int?)d["badgeId"] ?? 0,
+                    description = (string)d["description"], region = (int?)d["region"] ?? 0, spots = 0, creationTime = PlayFabServer.NowMillis()
+                });
+                var other = new Call { Me = target };
+                var invites = other.Obj("GuildInvites");
+                invites["invites"] = new JArray(((JArray)invites["invites"] ?? new JArray()).Where(i => (string)i["guildID"] != c.GuildId)) { invite };
+                other.Set("GuildInvites", invites);
+            },
+            ["cancelInvite"] = c =>
+            {
+                var invites = c.Obj("GuildInvites");
+                invites["invites"] = new JArray(((JArray)invites["invites"] ?? new JArray()).Where(i => (string)i["guildID"] != c.Str("ClanId")));
+                c.Return("GuildInvites", c.Set("GuildInvites", invites));
+            },
+            ["changeAcceptInvites"] = c =>
+            {
+                c.Me.Tags.Remove("NotInv");
+                if (c.Arg("AcceptInvites") != null && !(bool)c.Arg("AcceptInvites")) c.Me.Tags.Add("NotInv");
+            },
+            ["onSendRally"] = Nothing,
+            ["onChatMessageSend"] = Nothing,
+
+            // other players
+            ["onBlockPlayer"] = c =>
+            {
+                var blocked = c.List("BlockedPlayers");
+                if (!blocked.Any(b => (string)b == c.Str("AccountId"))) blocked.Add(c.Str("AccountId"));
+                c.Return("BlockedPlayers", c.Set("BlockedPlayers", blocked));
+            },
+            ["onReportPlayer"] = Nothing,
+            ["OnGetOtherPlayerData"] = c =>
+            {
+                var other = PlayFabServer.Find(a => a.PlayFabId == c.Str("otherPlayFabId"));
+                if (other == null) return;
+                var o = new Call { Me = other };
+                c.Return("Data", JObject.FromObject(new
+                {
+                    playerId = other.PlayFabId, playerName = other.DisplayName, ladderRating = o.Stat("Rating"), xp = o.Stat("Xp"),
+                    level = (int?)o.Obj("LevelData")["currentLevel"] ?? 1, lastLoginTime = other.LastLogin.HasValue ? new DateTimeOffset(other.LastLogin.Value).ToUnixTimeMilliseconds() : 0,
+                    legendaryPoints = o.Stat("LegendPoints"), guildName = (string)o.Obj("GuildData")["guildName"], cosmeticData = o.Get("CosmeticData"),
+                    acceptInvites = !other.Tags.Contains("NotInv")
+                }));
+            },
+        };
+
+        public static ExecuteCloudScriptResult Run(PlayFabAccount me, ExecuteCloudScriptRequest request)
+        {
+            var result = new ExecuteCloudScriptResult { Logs = new List<LogStatement>() };
+            Action<Call> function;
+            if (request.FunctionName == null || !Functions.TryGetValue(request.FunctionName, out function))
+            {
+                result.Error = new ScriptExecutionError { Error = "CloudScriptNotFound", Message = "No function named " + request.FunctionName + " was found to execute", StackTrace = "" };
+                return result;
+            }
+            var parameter = request.FunctionParameter == null ? null : JToken.FromObject(request.FunctionParameter, Newtonsoft.Json.JsonSerializer.Create(JsonWrapper.Settings));
+            var call = new Call { Me = me, Args = parameter is JObject p && p["param"] != null ? p["param"] : parameter };
+            function(call);
+            result.FunctionResult = JsonWrapper.FromToken(call.Out);
+            return result;
+        }
+    }
+}

@@ -1,0 +1,74 @@
+// Stand-in for Unity UI (UnityEngine.UI: Graphic, Image, Selectable, Button, InputField, Dropdown, ScrollRect, LayoutRebuilder; engine package; not the real Unity code).
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : MonoBehaviour
+    {
+        [SerializeField] private Color m_Color = new Color(1f, 1f, 1f, 1f);
+
+        public Color color { get { return m_Color; } set { m_Color = value; } }
+
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+    }
+
+    public class Image : Graphic
+    {
+        [SerializeField] private Sprite m_Sprite;
+
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+    }
+
+    public class Selectable : MonoBehaviour
+    {
+        [SerializeField] private bool m_Interactable = true;
+
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+    }
+
+    public class Button : Selectable
+    {
+    }
+
+    public class InputField : Selectable
+    {
+        [SerializeField] private string m_Text = string.Empty;
+
+        public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
+    }
+
+    public class Dropdown : Selectable
+    {
+        [SerializeField] private List<string> m_Options = new List<string>();
+        [SerializeField] private int m_Value;
+
+        public int value { get { return m_Value; } }
+
+        public void ClearOptions()
+        {
+            m_Options.Clear();
+            m_Value = 0;
+        }
+
+        public void AddOptions(List<string> options)
+        {
+            m_Options.AddRange(options);
+        }
+    }
+
+    public class ScrollRect : MonoBehaviour
+    {
+        [SerializeField] private bool m_Vertical = true;
+
+        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
+    }
+
+    public sealed class LayoutRebuilder
+    {
+        // No layout engine here: positions are what the game sets.
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
+        {
+        }
+    }
+}

@@ -1,0 +1,73 @@
+// Stand-in for Unity's UnityEngine.Application, RuntimePlatform and NetworkReachability (engine; not the real Unity code).
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        WindowsEditor = 7,
+        IPhonePlayer = 8,
+        Android = 11
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable = 0,
+        ReachableViaLocalAreaNetwork = 2
+    }
+
+    public static class Application
+    {
+        static string dataPath = Path.Combine(Path.GetTempPath(), "game-persistent");
+
+        // The setters are stand-in only: the host (or a test) plays the device.
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        public static bool isEditor => platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor;
+        public static string version { get; set; } = "1.0.0";
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static string streamingAssetsPath { get; set; } = Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets");
+
+        public static string persistentDataPath
+        {
+            get { Directory.CreateDirectory(dataPath); return dataPath; }
+            set { dataPath = value; }
+        }
+
+        // Stand-in only: what the game asked the device to do.
+        public static string LastOpenedURL;
+        public static bool QuitRequested;
+
+        public static void OpenURL(string url) { LastOpenedURL = url; }
+        public static void Quit() { QuitRequested = true; }
+    }
+
+    public static class Screen
+    {
+        public static int width => 1080;
+        public static int height => 1920;
+        public static int sleepTimeout { get; set; }
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+    }
+
+    public static class SystemInfo
+    {
+        // A GUID kept beside the PlayerPrefs, made on first use.
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                string file = Path.Combine(PlayerPrefs.Folder, "device-id.txt");
+                if (File.Exists(file)) return File.ReadAllText(file).Trim();
+                string id = System.Guid.NewGuid().ToString("N");
+                Directory.CreateDirectory(PlayerPrefs.Folder);
+                File.WriteAllText(file, id);
+                return id;
+            }
+        }
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for Unity's asset classes Sprite, AudioClip, Material, Texture2D, TextureFormat and ScreenCapture (blank placeholders; not the real Unity code).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Sprite : Object { }
+
+    public class AudioClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+
+        public void SetFloat(string name, float value) { floats[name] = value; }
+    }
+
+    public enum TextureFormat
+    {
+        RGB24 = 3
+    }
+
+    public class Texture2D : Object
+    {
+        byte[] data;
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain)
+        {
+            data = new byte[width * height * 3];
+        }
+
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        public void Apply() { }
+        public byte[] EncodeToPNG() => (byte[])data.Clone();
+        public byte[] GetRawTextureData() => (byte[])data.Clone();
+        public void LoadRawTextureData(byte[] bytes) { data = (byte[])bytes.Clone(); }
+    }
+
+    public static class ScreenCapture
+    {
+        // Stand-in only: the last file name asked for (no file is written).
+        public static string LastScreenshotPath;
+
+        public static void CaptureScreenshot(string filename) { LastScreenshotPath = filename; }
+    }
+}

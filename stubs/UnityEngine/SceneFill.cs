@@ -1,0 +1,176 @@
+// Stand-in for what Unity's saved scenes and prefabs would hold: fills a built object's empty serialized fields (engine internals; not the real Unity code).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    // For each serialized field (public or [SerializeField]) of the game's components that is still null:
+    //  - array / List: an empty one;  a game [Serializable] class: a new instance, filled in turn;
+    //  - ScriptableObject: one shared instance per type, from DataFolder/<Type>.json (JsonUtility rules) or with its defaults,
+    //    then Awake and OnEnable, as a loaded asset gets;
+    //  - other assets (Sprite, AudioClip, Material, Texture2D...): a blank placeholder named after the field;
+    //  - GameObject / component listed in DataFolder/prefabs.json ({"DeclaringType.field": ["ComponentType", ...]}), whose name
+    //    holds "prefab", or inside a ScriptableObject: a prefab asset (outside the scene, never awakened) carrying the field's
+    //    type and the listed components;
+    //  - a bare UnityEngine.Object field of a [Serializable] class (an asset reference): taken as a field of the type that an
+    //    attribute on the holding field names (GameObject without one), inside an asset, listed under the holding field's name;
+    //  - GameObject / Transform: the scene root of that name (any case); a component: the first scene root carrying that type
+    //    (left null in a prefab, which cannot point into the scene);
+    //  - else a new child of the owner named after the field (with that component; inside the prefab for a prefab).
+    // New objects have their own fields filled, down to MaxDepth levels.
+    internal static class SceneFill
+    {
+        const int MaxDepth = 3;
+        static readonly Dictionary<Type, ScriptableObject> assets = new Dictionary<Type, ScriptableObject>();
+        static Dictionary<string, string[]> prefabs;
+
+        internal static void Reset()
+        {
+            assets.Clear();
+            prefabs = null;
+        }
+
+        internal static void FillObject(GameObject go, int depth)
+        {
+            foreach (Component c in go.components.ToArray())
+                if (!(c is Transform)) Fill(c, go, depth);
+        }
+
+        // holder: the field holding target when target is a [Serializable] class; assetsOnly: inside an asset (no scene references).
+        internal static void Fill(object target, GameObject owner, int depth, FieldInfo holder = null, bool assetsOnly = false)
+        {
+            for (Type t = target.GetType(); t != null && t.Namespace == null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    object v = f.GetValue(target);
+                    if (v is Object) continue;
+                    if (v != null)
+                    {
+                        if (depth < MaxDepth && Cloner.IsGameSerializable(v.GetType())) Fill(v, owner, depth + 1, f, assetsOnly);
+                        continue;
+                    }
+                    object made = Make(f, owner, depth, holder, assetsOnly);
+                    if (made != null) f.SetValue(target, made);
+                }
+        }
+
+        static object Make(FieldInfo f, GameObject owner, int depth, FieldInfo holder, bool assetsOnly)
+        {
+            Type ft = f.FieldType;
+            if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
+            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
+            if (!typeof(Object).IsAssignableFrom(ft))
+            {
+                if (depth >= MaxDepth || !Cloner.IsGameSerializable(ft) || ft.IsAbstract || ft.GetConstructor(Type.EmptyTypes) == null) return null;
+                object plain = Activator.CreateInstance(ft);
+                Fill(plain, owner, depth + 1, f, assetsOnly);
+                return plain;
+            }
+            FieldInfo named = f;
+            if (ft == typeof(Object) && holder != null)
+            {
+                // A bare Object field in a [Serializable] asset reference: an asset of the type that an attribute
+                // on the holding field names (a GameObject prefab without one), keyed by the holding field.
+                ft = TypeHint(holder) ?? typeof(GameObject);
+                named = holder;
+                assetsOnly = true;
+            }
+            if (ft.IsAbstract) return null;
+            if (typeof(ScriptableObject).IsAssignableFrom(ft)) return Asset(ft, depth);
+            bool isGo = ft == typeof(GameObject), isTransform = typeof(Transform).IsAssignableFrom(ft);
+            if (!isGo && !typeof(Component).IsAssignableFrom(ft)) return Placeholder(ft, named.Name);
+            string[] listed = null;
+            if (PrefabList().TryGetValue(named.DeclaringType.Name + "." + named.Name, out listed) || assetsOnly
+                || named.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+                return Prefab(ft, named.Name, listed, depth);
+            // A prefab cannot point into the scene: there a match leaves the field empty, for the game's code to set.
+            foreach (GameObject root in EngineLoop.objects)
+            {
+                if (root.destroyed || root.transform.parent != null) continue;
+                object match = null;
+                if (isGo || isTransform)
+                {
+                    if (string.Equals(root.name, f.Name, StringComparison.OrdinalIgnoreCase) && ft.IsInstanceOfType(isGo ? (object)root : root.transform))
+                        match = isGo ? (object)root : root.transform;
+                }
+                else match = root.Find(ft);
+                if (match != null) return owner != null && owner.asset ? null : match;
+            }
+            if (depth >= MaxDepth || owner == null) return null;
+            GameObject child = new GameObject(f.Name, ft == typeof(RectTransform), owner.asset);
+            child.transform.Link(owner.transform);
+            return Carrying(child, ft, depth);
+        }
+
+        // The first System.Type value that an attribute on the field carries (e.g. [SomeAssetType(typeof(T))]).
+        static Type TypeHint(FieldInfo f)
+        {
+            foreach (object a in f.GetCustomAttributes(true))
+                foreach (FieldInfo af in a.GetType().GetFields())
+                    if (af.FieldType == typeof(Type) && af.GetValue(a) is Type t) return t;
+            return null;
+        }
+
+        // The object, its transform or its component of the field's type, after filling the object's own fields.
+        static object Carrying(GameObject go, Type ft, int depth)
+        {
+            if (!(ft == typeof(GameObject)) && !typeof(Transform).IsAssignableFrom(ft) && go.Find(ft) == null) go.AddRaw(ft);
+            if (depth + 1 < MaxDepth) FillObject(go, depth + 1);
+            return ft == typeof(GameObject) ? go : typeof(Transform).IsAssignableFrom(ft) ? go.transform : (object)go.Find(ft);
+        }
+
+        static object Prefab(Type ft, string name, string[] listed, int depth)
+        {
+            GameObject p = new GameObject(name, ft == typeof(RectTransform), true);
+            foreach (string typeName in listed ?? new string[0])
+            {
+                Type t = FindType(typeName);
+                if (t != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && p.Find(t) == null) p.AddRaw(t);
+            }
+            return Carrying(p, ft, depth);
+        }
+
+        static ScriptableObject Asset(Type ft, int depth)
+        {
+            if (assets.TryGetValue(ft, out ScriptableObject so) && so != null) return so;
+            string path = EngineLoop.DataFolder == null ? null : Path.Combine(EngineLoop.DataFolder, ft.Name + ".json");
+            if (path != null && File.Exists(path))
+                so = (ScriptableObject)typeof(JsonUtility).GetMethods().First(m => m.Name == "FromJson" && m.IsGenericMethod).MakeGenericMethod(ft).Invoke(null, new object[] { File.ReadAllText(path) });
+            else
+                so = (ScriptableObject)Activator.CreateInstance(ft, true);
+            so.name = ft.Name;
+            assets[ft] = so;
+            if (depth < MaxDepth) Fill(so, null, depth + 1, null, true);
+            Messages.Send(so, "Awake");
+            Messages.Send(so, "OnEnable");
+            return so;
+        }
+
+        static object Placeholder(Type ft, string name)
+        {
+            Object o;
+            try { o = (Object)Activator.CreateInstance(ft, true); }
+            catch (MissingMethodException) { o = (Object)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft); }
+            o.name = name;
+            return o;
+        }
+
+        static Dictionary<string, string[]> PrefabList()
+        {
+            if (prefabs != null) return prefabs;
+            string path = EngineLoop.DataFolder == null ? null : Path.Combine(EngineLoop.DataFolder, "prefabs.json");
+            prefabs = path != null && File.Exists(path)
+                ? JsonConvert.DeserializeObject<Dictionary<string, string[]>>(File.ReadAllText(path))
+                : new Dictionary<string, string[]>();
+            return prefabs;
+        }
+
+        static Type FindType(string name) =>
+            typeof(Object).Assembly.GetTypes().FirstOrDefault(t => t.FullName == name || t.Name == name);
+    }
+}
