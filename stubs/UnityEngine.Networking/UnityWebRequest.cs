@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Networking (UnityWebRequest for asset bundles; there is no CDN here, so every request ends with a network error; not the real Unity code).
+// Stand-in for Unity's UnityEngine.Networking (UnityWebRequest for asset bundles and posts; there is no CDN here, so every request ends with a network error; not the real Unity code).
 using UnityEngine;
 
 namespace UnityEngine.Networking
@@ -8,6 +8,15 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
 
         public string error { get; private set; }
+
+        public static UnityWebRequest Post(string uri, string postData)
+        {
+            return new UnityWebRequest();
+        }
+
+        public void SetRequestHeader(string name, string value)
+        {
+        }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

@@ -65,7 +65,8 @@ namespace UnityEngine
                 StartPass();
                 foreach (MonoBehaviour mb in Ordered())
                     if (mb.started && mb.isActiveAndEnabled) Messages.Send(mb, "Update");
-                Guard(AfterUpdate);
+                if (AfterUpdate != null)
+                    foreach (Action a in AfterUpdate.GetInvocationList()) Guard(a);
                 CoroutinePass(false);
                 InvokePass();
                 FlushDestroy();

@@ -9,29 +9,37 @@ using Newtonsoft.Json;
 namespace UnityEngine
 {
     // For each serialized field (public or [SerializeField]) of the game's components that is still null:
-    //  - array / List: an empty one;  a game [Serializable] class: a new instance, filled in turn;
-    //  - ScriptableObject: one shared instance per type, from DataFolder/<Type>.json (JsonUtility rules) or with its defaults,
-    //    then Awake and OnEnable, as a loaded asset gets;
+    //  - a field with its own DataFolder/<DeclaringType>.<field>.json: that value (JsonUtility rules; ScriptableObjects in it
+    //    get Awake and OnEnable);
+    //  - array / List of GameObjects or components: one new child named after the field; other arrays / Lists: empty;
+    //    a game [Serializable] class: a new instance, filled in turn;
+    //  - ScriptableObject: one shared instance per type, from DataFolder/<Type>.json or with its defaults, then Awake and OnEnable;
     //  - other assets (Sprite, AudioClip, Material, Texture2D...): a blank placeholder named after the field;
     //  - GameObject / component listed in DataFolder/prefabs.json ({"DeclaringType.field": ["ComponentType", ...]}), whose name
-    //    holds "prefab", or inside a ScriptableObject: a prefab asset (outside the scene, never awakened) carrying the field's
-    //    type and the listed components;
+    //    holds "prefab", or inside a ScriptableObject: one prefab asset per field (outside the scene, never awakened) carrying
+    //    the field's type and the listed components, filled as a root of its own;
     //  - a bare UnityEngine.Object field of a [Serializable] class (an asset reference): taken as a field of the type that an
     //    attribute on the holding field names (GameObject without one), inside an asset, listed under the holding field's name;
     //  - GameObject / Transform: the scene root of that name (any case); a component: the first scene root carrying that type
     //    (left null in a prefab, which cannot point into the scene);
-    //  - else a new child of the owner named after the field (with that component; inside the prefab for a prefab).
+    //  - else a new child of the owner named after the field (with that component; inside the prefab for a prefab), placed
+    //    under a group child when DataFolder/layout.json names one ({"DeclaringType.field": "group"}).
     // New objects have their own fields filled, down to MaxDepth levels.
     internal static class SceneFill
     {
         const int MaxDepth = 3;
         static readonly Dictionary<Type, ScriptableObject> assets = new Dictionary<Type, ScriptableObject>();
         static Dictionary<string, string[]> prefabs;
+        static readonly Dictionary<string, object> fieldData = new Dictionary<string, object>();
+        static readonly Dictionary<string, object> prefabAssets = new Dictionary<string, object>();
 
         internal static void Reset()
         {
             assets.Clear();
+            fieldData.Clear();
+            prefabAssets.Clear();
             prefabs = null;
+            layout = null;
         }
 
         internal static void FillObject(GameObject go, int depth)
@@ -62,6 +70,20 @@ namespace UnityEngine
         static object Make(FieldInfo f, GameObject owner, int depth, FieldInfo holder, bool assetsOnly)
         {
             Type ft = f.FieldType;
+            object own = FieldData(f, depth);
+            if (own != null) return own;
+            Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+            if (et != null && (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et)) && !et.IsAbstract && !assetsOnly
+                && owner != null && depth < MaxDepth)
+            {
+                // A scene's list of objects holds at least one: a new child named after the field.
+                GameObject item = new GameObject(f.Name, et == typeof(RectTransform), owner.asset);
+                item.transform.Link(owner.transform);
+                object one = Carrying(item, et, depth);
+                Array a = Array.CreateInstance(et, 1);
+                a.SetValue(one, 0);
+                return ft.IsArray ? a : Activator.CreateInstance(ft, a);
+            }
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
             if (!typeof(Object).IsAssignableFrom(ft))
@@ -87,7 +109,7 @@ namespace UnityEngine
             string[] listed = null;
             if (PrefabList().TryGetValue(named.DeclaringType.Name + "." + named.Name, out listed) || assetsOnly
                 || named.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
-                return Prefab(ft, named.Name, listed, depth);
+                return Prefab(ft, named.DeclaringType.Name + "." + named.Name, named.Name, listed);
             // A prefab cannot point into the scene: there a match leaves the field empty, for the game's code to set.
             foreach (GameObject root in EngineLoop.objects)
             {
@@ -102,10 +124,26 @@ namespace UnityEngine
                 if (match != null) return owner != null && owner.asset ? null : match;
             }
             if (depth >= MaxDepth || owner == null) return null;
+            // A GameObject / Transform field takes the owner's child of its name when there is one (e.g. a layout group).
+            if ((isGo || isTransform) && ChildNamed(owner.transform, f.Name) is Transform existing && ft.IsInstanceOfType(isGo ? (object)existing.gameObject : existing))
+                return isGo ? (object)existing.gameObject : existing;
             GameObject child = new GameObject(f.Name, ft == typeof(RectTransform), owner.asset);
-            child.transform.Link(owner.transform);
+            Transform parent = owner.transform;
+            // data/layout.json {"DeclaringType.field": "group"}: the field's object sits in a group under its owner.
+            if (Layout().TryGetValue(f.DeclaringType.Name + "." + f.Name, out string group))
+            {
+                parent = ChildNamed(owner.transform, group);
+                if (parent == null)
+                {
+                    parent = new GameObject(group, false, owner.asset).transform;
+                    parent.Link(owner.transform);
+                }
+            }
+            child.transform.Link(parent);
             return Carrying(child, ft, depth);
         }
+
+        static Transform ChildNamed(Transform t, string name) => t.children.FirstOrDefault(c => !c.destroyed && c.name == name);
 
         // The first System.Type value that an attribute on the field carries (e.g. [SomeAssetType(typeof(T))]).
         static Type TypeHint(FieldInfo f)
@@ -124,15 +162,41 @@ namespace UnityEngine
             return ft == typeof(GameObject) ? go : typeof(Transform).IsAssignableFrom(ft) ? go.transform : (object)go.Find(ft);
         }
 
-        static object Prefab(Type ft, string name, string[] listed, int depth)
+        // One prefab asset per field (as Unity holds one asset), filled as its own root, so its contents are complete.
+        static object Prefab(Type ft, string key, string name, string[] listed)
         {
+            if (prefabAssets.TryGetValue(key, out object made)) return made;
             GameObject p = new GameObject(name, ft == typeof(RectTransform), true);
             foreach (string typeName in listed ?? new string[0])
             {
                 Type t = FindType(typeName);
                 if (t != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && p.Find(t) == null) p.AddRaw(t);
             }
-            return Carrying(p, ft, depth);
+            if (ft != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(ft) && p.Find(ft) == null) p.AddRaw(ft);
+            made = ft == typeof(GameObject) ? p : typeof(Transform).IsAssignableFrom(ft) ? p.transform : (object)p.Find(ft);
+            prefabAssets[key] = made;
+            FillObject(p, 0);
+            return made;
+        }
+
+        // A field's own value from DataFolder/<DeclaringType>.<field>.json, when it exists: a ScriptableObject, or a list or
+        // array of them (each loaded as an asset), for fields whose type another field shares with different data.
+        static object FieldData(FieldInfo f, int depth)
+        {
+            string path = EngineLoop.DataFolder == null ? null : Path.Combine(EngineLoop.DataFolder, f.DeclaringType.Name + "." + f.Name + ".json");
+            if (path == null || !File.Exists(path)) return null;
+            if (fieldData.TryGetValue(path, out object cached)) return cached;
+            object value = typeof(JsonUtility).GetMethods().First(m => m.Name == "FromJson" && m.IsGenericMethod).MakeGenericMethod(f.FieldType).Invoke(null, new object[] { File.ReadAllText(path) });
+            fieldData[path] = value;
+            foreach (object o in value is System.Collections.IEnumerable list && !(value is Object) ? list : new[] { value })
+                if (o is ScriptableObject so)
+                {
+                    so.name = f.Name;
+                    if (depth < MaxDepth) Fill(so, null, depth + 1, null, true);
+                    Messages.Send(so, "Awake");
+                    Messages.Send(so, "OnEnable");
+                }
+            return value;
         }
 
         static ScriptableObject Asset(Type ft, int depth)
@@ -168,6 +232,18 @@ namespace UnityEngine
                 ? JsonConvert.DeserializeObject<Dictionary<string, string[]>>(File.ReadAllText(path))
                 : new Dictionary<string, string[]>();
             return prefabs;
+        }
+
+        static Dictionary<string, string> layout;
+
+        static Dictionary<string, string> Layout()
+        {
+            if (layout != null) return layout;
+            string path = EngineLoop.DataFolder == null ? null : Path.Combine(EngineLoop.DataFolder, "layout.json");
+            layout = path != null && File.Exists(path)
+                ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path))
+                : new Dictionary<string, string>();
+            return layout;
         }
 
         static Type FindType(string name) =>

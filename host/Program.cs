@@ -1,0 +1,191 @@
+// The start: does the Unity player's part (scenes, frames, the device's screen and touch) for the game's scripts.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class GameHost
+{
+    public static bool showLog;
+
+    // The player's set-up: folders, the scenes' root objects, then the boot scene "Intro".
+    public static void Start(string saveFolder)
+    {
+        EngineLoop.Reset();
+        Directory.CreateDirectory(saveFolder);
+        Application.persistentDataPath = saveFolder;
+        PlayerPrefs.Folder = saveFolder;
+        EngineLoop.DataFolder = FindDataFolder();
+        EngineLoop.RegisterScene("Intro", () =>
+        {
+            Root("Main Camera", typeof(Camera));
+            Root("PlayerDataManager", typeof(PlayerDataManager), typeof(BattleNetworkManager), typeof(CloudscriptHandler),
+                typeof(ChatGlobalManager), typeof(AssetBundleManager), typeof(NetworkCustomManager), typeof(FirebaseDataManager),
+                typeof(HelpshiftManager));
+            Root("BlockingOverlay", typeof(BlockingOverlay)).GetComponent<BlockingOverlay>().dontDestroy = true;
+            Root("TouchInputManager", typeof(TouchInputManager));
+            Root("LoginManager", typeof(LoginManager));
+        });
+        EngineLoop.RegisterScene("GameMenu", () =>
+        {
+            Root("Main Camera", typeof(Camera));
+            Root("SearchOpponentManager", typeof(PhotonView), typeof(SearchOpponentManager));
+            Root("MainMenuButtons", typeof(MainMenuButtons));
+            Root("MenuAnimController", typeof(MenuAnimController));
+            Root("GameMenuManager", typeof(GameMenuManager));
+        });
+        EngineLoop.RegisterScene("Battle", () =>
+        {
+            Root("Main Camera", typeof(Camera));
+            Root("BattleCommsManager", typeof(PhotonView), typeof(BattleCommsManager));
+            Root("BattleManager", typeof(BattleManager));
+        });
+        SceneManager.LoadScene("Intro");
+    }
+
+    static GameObject Root(string name, params Type[] components)
+    {
+        GameObject go = new GameObject(name);
+        foreach (Type t in components) go.AddComponent(t);
+        return go;
+    }
+
+    // The repo's data/ folder: the first parent of the program's folder that holds data/ beside Game.csproj.
+    static string FindDataFolder()
+    {
+        for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+            if (File.Exists(Path.Combine(d.FullName, "Game.csproj")) && Directory.Exists(Path.Combine(d.FullName, "data")))
+                return Path.Combine(d.FullName, "data");
+        throw new DirectoryNotFoundException("no data/ folder beside Game.csproj above " + AppContext.BaseDirectory);
+    }
+
+    public static void Wait(float seconds)
+    {
+        for (double end = Time.time + seconds - 1e-4; Time.time < end;) Frame();
+    }
+
+    static void Frame()
+    {
+        EngineLoop.Step();
+        if (showLog) Debug.unityLogger.logEnabled = true;
+    }
+
+    // An active object by path ("A/B/C", the end of a path) or by name.
+    public static GameObject Find(string name)
+    {
+        Transform[] all = UnityEngine.Object.FindObjectsOfType<Transform>();
+        return (all.FirstOrDefault(t => PathOf(t) == name || PathOf(t).EndsWith("/" + name))
+            ?? all.FirstOrDefault(t => t.name == name))?.gameObject;
+    }
+
+    static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+    static Vector3 ScreenPoint(string target)
+    {
+        string[] xy = target.Split(',');
+        if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+            && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+            return new Vector3(x, y, 0f);
+        GameObject go = Find(target) ?? throw new ArgumentException("no active object " + target);
+        Collider2D c = go.GetComponent<Collider2D>();
+        Vector3 world = go.transform.position + (c != null ? (Vector3)c.offset : Vector3.zero);
+        Vector3 p = Camera.main.WorldToScreenPoint(world);
+        return new Vector3(p.x, p.y, 0f);
+    }
+
+    // Press on a point, move there in steps a frame apart, release: the game's TouchInputManager makes the touch messages.
+    public static void Drag(string from, string to)
+    {
+        Vector3 a = ScreenPoint(from), b = ScreenPoint(to);
+        Input.SetPointer(a, true);
+        Frame();
+        for (int i = 1; i <= 5; i++)
+        {
+            Input.SetPointer(a + (b - a) * (i / 5f), true);
+            Frame();
+        }
+        Input.SetPointer(b, false);
+        Frame();
+    }
+
+    public static void Tap(string name) => Drag(name, name);
+
+    public static void Type(string name, string text)
+    {
+        GameObject go = Find(name) ?? throw new ArgumentException("no active object " + name);
+        TMP_InputField tmp = go.GetComponentInChildren<TMP_InputField>();
+        UnityEngine.UI.InputField field = go.GetComponentInChildren<UnityEngine.UI.InputField>();
+        if (tmp != null)
+        {
+            tmp.text = text;
+            tmp.onEndEdit.Invoke(text);
+        }
+        else if (field != null) field.text = text;
+        else throw new ArgumentException(name + " has no input field");
+        Frame();
+    }
+
+    // The active objects, indented by hierarchy, with their texts.
+    public static string Screen()
+    {
+        var sb = new System.Text.StringBuilder();
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) Print(t, 0, sb);
+        return sb.ToString();
+    }
+
+    static void Print(Transform t, int depth, System.Text.StringBuilder sb)
+    {
+        I2.Loc.Localize term = t.GetComponent<I2.Loc.Localize>();
+        string text = t.GetComponent<TMP_Text>()?.text ?? t.GetComponent<TMP_InputField>()?.text
+            ?? t.GetComponent<UnityEngine.UI.InputField>()?.text
+            ?? (term != null && term.Term != "" ? I2.Loc.LocalizationManager.GetTranslation(term.Term) : null);
+        sb.Append(' ', depth * 2).Append(t.name).Append(string.IsNullOrEmpty(text) ? "" : ": \"" + text + "\"").Append('\n');
+        foreach (Transform child in t)
+            if (child.gameObject.activeSelf) Print(child, depth + 1, sb);
+    }
+
+    // One typed command; false on quit.
+    public static bool Command(string line, TextWriter output)
+    {
+        string[] w = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (w.Length == 0 || w[0].StartsWith("#")) return true;
+        try
+        {
+            switch (w[0])
+            {
+                case "tap": Tap(string.Join(" ", w.Skip(1))); break;
+                case "drag": Drag(w[1], w[2]); break;
+                case "type": Type(w[1], w.Length > 2 ? w[2] : ""); break;
+                case "wait": Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
+                case "screen": output.Write(Screen()); break;
+                case "quit": return false;
+                default: output.WriteLine("commands: tap NAME | drag NAME TO | type NAME TEXT | wait SECONDS | screen | quit"); break;
+            }
+        }
+        catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
+        {
+            output.WriteLine("? " + e.Message);
+        }
+        return true;
+    }
+
+    // dotnet run --project host [--log] [--save FOLDER] [COMMAND-FILE]
+    public static void Main(string[] args)
+    {
+        string save = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cardgame-host");
+        TextReader input = Console.In;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--log") showLog = true;
+            else if (args[i] == "--save") save = args[++i];
+            else input = File.OpenText(args[i]);
+        }
+        Start(save);
+        Frame();
+        string line;
+        while ((line = input.ReadLine()) != null && Command(line, Console.Out)) { }
+    }
+}
