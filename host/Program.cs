@@ -113,6 +113,18 @@ public static class GameHost
 
     public static void Tap(string name) => Drag(name, name);
 
+    // Why a touch on the named object would not reach it: no collider of its own there, or another one on top.
+    public static string Untouchable(string name)
+    {
+        GameObject go = Find(name);
+        if (go == null) return null;
+        if (go.GetComponent<Collider2D>() == null) return name + " has no Collider2D";
+        Collider2D[] hits = new Collider2D[1];
+        Vector3 world = Camera.main.ScreenToWorldPoint(ScreenPoint(name));
+        if (Physics2D.OverlapPointNonAlloc(world, hits) > 0 && hits[0].gameObject != go) return name + " is covered by " + PathOf(hits[0].transform);
+        return null;
+    }
+
     public static void Type(string name, string text)
     {
         GameObject go = Find(name) ?? throw new ArgumentException("no active object " + name);
@@ -156,8 +168,14 @@ public static class GameHost
         {
             switch (w[0])
             {
-                case "tap": Tap(string.Join(" ", w.Skip(1))); break;
-                case "drag": Drag(w[1], w[2]); break;
+                case "tap":
+                case "drag":
+                    string target = w[0] == "tap" ? string.Join(" ", w.Skip(1)) : w[1];
+                    string why = Untouchable(target);
+                    if (why != null) output.WriteLine("? " + why);
+                    if (w[0] == "tap") Tap(target);
+                    else Drag(w[1], w[2]);
+                    break;
                 case "type": Type(w[1], w.Length > 2 ? w[2] : ""); break;
                 case "wait": Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
                 case "screen": output.Write(Screen()); break;
@@ -175,7 +193,7 @@ public static class GameHost
     // dotnet run --project host [--log] [--save FOLDER] [COMMAND-FILE]
     public static void Main(string[] args)
     {
-        string save = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cardgame-host");
+        string save = Path.Combine(Path.GetTempPath(), "cardgame-host");
         TextReader input = Console.In;
         for (int i = 0; i < args.Length; i++)
         {

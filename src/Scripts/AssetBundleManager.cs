@@ -642,7 +642,7 @@ public class AssetBundleManager: MonoBehaviour
         long availableSpace = 0;
         try
         {
-            availableSpace = DiskUtils.CheckAvailableSpace(true) * (1024 * 1024);
+            availableSpace = (long)DiskUtils.CheckAvailableSpace(true) * (1024 * 1024);
             availableSpace = Math.Abs(availableSpace);
         }
         catch (Exception ex)

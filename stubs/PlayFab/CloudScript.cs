@@ -36,7 +36,21 @@ namespace PlayFab.Internal
             public void SaveGuild(string id, JObject g) { PlayFabServer.Guilds[id] = g.ToString(Newtonsoft.Json.Formatting.None); }
             public JArray Members(JObject g) { return (JArray)g["membersData"]["members"]; }
             public JObject Member(JObject g, string playFabId) { return Members(g).OfType<JObject>().FirstOrDefault(m => (string)m["id"] == playFabId); }
-            public void ReturnGuild() { var id = GuildId; Return("SGDData", Guild(id)); Return("GuildData", id == null ? null : Obj("GuildData")); }
+            // The guild as this player sees it: the event prizes the player has claimed (ClaimedGuildPrizes) are left out, and so
+            // is a claimed event as currentevent (else the client would wait for that event's prizes to be set).
+            public JObject MyGuild()
+            {
+                var g = Guild(GuildId);
+                var clan = g == null ? null : g["clanData"] as JObject;
+                if (clan == null) return g;
+                foreach (var id in List("ClaimedGuildPrizes").Select(i => (string)i))
+                {
+                    (clan["eventRewards"] as JObject)?.Remove(id);
+                    if ((string)clan["currentevent"] == id) clan["currentevent"] = "";
+                }
+                return g;
+            }
+            public void ReturnGuild() { Return("SGDData", MyGuild()); Return("GuildData", GuildId == null ? null : Obj("GuildData")); }
             public void ChangeMyGuild(Action<JObject> change) { var g = Guild(GuildId); if (g != null) { change(g); SaveGuild(GuildId, g); } ReturnGuild(); }
             public void Join(string id, int position)
             {
@@ -59,7 +73,8 @@ namespace PlayFab.Internal
 
             public void Items(IEnumerable<ItemInstance> granted)
             {
-                Return("Items", new JArray(granted.GroupBy(i => i.ItemId).Select(g => JObject.FromObject(new { originalId = g.Key, changedAmount = g.Count() }))));
+                // one entry per granted instance; changedAmount is the gems given for a duplicate, and nothing is converted here
+                Return("Items", new JArray(granted.Select(i => JObject.FromObject(new { originalId = i.ItemId, changedAmount = 0 }))));
             }
             public void ReturnEvent() { Out = Obj("ActiveEvent"); }
             public void ReturnMatchResult()
@@ -89,10 +104,11 @@ namespace PlayFab.Internal
         static readonly Dictionary<string, Action<Call>> Functions = new Dictionary<string, Action<Call>>
         {
             // start-up and refresh
-            ["onUserConnected"] = c => { c.Return("ServerTime", PlayFabServer.NowMillis()); c.Return("DailyCounters", c.Obj("DailyCounters")); c.Return("SGDData", c.Guild(c.GuildId)); },
+            ["onUserConnected"] = c => { c.Return("ServerTime", PlayFabServer.NowMillis()); c.Return("DailyCounters", c.Obj("DailyCounters")); c.Return("SGDData", c.MyGuild()); },
             ["onRefreshUserData"] = c =>
             {
                 c.ReturnGuild();
+                c.Return("GuildInvites", c.Obj("GuildInvites"));
                 c.Return("UpdateSeason", Title("CurrentSeason"));
                 c.Return("AssetBundles", Title("AssetBundlesData"));
             },
@@ -178,10 +194,30 @@ namespace PlayFab.Internal
             },
             ["claimAchievement"] = NoItems,
             ["redeemCoupon"] = NoItems,
-            ["claimNewLevel"] = NoItems,
-            ["claimArenaPrize"] = NoItems,
-            ["claimGuildArenaPrize"] = NoItems,
-            ["claimRefundTickets"] = NoItems,
+            ["claimNewLevel"] = c => { c.Set("LevelData", new JObject { ["currentLevel"] = c.Int("id") }); c.Items(new ItemInstance[0]); },
+            ["claimArenaPrize"] = c =>
+            {
+                var run = c.Obj("ActiveEvent");
+                c.Set("ActiveEvent", new JObject());
+                c.Return("WinCount", run["CurrentStage"] ?? 0);
+                c.Return("ArenaMaxWins", c.Stat("ArenaMaxWins")); c.Return("ArenaRuns", c.Stat("ArenaRuns"));
+                c.Items(new ItemInstance[0]);
+            },
+            ["claimGuildArenaPrize"] = c =>
+            {
+                var claimed = c.List("ClaimedGuildPrizes");
+                var rewards = c.Guild(c.GuildId)?["clanData"]?["eventRewards"] as JObject;
+                if (rewards != null) foreach (var r in rewards.Properties()) if (!claimed.Any(id => (string)id == r.Name)) claimed.Add(r.Name);
+                c.Set("ClaimedGuildPrizes", claimed);
+                c.Items(new ItemInstance[0]);
+            },
+            ["claimRefundTickets"] = c =>
+            {
+                int tickets;
+                c.Me.Currencies.TryGetValue("C3", out tickets);
+                c.Me.Currencies["C3"] = tickets + ((int?)c.Obj("ActiveEvent")["AmountPaid"] ?? 0);
+                c.Set("ActiveEvent", new JObject());
+            },
 
             // matches
             ["onMatchStarted"] = c =>

@@ -21,7 +21,6 @@ namespace PlayFab
         ContainerNotOwned = 1018,
         ReceiptAlreadyUsed = 1022,
         ItemNotFound = 1047,
-        NameNotAvailable = 1058,
         InsufficientFunds = 1059,
         StoreNotFound = 1071,
         NotAuthenticated = 1074,

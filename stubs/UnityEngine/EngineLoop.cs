@@ -82,6 +82,7 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b.destroyed);
             coroutines.RemoveAll(c => c.done);
             invokes.RemoveAll(i => i.dead);
+            if (frame % 300 == 0) Object.all.RemoveAll(w => !w.TryGetTarget(out Object o) || o.destroyed);
         }
 
         static void Guard(Action a)
@@ -418,6 +419,7 @@ namespace UnityEngine
                     foreach (GameObject go in built) go.pendingBuild = false;
                     foreach (GameObject go in built)
                         if (!go.destroyed) Wake(go, false);
+                    FlushDestroy();   // what Awake destroyed is gone before the first Start
                 }
                 finally
                 {

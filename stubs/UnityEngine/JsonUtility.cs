@@ -35,6 +35,15 @@ namespace UnityEngine
                 return p;
             }
 
+            // Unity builds an object without running a constructor when the class has no parameterless one.
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (objectType.GetConstructor(Type.EmptyTypes) == null && !objectType.IsValueType)
+                    contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                return contract;
+            }
+
             protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization) =>
                 GetSerializableMembers(type).Select(m => CreateProperty(m, memberSerialization)).ToList();
         }

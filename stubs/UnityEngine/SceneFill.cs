@@ -24,6 +24,10 @@ namespace UnityEngine
     //    (left null in a prefab, which cannot point into the scene);
     //  - else a new child of the owner named after the field (with that component; inside the prefab for a prefab), placed
     //    under a group child when DataFolder/layout.json names one ({"DeclaringType.field": "group"}).
+    // data/fields.json {"DeclaringType.field": {"ComponentType": {"member": value}}}: the object made for that field (child, list
+    //    item or prefab) carries those components with those members set; a string for a GameObject / Transform / component
+    //    member names the nearest ancestor of that name, else the scene root of that name.
+    // Each new object whose components take touch messages gets a small BoxCollider2D on a spot of its own, so a tap reaches it.
     // New objects have their own fields filled, down to MaxDepth levels.
     internal static class SceneFill
     {
@@ -40,6 +44,8 @@ namespace UnityEngine
             prefabAssets.Clear();
             prefabs = null;
             layout = null;
+            fields = null;
+            spots = 0;
         }
 
         internal static void FillObject(GameObject go, int depth)
@@ -79,7 +85,7 @@ namespace UnityEngine
                 // A scene's list of objects holds at least one: a new child named after the field.
                 GameObject item = new GameObject(f.Name, et == typeof(RectTransform), owner.asset);
                 item.transform.Link(owner.transform);
-                object one = Carrying(item, et, depth);
+                object one = Carrying(item, et, depth, f.DeclaringType.Name + "." + f.Name);
                 Array a = Array.CreateInstance(et, 1);
                 a.SetValue(one, 0);
                 return ft.IsArray ? a : Activator.CreateInstance(ft, a);
@@ -140,7 +146,7 @@ namespace UnityEngine
                 }
             }
             child.transform.Link(parent);
-            return Carrying(child, ft, depth);
+            return Carrying(child, ft, depth, f.DeclaringType.Name + "." + f.Name);
         }
 
         static Transform ChildNamed(Transform t, string name) => t.children.FirstOrDefault(c => !c.destroyed && c.name == name);
@@ -155,10 +161,12 @@ namespace UnityEngine
         }
 
         // The object, its transform or its component of the field's type, after filling the object's own fields.
-        static object Carrying(GameObject go, Type ft, int depth)
+        static object Carrying(GameObject go, Type ft, int depth, string key)
         {
             if (!(ft == typeof(GameObject)) && !typeof(Transform).IsAssignableFrom(ft) && go.Find(ft) == null) go.AddRaw(ft);
+            SetFields(go, key);
             if (depth + 1 < MaxDepth) FillObject(go, depth + 1);
+            Touchable(go);
             return ft == typeof(GameObject) ? go : typeof(Transform).IsAssignableFrom(ft) ? go.transform : (object)go.Find(ft);
         }
 
@@ -175,7 +183,9 @@ namespace UnityEngine
             if (ft != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(ft) && p.Find(ft) == null) p.AddRaw(ft);
             made = ft == typeof(GameObject) ? p : typeof(Transform).IsAssignableFrom(ft) ? p.transform : (object)p.Find(ft);
             prefabAssets[key] = made;
+            SetFields(p, key);
             FillObject(p, 0);
+            Touchable(p);
             return made;
         }
 
@@ -244,6 +254,56 @@ namespace UnityEngine
                 ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path))
                 : new Dictionary<string, string>();
             return layout;
+        }
+
+        static Dictionary<string, Dictionary<string, Dictionary<string, Newtonsoft.Json.Linq.JToken>>> fields;
+
+        static void SetFields(GameObject go, string key)
+        {
+            if (fields == null)
+            {
+                string path = EngineLoop.DataFolder == null ? null : Path.Combine(EngineLoop.DataFolder, "fields.json");
+                fields = path != null && File.Exists(path)
+                    ? JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, Dictionary<string, Newtonsoft.Json.Linq.JToken>>>>(File.ReadAllText(path))
+                    : new Dictionary<string, Dictionary<string, Dictionary<string, Newtonsoft.Json.Linq.JToken>>>();
+            }
+            if (!fields.TryGetValue(key, out var components)) return;
+            foreach (var component in components)
+            {
+                Type t = FindType(component.Key);
+                Component c = go.Find(t) ?? go.AddRaw(t);
+                foreach (var member in component.Value)
+                {
+                    FieldInfo fi = t.GetField(member.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);
+                    PropertyInfo pi = fi == null ? t.GetProperty(member.Key) : null;
+                    Type mt = fi?.FieldType ?? pi.PropertyType;
+                    object value = mt == typeof(GameObject) || typeof(Component).IsAssignableFrom(mt) ? Named(go, (string)member.Value, mt) : member.Value.ToObject(mt);
+                    if (fi != null) fi.SetValue(c, value); else pi.SetValue(c, value);
+                }
+            }
+        }
+
+        // The nearest ancestor of that name, else the scene root of that name: the object, or its component of the type.
+        static object Named(GameObject from, string name, Type type)
+        {
+            Transform t = from.transform;
+            while (t != null && t.name != name) t = t.parent;
+            GameObject go = t != null ? t.gameObject : EngineLoop.objects.FirstOrDefault(o => !o.destroyed && o.transform.parent == null && o.name == name);
+            if (go == null || type == typeof(GameObject)) return go;
+            return typeof(Transform).IsAssignableFrom(type) ? go.transform : (object)go.Find(type);
+        }
+
+        static int spots;
+        static readonly string[] TouchMessages = { "OnTouchDown", "OnTouchUp", "OnTouchUpAsButton", "OnTouchDrag", "OnTouchExit" };
+
+        // A scene would give a button its collider and its place on the screen: a small box on a grid spot of its own.
+        static void Touchable(GameObject go)
+        {
+            if (go.Find(typeof(Collider2D)) != null || !go.components.Any(c => c is MonoBehaviour && TouchMessages.Any(m => c.GetType().GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null))) return;
+            BoxCollider2D box = (BoxCollider2D)go.AddRaw(typeof(BoxCollider2D));
+            box.size = new Vector2(0.1f, 0.1f);
+            int spot = spots++;
+            go.transform.position = new Vector3(-2.5f + 0.15f * (spot % 34), -4.5f + 0.15f * (spot / 34 % 60), 0f);
         }
 
         static Type FindType(string name) =>
