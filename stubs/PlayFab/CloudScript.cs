@@ -33,7 +33,34 @@ namespace PlayFab.Internal
             // Guilds: shared group data {membersData:{members:[...]}, clanData:{...}} by guild id; the player's GuildData {guildName, guildID}.
             public string GuildId { get { return (string)Obj("GuildData")["guildID"]; } }
             public JObject Guild(string id) { string s; return id != null && PlayFabServer.Guilds.TryGetValue(id, out s) ? JObject.Parse(s) : null; }
-            public void SaveGuild(string id, JObject g) { PlayFabServer.Guilds[id] = g.ToString(Newtonsoft.Json.Formatting.None); }
+            public void SaveGuild(string id, JObject g) { PlayFabServer.Guilds[id] = g.ToString(Newtonsoft.Json.Formatting.None); Publish(id, g); }
+            // A guild's leaderboard entry lives on its leader's account (clanData.associatedId): GuildId/GuildDesc tags, ClanSpots[region] (spots left, 0 when closed), ClanRating.
+            static void Publish(string id, JObject g)
+            {
+                var d = g["clanData"];
+                var leader = PlayFabServer.Find(a => a.PlayFabId == (string)d["associatedId"]);
+                if (leader == null) return;
+                Unpublish(leader);
+                int spots = (int?)d["accesibility"] == 0 ? 20 - ((JArray)g["membersData"]["members"]).Count : 0;
+                leader.Tags.Add("GuildId." + id + ".N." + d["name"] + ".B." + d["badgeId"] + ".R." + d["region"]);
+                leader.Tags.Add("GuildDesc." + d["description"]);
+                leader.Statistics["ClanSpots"] = spots;
+                if ((int?)d["region"] > 0) leader.Statistics["ClanSpots" + d["region"]] = spots;
+                leader.Statistics["ClanRating"] = (int?)d["rating"] ?? 0;
+            }
+            static void Unpublish(PlayFabAccount a)
+            {
+                a.Tags.RemoveAll(t => t.StartsWith("GuildId.") || t.StartsWith("GuildDesc."));
+                foreach (var stat in a.Statistics.Keys.Where(k => k.StartsWith("ClanSpots") || k == "ClanRating").ToList()) a.Statistics.Remove(stat);
+            }
+            public void MakeMeLeader(JObject g)
+            {
+                foreach (var m in Members(g)) if ((int?)m["position"] == 0) m["position"] = 1;
+                var me = Member(g, Me.PlayFabId); if (me != null) me["position"] = 0;
+                var old = PlayFabServer.Find(a => a.PlayFabId == (string)g["clanData"]["associatedId"]);
+                if (old != null) Unpublish(old);
+                g["clanData"]["associatedId"] = Me.PlayFabId;
+            }
             public JArray Members(JObject g) { return (JArray)g["membersData"]["members"]; }
             public JObject Member(JObject g, string playFabId) { return Members(g).OfType<JObject>().FirstOrDefault(m => (string)m["id"] == playFabId); }
             // The guild as this player sees it: the event prizes the player has claimed (ClaimedGuildPrizes) are left out, and so
@@ -67,7 +94,12 @@ namespace PlayFab.Internal
             {
                 var call = new Call { Me = who };
                 var g = call.Guild(call.GuildId);
-                if (g != null) { var m = Member(g, who.PlayFabId); if (m != null) m.Remove(); SaveGuild(call.GuildId, g); }
+                if (g != null)
+                {
+                    var m = Member(g, who.PlayFabId); if (m != null) m.Remove();
+                    if ((string)g["clanData"]["associatedId"] == who.PlayFabId) { Unpublish(who); g["clanData"]["associatedId"] = "null"; }
+                    SaveGuild(call.GuildId, g);
+                }
                 who.ReadOnlyData.Remove("GuildData");
             }
 
@@ -75,6 +107,19 @@ namespace PlayFab.Internal
             {
                 // one entry per granted instance; changedAmount is the gems given for a duplicate, and nothing is converted here
                 Return("Items", new JArray(granted.Select(i => JObject.FromObject(new { originalId = i.ItemId, changedAmount = 0 }))));
+            }
+            // A prize: the contents of the catalog item of that id (the title's prize table), granted and returned as Items.
+            public bool Prize(string itemId)
+            {
+                var prize = itemId == null ? null : PlayFabServer.FindItem(itemId);
+                Items(prize == null ? new List<ItemInstance>() : prize.Contents.SelectMany(i => PlayFabServer.Grant(Me, i)).ToList());
+                return prize != null;
+            }
+            // Prize crates ([{CrateId, PrizeQty}]) opened: the contents of each are granted.
+            public List<ItemInstance> OpenCrates(JArray prizes)
+            {
+                return (prizes ?? new JArray()).SelectMany(p => Enumerable.Repeat((string)p["CrateId"], (int?)p["PrizeQty"] ?? 1))
+                    .Select(PlayFabServer.FindItem).Where(i => i != null).SelectMany(i => i.Contents).SelectMany(id => PlayFabServer.Grant(Me, id)).ToList();
             }
             public void ReturnEvent() { Out = Obj("ActiveEvent"); }
             public void ReturnMatchResult()
@@ -157,59 +202,90 @@ namespace PlayFab.Internal
             ["changeCosmetics"] = c => c.Return("CosmeticData", c.Set("CosmeticData", JObject.FromObject(new { currentBadge = c.Str("Badge"), currentCardback = c.Str("Cardback"), currentWarcry = c.Str("Warcry") }))),
             ["sellCard"] = c =>
             {
+                // each card sold pays the gems (C2) of its rarity in the title data's cardSellValue
+                var values = Title("cardSellValue") as JArray ?? new JArray();
+                int amount = 0;
                 foreach (var sold in (JObject)c.Arg("CardsToSell") ?? new JObject())
                 {
                     var item = c.Me.Inventory.Find(i => i.ItemId == sold.Key);
                     if (item == null) continue;
-                    item.RemainingUses -= (int)sold.Value;
+                    int count = Math.Min((int)sold.Value, item.RemainingUses ?? 1);
+                    item.RemainingUses -= count;
                     if (item.RemainingUses <= 0) c.Me.Inventory.Remove(item);
+                    int rarity = PlayFabServer.FindItem(sold.Key)?.Rarity ?? 0;
+                    amount += count * (rarity < values.Count ? (int)values[rarity] : 0);
                 }
-                c.Return("Amount", 0);
+                int gems;
+                c.Me.Currencies.TryGetValue("C2", out gems);
+                c.Me.Currencies["C2"] = gems + amount;
+                c.Return("Amount", amount);
             },
             ["onDeckPurchased"] = NoItems,
             ["UnlockCrateContainer"] = c => c.Items(PlayFabServer.Unlock(c.Me, c.Str("instanceId"))),
 
-            // rewards: the real server's prize tables are not stood in, so nothing is granted
+            // rewards: each grants the contents of a catalog item (the prize table): LoginBonusCrate, DailyQuestCrate, ...
             ["OnGetLoginBonus"] = c =>
             {
                 var counters = c.Obj("DailyCounters");
-                counters["LoginBonusLastCollect"] = PlayFabServer.NowMillis();
+                counters["LoginBonusLastCollect"] = PlayFabServer.NowMillis() + 86400000L;   // the client reads it as when the next bonus is ready
                 c.Return("DailyCounters", c.Set("DailyCounters", counters));
-                c.Items(new ItemInstance[0]);
+                c.Prize("LoginBonusCrate");
             },
-            ["OnGetDailyQuest"] = c => { c.Return("DailyCounters", c.Obj("DailyCounters")); c.Items(new ItemInstance[0]); },
+            ["OnGetDailyQuest"] = c =>
+            {
+                var counters = c.Obj("DailyCounters");
+                counters["DailyQuestVictories"] = 0;
+                counters["DailyQuestActivationTime"] = PlayFabServer.NowMillis() + 86400000L;   // the next quest starts in a day
+                c.Return("DailyCounters", c.Set("DailyCounters", counters));
+                c.Prize("DailyQuestCrate");
+            },
             ["claimSeasonPrize"] = c =>
             {
                 var season = c.Obj("PlayerSeason");
                 season["LastSeasonPrize"] = season["LastSeasonLogin"] ?? 0;
                 c.Return("PlayerSeason", c.Set("PlayerSeason", season));
-                c.Items(new ItemInstance[0]);
+                c.Prize("SeasonCrate");
             },
             ["claimPromoPrize"] = c =>
             {
                 var list = c.Obj("UserPromotions");
                 foreach (var p in ((JArray)list["promotionsData"] ?? new JArray()).Where(p => (string)p["promotionId"] == c.Str("id"))) p["redeemed"] = true;
                 c.Return("UserPromotions", c.Set("UserPromotions", list));
-                c.Items(new ItemInstance[0]);
+                var promo = (Title("Promotions") as JArray ?? new JArray()).FirstOrDefault(p => (string)p["promotionId"] == c.Str("id"));
+                c.Prize(promo == null ? null : (string)promo["prizeId"]);
             },
-            ["claimAchievement"] = NoItems,
-            ["redeemCoupon"] = NoItems,
-            ["claimNewLevel"] = c => { c.Set("LevelData", new JObject { ["currentLevel"] = c.Int("id") }); c.Items(new ItemInstance[0]); },
+            ["claimAchievement"] = c =>
+            {
+                var list = c.List("AchievementsData");
+                var claimed = list.OfType<JObject>().FirstOrDefault(a => (string)a["id"] == c.Str("achievement"));
+                if (claimed == null) list.Add(claimed = new JObject { ["id"] = c.Str("achievement") });
+                claimed["rank"] = c.Int("rank") + 1;
+                c.Set("AchievementsData", list);
+                c.Prize("AchievementCrate");
+            },
+            // a coupon code is a catalog item of class Coupon; any other code answers CustomError.ErrorItemsNotGranted (60)
+            ["redeemCoupon"] = c => { var coupon = PlayFabServer.FindItem(c.Str("CouponCode") ?? ""); if (coupon == null || coupon.ItemClass != "Coupon") c.Return("Error", 60); else c.Prize(coupon.ItemId); },
+            ["claimNewLevel"] = c => { c.Set("LevelData", new JObject { ["currentLevel"] = c.Int("id") }); c.Prize("LevelUpCrate"); },
             ["claimArenaPrize"] = c =>
             {
                 var run = c.Obj("ActiveEvent");
                 c.Set("ActiveEvent", new JObject());
                 c.Return("WinCount", run["CurrentStage"] ?? 0);
                 c.Return("ArenaMaxWins", c.Stat("ArenaMaxWins")); c.Return("ArenaRuns", c.Stat("ArenaRuns"));
-                c.Items(new ItemInstance[0]);
+                c.Items(c.OpenCrates(run["PrizeArray"] as JArray));
             },
             ["claimGuildArenaPrize"] = c =>
             {
                 var claimed = c.List("ClaimedGuildPrizes");
                 var rewards = c.Guild(c.GuildId)?["clanData"]?["eventRewards"] as JObject;
-                if (rewards != null) foreach (var r in rewards.Properties()) if (!claimed.Any(id => (string)id == r.Name)) claimed.Add(r.Name);
+                var granted = new List<ItemInstance>();
+                if (rewards != null) foreach (var r in rewards.Properties()) if (!claimed.Any(id => (string)id == r.Name))
+                {
+                    claimed.Add(r.Name);
+                    granted.AddRange(c.OpenCrates(r.Value["RewardArray"] as JArray));
+                }
                 c.Set("ClaimedGuildPrizes", claimed);
-                c.Items(new ItemInstance[0]);
+                c.Items(granted);
             },
             ["claimRefundTickets"] = c =>
             {
@@ -250,7 +326,12 @@ namespace PlayFab.Internal
             },
             ["onMatchCancelled"] = c => c.Me.ReadOnlyData.Remove("LastOpponentInfo"),
             ["onMatchCancelledByEnemy"] = Nothing,
-            ["onTutorialFinished"] = Nothing,
+            // the tutorial won: the rating and experience that PlayerDataManager.SaveMatchResult also sets locally
+            ["onTutorialFinished"] = c =>
+            {
+                c.Me.Statistics["Rating"] = Math.Max(c.Stat("Rating"), 30);
+                c.Me.Statistics["Xp"] = Math.Max(c.Stat("Xp"), 90);
+            },
             ["onRecordFactionPoints"] = Nothing,
             ["saveMatchRecording"] = c =>
             {
@@ -293,9 +374,12 @@ namespace PlayFab.Internal
                 c.SaveGuild(id, JObject.FromObject(new
                 {
                     membersData = new { members = new object[0] },
-                    clanData = new { name = c.Str("SgdName"), description = c.Str("SgdDescription"), accesibility = c.Int("Type"), badgeId = c.Int("SgdBadge"), region = c.Int("SgdRegion"), associatedId = id, rating = 0, announcement = "" }
+                    clanData = new { name = c.Str("SgdName"), description = c.Str("SgdDescription"), accesibility = c.Int("Type"), badgeId = c.Int("SgdBadge"), region = c.Int("SgdRegion"), associatedId = c.Me.PlayFabId, rating = 0, announcement = "" }
                 }));
                 c.Join(id, 0);
+                int coins;
+                c.Me.Currencies.TryGetValue("C1", out coins);
+                c.Me.Currencies["C1"] = coins - 100;   // the price the client takes off its own count
             },
             ["joinGuild"] = c => { c.Join(c.Str("SGDID"), 10); c.Return("GuildInvites", c.Obj("GuildInvites")); },
             ["leaveGuild"] = c => c.Leave(c.Me),
@@ -305,18 +389,18 @@ namespace PlayFab.Internal
                 if (target != null) c.Leave(target);
                 c.ReturnGuild();
             },
-            ["askForGuildLeader"] = c => c.ReturnGuild(),
-            ["changeGuildLeader"] = c => c.ChangeMyGuild(g =>
-            {
-                foreach (var m in c.Members(g)) if ((int?)m["position"] == 0) m["position"] = 1;
-                var me = c.Member(g, c.Me.PlayFabId); if (me != null) me["position"] = 0;
-            }),
+            ["askForGuildLeader"] = c => c.ChangeMyGuild(c.MakeMeLeader),
+            ["changeGuildLeader"] = c => c.ChangeMyGuild(c.MakeMeLeader),
             ["changePlayerRole"] = c => c.ChangeMyGuild(g => { var m = c.Member(g, c.Str("TargetPlayFabId")); if (m != null) m["position"] = c.Int("NewRole"); }),
             ["changeGuildData"] = c => c.ChangeMyGuild(g =>
             {
+                // the client sends "" or -1 for what it leaves as it is
                 var d = (JObject)g["clanData"];
-                d["announcement"] = c.Str("SGDAnnouncement"); d["description"] = c.Str("SGDDescription"); d["badgeId"] = c.Int("SGDBadge");
-                d["region"] = c.Int("SGDRegion"); d["accesibility"] = c.Int("TypeGuild");
+                if (!string.IsNullOrEmpty(c.Str("SGDAnnouncement"))) d["announcement"] = c.Str("SGDAnnouncement");
+                if (!string.IsNullOrEmpty(c.Str("SGDDescription"))) d["description"] = c.Str("SGDDescription");
+                if (c.Int("SGDBadge") >= 0) d["badgeId"] = c.Int("SGDBadge");
+                if (c.Int("SGDRegion") >= 0) d["region"] = c.Int("SGDRegion");
+                if (c.Int("TypeGuild") >= 0) d["accesibility"] = c.Int("TypeGuild");
             }),
             ["onCheckOtherGuild"] = c => c.Return("SGDData", c.Guild(c.Str("SGDID"))),
             ["invitePlayerToGuild"] = c =>
@@ -346,7 +430,14 @@ namespace PlayFab.Internal
                 c.Me.Tags.Remove("NotInv");
                 if (c.Arg("AcceptInvites") != null && !(bool)c.Arg("AcceptInvites")) c.Me.Tags.Add("NotInv");
             },
-            ["onSendRally"] = Nothing,
+            // a rally is kept as a lodge message in the guild's inbox for a week
+            ["onSendRally"] = c => c.ChangeMyGuild(g =>
+            {
+                var messages = g["clanData"]["lodgeMessages"] as JArray ?? new JArray();
+                long now = PlayFabServer.NowMillis();
+                messages.Add(JObject.FromObject(new { origin = 1, id = PlayFabServer.NewId(), titleEN = c.Str("Title"), messageEN = c.Str("MessageContainer"), createdDate = now, expireDate = now + 7L * 24 * 3600 * 1000 }));
+                g["clanData"]["lodgeMessages"] = messages;
+            }),
             ["onChatMessageSend"] = Nothing,
 
             // other players

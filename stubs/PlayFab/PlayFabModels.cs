@@ -20,6 +20,7 @@ namespace PlayFab
         LinkedAccountAlreadyClaimed = 1012,
         ContainerNotOwned = 1018,
         ReceiptAlreadyUsed = 1022,
+        InvalidReceipt = 1023,
         ItemNotFound = 1047,
         InsufficientFunds = 1059,
         StoreNotFound = 1071,

@@ -26,6 +26,7 @@ namespace PlayFab.Internal
         public string ItemId, ItemClass, DisplayName;
         public Dictionary<string, uint> VirtualCurrencyPrices = new Dictionary<string, uint>();
         public int? UsageCount;          // consumable: uses granted per item (stacks on one instance)
+        public int Rarity;               // a card's rarity: its index in the title data's cardSellValue
         public bool Container;           // its Contents are granted when it is unlocked, not when it is bought
         public List<string> Contents = new List<string>();
     }
@@ -201,13 +202,14 @@ namespace PlayFab.Internal
             return granted;
         }
 
-        // Unlocks a container instance the player owns: removes it and grants its contents.
+        // Unlocks a container instance the player owns: uses it up (one use of a consumable) and grants its contents.
         public static List<ItemInstance> Unlock(PlayFabAccount a, string instanceId)
         {
             var instance = a.Inventory.Find(i => i.ItemInstanceId == instanceId);
             var item = instance == null ? null : FindItem(instance.ItemId);
             if (item == null || !item.Container) throw new PlayFabRefusal(PlayFabErrorCode.ContainerNotOwned, "Container " + instanceId + " not owned");
-            a.Inventory.Remove(instance);
+            if (instance.RemainingUses > 1) instance.RemainingUses--;
+            else a.Inventory.Remove(instance);
             return item.Contents.SelectMany(c => Grant(a, c)).ToList();
         }
 

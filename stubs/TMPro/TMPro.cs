@@ -83,9 +83,32 @@ namespace TMPro
 
     public static class TMP_TextUtilities
     {
-        // Nothing is laid out on a screen here, so a point never lands on a link.
+        // Stand-in layout: the text's lines run down from its position, LineHeight apart, each character CharWidth wide
+        // (rich-text tags take no room). A point on a link's characters finds that link's index in textInfo.linkInfo.
+        public const float LineHeight = 0.01f, CharWidth = 0.002f;
+
         public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
         {
+            Vector3 p = camera.ScreenToWorldPoint(position) - text.transform.position;
+            int line = (int)System.Math.Floor(-p.y / LineHeight), column = (int)System.Math.Floor(p.x / CharWidth), link = -1;
+            string[] lines = (text.text ?? string.Empty).Split('\n');
+            for (int l = 0; l < lines.Length; l++)
+            {
+                int at = 0, open = -1;
+                foreach (Match m in Regex.Matches(lines[l], "(<[^<>]*>)|[^<]+|<"))
+                {
+                    if (m.Groups[1].Success)
+                    {
+                        if (m.Value.StartsWith("<link=")) open = ++link;
+                        else if (m.Value == "</link>") open = -1;
+                    }
+                    else
+                    {
+                        if (l == line && open >= 0 && column >= at && column < at + m.Length) return open;
+                        at += m.Length;
+                    }
+                }
+            }
             return -1;
         }
     }
@@ -98,6 +121,16 @@ namespace TMPro
 
         [SerializeField] private string m_Text = string.Empty;
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
+
+        // A listener set up in the scene (data/fields.json): the end of an edit sends this message, with the text, to this object.
+        [SerializeField] private GameObject m_EndEditTarget;
+        [SerializeField] private string m_EndEditMessage;
+
+        void Awake()
+        {
+            if (m_EndEditTarget != null)
+                m_OnEndEdit.AddListener(value => m_EndEditTarget.SendMessage(m_EndEditMessage, value, SendMessageOptions.DontRequireReceiver));
+        }
 
         public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
 

@@ -148,6 +148,9 @@ namespace UnityEngine.Purchasing
 
         private static int orderNumber;
 
+        // The purchases that this store has made: the only ones that a receipt validation may accept.
+        internal static readonly HashSet<string> issuedPurchases = new HashSet<string>();
+
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             StoreController controller = new StoreController(listener, builder.definitions.Select(d => new Product(d)).ToArray());
@@ -188,6 +191,7 @@ namespace UnityEngine.Purchasing
         {
             string order = "TEST." + (++orderNumber);
             string purchase = JsonConvert.SerializeObject(new { orderId = order, packageName = "test", productId = product.definition.storeSpecificId, purchaseTime = 0L, purchaseState = 0, purchaseToken = order });
+            issuedPurchases.Add(purchase);
             string payload = JsonConvert.SerializeObject(new { json = purchase, signature = "test" });
             return JsonConvert.SerializeObject(new { Store = "GooglePlay", TransactionID = order, Payload = payload });
         }

@@ -26,7 +26,13 @@ namespace UnityEngine
         public static bool isEditor => platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor;
         public static string version { get; set; } = "1.0.0";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string streamingAssetsPath { get; set; } = Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets");
+        // The game's shipped StreamingAssets: data/StreamingAssets when the host has set the data folder.
+        static string streamingPath;
+        public static string streamingAssetsPath
+        {
+            get { return streamingPath ?? Path.Combine(EngineLoop.DataFolder ?? System.AppContext.BaseDirectory, "StreamingAssets"); }
+            set { streamingPath = value; }
+        }
 
         public static string persistentDataPath
         {
@@ -44,8 +50,9 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width => 1080;
-        public static int height => 1920;
+        // A landscape phone: the battle lays out its hand and board across about 17 world units.
+        public static int width => 1920;
+        public static int height => 1080;
         public static int sleepTimeout { get; set; }
     }
 

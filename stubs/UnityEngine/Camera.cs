@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Camera (an orthographic view: the 1080x1920 screen shows 2*orthographicSize world units of height; not the real Unity code).
+// Stand-in for Unity's UnityEngine.Camera (an orthographic view: the Screen.width x Screen.height screen shows 2*orthographicSize world units of height; not the real Unity code).
 namespace UnityEngine
 {
     public class Camera : Behaviour

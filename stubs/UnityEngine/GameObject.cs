@@ -27,7 +27,7 @@ namespace UnityEngine
             if (!asset) EngineLoop.Register(this);
         }
 
-        public Transform transform { get; }
+        public Transform transform { get; private set; }
 
         public GameObject gameObject => this;
 
@@ -54,10 +54,29 @@ namespace UnityEngine
         // Adds a component without any message (clones, scene filling).
         internal Component AddRaw(Type componentType)
         {
+            // As in Unity, a RectTransform added to an object takes the place of its Transform (the object becomes a UI element).
+            if (componentType == typeof(RectTransform) && !(transform is RectTransform))
+            {
+                Transform old = transform, p = old.parent;
+                RectTransform rt = new RectTransform { localPosition = old.localPosition, localRotation = old.localRotation, localScale = old.localScale };
+                rt.go = this;
+                components[components.IndexOf(old)] = rt;
+                transform = rt;
+                if (p != null)
+                {
+                    rt.Link(p);
+                    p.children.Remove(rt);
+                    p.children[p.children.IndexOf(old)] = rt;
+                }
+                foreach (Transform child in old.children) child.Link(rt);
+                return rt;
+            }
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.go = this;
             components.Add(c);
             if (c is MonoBehaviour mb) EngineLoop.behaviours.Add(mb);
+            // A UI graphic or a TextMesh Pro text lives on a RectTransform, as in Unity.
+            if (c is UnityEngine.UI.Graphic && !(transform is RectTransform)) AddRaw(typeof(RectTransform));
             return c;
         }
 
@@ -75,8 +94,11 @@ namespace UnityEngine
             return default(T);
         }
 
+        // Unity always searches the object it is called on, active or not, then its active children.
         public T GetComponentInChildren<T>()
         {
+            T own = destroyed ? default(T) : GetComponent<T>();
+            if (own != null) return own;
             T[] found = GetComponentsInChildren<T>(false);
             return found.Length > 0 ? found[0] : default(T);
         }

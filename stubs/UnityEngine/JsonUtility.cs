@@ -50,7 +50,39 @@ namespace UnityEngine
 
         static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new UnityFieldsResolver(), ObjectCreationHandling = ObjectCreationHandling.Replace };
 
-        public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, Settings);
+        public static T FromJson<T>(string json)
+        {
+            T value = JsonConvert.DeserializeObject<T>(json, Settings);
+            if (value is IList list) { foreach (object item in list) { if (Filled(item)) Complete(item, 1); } }
+            else Complete(value, 0);
+            return value;
+        }
+
+        // Unity's serializer has no null lists, arrays or [Serializable] game classes: a field the JSON leaves out is empty.
+        static void Complete(object o, int depth)
+        {
+            if (o == null || depth > 10) return;
+            for (Type t = o.GetType(); t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    Type ft = f.FieldType;
+                    object v = f.GetValue(o);
+                    if (v == null)
+                    {
+                        if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                        else if (Cloner.IsGameSerializable(ft) && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null) v = Activator.CreateInstance(ft);
+                        if (v != null) f.SetValue(o, v);
+                    }
+                    if (v is IList list && !(v is string))
+                        foreach (object item in list) { if (Filled(item)) Complete(item, depth + 1); }
+                    else if (Filled(v)) Complete(v, depth + 1);
+                }
+        }
+
+        static bool Filled(object v) =>
+            v != null && (Cloner.IsGameSerializable(v.GetType()) || (v is ScriptableObject && v.GetType().Namespace == null));
 
         public static string ToJson(object obj) => obj == null ? "" : JsonConvert.SerializeObject(obj, Settings);
     }

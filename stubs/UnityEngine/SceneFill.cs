@@ -26,7 +26,8 @@ namespace UnityEngine
     //    under a group child when DataFolder/layout.json names one ({"DeclaringType.field": "group"}).
     // data/fields.json {"DeclaringType.field": {"ComponentType": {"member": value}}}: the object made for that field (child, list
     //    item or prefab) carries those components with those members set; a string for a GameObject / Transform / component
-    //    member names the nearest ancestor of that name, else the scene root of that name.
+    //    member names the nearest ancestor of that name, else the scene root of that name. For a list field, an array of
+    //    those: one new item each (named field0, field1...).
     // Each new object whose components take touch messages gets a small BoxCollider2D on a spot of its own, so a tap reaches it.
     // New objects have their own fields filled, down to MaxDepth levels.
     internal static class SceneFill
@@ -82,12 +83,16 @@ namespace UnityEngine
             if (et != null && (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et)) && !et.IsAbstract && !assetsOnly
                 && owner != null && depth < MaxDepth)
             {
-                // A scene's list of objects holds at least one: a new child named after the field.
-                GameObject item = new GameObject(f.Name, et == typeof(RectTransform), owner.asset);
-                item.transform.Link(owner.transform);
-                object one = Carrying(item, et, depth, f.DeclaringType.Name + "." + f.Name);
-                Array a = Array.CreateInstance(et, 1);
-                a.SetValue(one, 0);
+                // A scene's list of objects holds at least one: new children named after the field (as many as fields.json lists).
+                string key = f.DeclaringType.Name + "." + f.Name;
+                int count = Fields().TryGetValue(key, out var entry) && entry is Newtonsoft.Json.Linq.JArray items ? items.Count : 1;
+                Array a = Array.CreateInstance(et, count);
+                for (int i = 0; i < count; i++)
+                {
+                    GameObject item = new GameObject(count == 1 ? f.Name : f.Name + i, et == typeof(RectTransform), owner.asset);
+                    item.transform.Link(owner.transform);
+                    a.SetValue(Carrying(item, et, depth, key, i), i);
+                }
                 return ft.IsArray ? a : Activator.CreateInstance(ft, a);
             }
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
@@ -161,10 +166,10 @@ namespace UnityEngine
         }
 
         // The object, its transform or its component of the field's type, after filling the object's own fields.
-        static object Carrying(GameObject go, Type ft, int depth, string key)
+        static object Carrying(GameObject go, Type ft, int depth, string key, int index = 0)
         {
+            SetFields(go, key, index);
             if (!(ft == typeof(GameObject)) && !typeof(Transform).IsAssignableFrom(ft) && go.Find(ft) == null) go.AddRaw(ft);
-            SetFields(go, key);
             if (depth + 1 < MaxDepth) FillObject(go, depth + 1);
             Touchable(go);
             return ft == typeof(GameObject) ? go : typeof(Transform).IsAssignableFrom(ft) ? go.transform : (object)go.Find(ft);
@@ -256,23 +261,29 @@ namespace UnityEngine
             return layout;
         }
 
-        static Dictionary<string, Dictionary<string, Dictionary<string, Newtonsoft.Json.Linq.JToken>>> fields;
+        static Dictionary<string, Newtonsoft.Json.Linq.JToken> fields;
 
-        static void SetFields(GameObject go, string key)
+        static Dictionary<string, Newtonsoft.Json.Linq.JToken> Fields()
         {
-            if (fields == null)
-            {
-                string path = EngineLoop.DataFolder == null ? null : Path.Combine(EngineLoop.DataFolder, "fields.json");
-                fields = path != null && File.Exists(path)
-                    ? JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, Dictionary<string, Newtonsoft.Json.Linq.JToken>>>>(File.ReadAllText(path))
-                    : new Dictionary<string, Dictionary<string, Dictionary<string, Newtonsoft.Json.Linq.JToken>>>();
-            }
-            if (!fields.TryGetValue(key, out var components)) return;
+            if (fields != null) return fields;
+            string path = EngineLoop.DataFolder == null ? null : Path.Combine(EngineLoop.DataFolder, "fields.json");
+            fields = path != null && File.Exists(path)
+                ? JsonConvert.DeserializeObject<Dictionary<string, Newtonsoft.Json.Linq.JToken>>(File.ReadAllText(path))
+                : new Dictionary<string, Newtonsoft.Json.Linq.JToken>();
+            return fields;
+        }
+
+        // A list field's entry is an array: one {"ComponentType": {...}} per item.
+        static void SetFields(GameObject go, string key, int index = 0)
+        {
+            if (!Fields().TryGetValue(key, out var entry)) return;
+            if (entry is Newtonsoft.Json.Linq.JArray items) entry = index < items.Count ? items[index] : null;
+            if (!(entry is Newtonsoft.Json.Linq.JObject components)) return;
             foreach (var component in components)
             {
                 Type t = FindType(component.Key);
                 Component c = go.Find(t) ?? go.AddRaw(t);
-                foreach (var member in component.Value)
+                foreach (var member in (Newtonsoft.Json.Linq.JObject)component.Value)
                 {
                     FieldInfo fi = t.GetField(member.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);
                     PropertyInfo pi = fi == null ? t.GetProperty(member.Key) : null;

@@ -218,6 +218,7 @@ public partial class BattleManager : MonoBehaviour {
 			shade.SwitchShade(true);
 			yield return new WaitForSeconds(globalVars.timeToDrawPlayerCard);
 			mulliganManager.ActivateMulligan();
+			UIstate = savedUIState = UIstateOptions.mulligan;
 		}
 
 		StartCoroutine("MulliganCountdown");

@@ -495,7 +495,7 @@ public partial class PlayerDataManager : MonoBehaviour
     #region CLOUDSCRIPT
 
     /// <summary>
-    /// Buys a card or cosmetic of the daily store at its rarity's price.
+    /// Buys a card or cosmetic of the daily store at its rarity's price, in gems (the big card's price box checks and shows gems).
     /// </summary>
     public void BuyCard(ShopCard shopCard, Action<bool, PlayFabError> callback)
     {
@@ -507,7 +507,7 @@ public partial class PlayerDataManager : MonoBehaviour
             CatalogVersion = GameStaticData.playFabCatalog,
             StoreId = dailyStore,
             ItemId = item.uniqueId,
-            VirtualCurrency = GameStaticData.GetCurrencyKey(GameCurrency.coins),
+            VirtualCurrency = GameStaticData.GetCurrencyKey(GameCurrency.gems),
             Price = price
         },
         result =>
@@ -517,7 +517,7 @@ public partial class PlayerDataManager : MonoBehaviour
                 return;
             }
 
-            playerCoins -= price;
+            playerGems -= price;
             AddObtainedItem(item, 0);
             gameAnalytics.SendCoinsPurchase(price, item.uniqueId);
             callback(true, null);

@@ -449,7 +449,7 @@ public partial class PlayerDataManager : MonoBehaviour
 					return;
 				}
 				if (result2.Items != null && result2.Items.Count > 0) {
-					if (shopItem.itemData.itemCategory == ShopItemCategory.DeckIAP)
+					if (shopItem.itemData.itemCategory == ShopItemCategory.BasicCrate)
 					{
 						CustomDebug.Log ("Successful BuyWithGems bundle");
 						for (int item = 0; item < result2.Items.Count; item++) {
