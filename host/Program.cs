@@ -74,11 +74,15 @@ public static class GameHost
     }
 
     // An active object by path ("A/B/C", the end of a path) or by name.
+    // NAME#N: the Nth of the objects that NAME matches (cards of a hand share one name).
     public static GameObject Find(string name)
     {
+        int hash = name.LastIndexOf('#'), n = 1;
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
         Transform[] all = UnityEngine.Object.FindObjectsOfType<Transform>();
-        return (all.FirstOrDefault(t => PathOf(t) == name || PathOf(t).EndsWith("/" + name))
-            ?? all.FirstOrDefault(t => t.name == name))?.gameObject;
+        Transform[] found = all.Where(t => PathOf(t) == name || PathOf(t).EndsWith("/" + name)).ToArray();
+        if (found.Length == 0) found = all.Where(t => t.name == name).ToArray();
+        return found.ElementAtOrDefault(n - 1)?.gameObject;
     }
 
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;

@@ -37,6 +37,9 @@ public class AccountTests : IDisposable
         me.Email = email;
         GameHost.Start(folder);
         GameHost.Wait(20f);
+        // The starter deck that the menu hands over after the tutorial is taken.
+        GameHost.Tap("initialDeck");
+        GameHost.Wait(10f);
         return me;
     }
 
@@ -48,6 +51,7 @@ public class AccountTests : IDisposable
         bob.Email = "bob@example.com";
         bob.Password = "secret1";
         bob.Statistics["Rating"] = 30;
+        bob.ReadOnlyData["TipsData"] = "{\"campaignCompleted\":true,\"firstDeckObtained\":true}";
         return bob;
     }
 
@@ -169,8 +173,13 @@ public class AccountTests : IDisposable
         Assert.Contains("messageText: \"Google Play Games is not available\"", screen);
         Assert.Contains("\"signedOutOfGooglePlayFlag\":true", guest.UserData["TipsData"]);
 
-        // Log in with Google from the login popup: refused at the start, then back to the guest.
-        screen = Do("tap messagePopup", "tap loginButton", "wait 1", "tap loginPopupPrefab(Clone)", "wait 2");
+        // Unlinking and the achievements list: with no Google account signed in, nothing opens.
+        screen = Do("tap messagePopup", "wait 1", "tap settingsButton", "wait 1", "tap unlinkGPGSButton", "tap googleAchievementsButton", "wait 1");
+        Assert.Contains("settingsPopup(Clone)", screen);
+        Assert.DoesNotContain("messageText:", screen);
+
+        // Switch account from the settings, then log in with Google: refused at the start, then back to the guest.
+        screen = Do("tap switchAccountButton", "wait 1", "tap loginPopupPrefab(Clone)", "wait 2");
         Assert.Contains("messageText: \"Google Play Games is not available\"", screen);
         screen = Do("tap messagePopup", "wait 20");
         Assert.Contains("menuTitle: \"Tutorial\"", screen);

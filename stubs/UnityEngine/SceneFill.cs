@@ -10,7 +10,8 @@ namespace UnityEngine
 {
     // For each serialized field (public or [SerializeField]) of the game's components that is still null:
     //  - a field with its own DataFolder/<DeclaringType>.<field>.json: that value (JsonUtility rules; ScriptableObjects in it
-    //    get Awake and OnEnable);
+    //    get Awake and OnEnable); for an array of a wrapper class (e.g. DelayedAsset, built from one Object) whose field
+    //    attribute names an asset type, each JSON element is loaded as that asset and wrapped;
     //  - array / List of GameObjects or components: one new child named after the field; other arrays / Lists: empty;
     //    a game [Serializable] class: a new instance, filled in turn;
     //  - ScriptableObject: one shared instance per type, from DataFolder/<Type>.json or with its defaults, then Awake and OnEnable;
@@ -27,12 +28,12 @@ namespace UnityEngine
     // data/fields.json {"DeclaringType.field": {"ComponentType": {"member": value}}}: the object made for that field (child, list
     //    item or prefab) carries those components with those members set; a string for a GameObject / Transform / component
     //    member names the nearest ancestor of that name, else the scene root of that name. For a list field, an array of
-    //    those: one new item each (named field0, field1...).
+    //    those: one new item each (named field0, field1...). "DeclaringType.field/child" adds a child that no field holds.
     // Each new object whose components take touch messages gets a small BoxCollider2D on a spot of its own, so a tap reaches it.
     // New objects have their own fields filled, down to MaxDepth levels.
     internal static class SceneFill
     {
-        const int MaxDepth = 3;
+        const int MaxDepth = 4;
         static readonly Dictionary<Type, ScriptableObject> assets = new Dictionary<Type, ScriptableObject>();
         static Dictionary<string, string[]> prefabs;
         static readonly Dictionary<string, object> fieldData = new Dictionary<string, object>();
@@ -201,7 +202,11 @@ namespace UnityEngine
             string path = EngineLoop.DataFolder == null ? null : Path.Combine(EngineLoop.DataFolder, f.DeclaringType.Name + "." + f.Name + ".json");
             if (path == null || !File.Exists(path)) return null;
             if (fieldData.TryGetValue(path, out object cached)) return cached;
-            object value = typeof(JsonUtility).GetMethods().First(m => m.Name == "FromJson" && m.IsGenericMethod).MakeGenericMethod(f.FieldType).Invoke(null, new object[] { File.ReadAllText(path) });
+            // An array of a [Serializable] class that wraps one asset (constructor taking an Object), with the asset type named
+            // by an attribute on the field: each JSON element is loaded as that asset and wrapped.
+            Type et = f.FieldType.IsArray ? f.FieldType.GetElementType() : null, hint = TypeHint(f);
+            bool wrapped = et != null && hint != null && !typeof(Object).IsAssignableFrom(et) && et.GetConstructor(new[] { typeof(Object) }) != null;
+            object value = typeof(JsonUtility).GetMethods().First(m => m.Name == "FromJson" && m.IsGenericMethod).MakeGenericMethod(wrapped ? hint.MakeArrayType() : f.FieldType).Invoke(null, new object[] { File.ReadAllText(path) });
             fieldData[path] = value;
             foreach (object o in value is System.Collections.IEnumerable list && !(value is Object) ? list : new[] { value })
                 if (o is ScriptableObject so)
@@ -211,7 +216,10 @@ namespace UnityEngine
                     Messages.Send(so, "Awake");
                     Messages.Send(so, "OnEnable");
                 }
-            return value;
+            if (!wrapped) return value;
+            Array loaded = (Array)value, items = Array.CreateInstance(et, loaded.Length);
+            for (int i = 0; i < loaded.Length; i++) items.SetValue(Activator.CreateInstance(et, loaded.GetValue(i)), i);
+            return fieldData[path] = items;
         }
 
         static ScriptableObject Asset(Type ft, int depth)
@@ -276,6 +284,14 @@ namespace UnityEngine
         // A list field's entry is an array: one {"ComponentType": {...}} per item.
         static void SetFields(GameObject go, string key, int index = 0)
         {
+            // "DeclaringType.field/child": a child of that name that no field holds (a scene's button), with its components.
+            foreach (string childKey in Fields().Keys.Where(k => k.StartsWith(key + "/") && k.IndexOf('/', key.Length + 1) < 0).ToList())
+            {
+                GameObject child = new GameObject(childKey.Substring(key.Length + 1), false, go.asset);
+                child.transform.Link(go.transform);
+                SetFields(child, childKey);
+                Touchable(child);
+            }
             if (!Fields().TryGetValue(key, out var entry)) return;
             if (entry is Newtonsoft.Json.Linq.JArray items) entry = index < items.Count ? items[index] : null;
             if (!(entry is Newtonsoft.Json.Linq.JObject components)) return;
@@ -314,7 +330,7 @@ namespace UnityEngine
             BoxCollider2D box = (BoxCollider2D)go.AddRaw(typeof(BoxCollider2D));
             box.size = new Vector2(0.1f, 0.1f);
             int spot = spots++;
-            go.transform.position = new Vector3(-2.5f + 0.15f * (spot % 34), -4.5f + 0.15f * (spot / 34 % 60), 0f);
+            go.transform.position = new Vector3(-2.5f + 0.15f * (spot % 34), -4.5f + 0.15f * (spot / 34 % 600), 0f);
         }
 
         static Type FindType(string name) =>

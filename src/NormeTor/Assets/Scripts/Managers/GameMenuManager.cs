@@ -777,6 +777,7 @@ public class GameMenuManager : MonoBehaviour
 
     public void unlockAllCards(string target)
     {
+        playerData.unlockAllCards(target);
     }
 
     public void OpenTestAssetBundlesPopup()

@@ -1,0 +1,73 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using PlayFab.Internal;
+using UnityEngine;
+using Xunit;
+
+// D8 as far as the Photon stand-in reaches: it holds one client, so no human opponent ever joins; the in-battle
+// reconnect, the opponent's disconnect, forfeit and desync need one (see the report). The player's own connection can drop.
+public class DisconnectTests
+{
+    static string NewFolder() => Path.Combine(Path.GetTempPath(), "disconnect-test-" + Guid.NewGuid().ToString("N"));
+
+    static PlayFabAccount StartAsVeteran()
+    {
+        string folder = NewFolder();
+        PlayFabServer.Reset();
+        GameHost.Start(folder);
+        GameHost.Wait(20f);
+        PlayFabAccount account = Assert.Single(PlayFabServer.Accounts);
+        account.DisplayName = "Veteran";
+        account.Statistics["Rating"] = 1000;
+        account.ReadOnlyData["TipsData"] = "{\"campaignCompleted\":true,\"firstDeckObtained\":true}";
+        GameHost.Start(folder);
+        GameHost.Wait(20f);
+        return account;
+    }
+
+    // The matchmaking waits real seconds (VarsGlobal.waitForHumanBeforeAI) for a human: run frames until the Battle scene.
+    static void WaitForBattleScene()
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (GameObject.Find("BattleManager") == null && clock.Elapsed.TotalSeconds < 30) GameHost.Wait(0.5f);
+    }
+
+    [Fact]
+    public void LosingTheConnectionCallsTheSearchOffAndABotBattleOutlivesIt()
+    {
+        PlayFabAccount account = StartAsVeteran();
+
+        // The connection drops while the ranked search waits in its room: the search is called off, the game says so
+        // and connects again.
+        GameHost.Tap("battleMenuPrefab(Clone)/battleButton");
+        GameHost.Wait(0.5f);
+        Assert.True(PhotonNetwork.inRoom);
+        PhotonNetwork.Disconnect();
+        GameHost.Wait(2f);
+        Assert.Contains("messageText: \"No connection to the game server\"", GameHost.Screen());
+        Assert.True(PhotonNetwork.connected);
+        Assert.Null(GameObject.Find("BattleManager"));
+        GameHost.Tap("messagePopup");
+        GameHost.Wait(1f);
+
+        // Searching again finds the bot; in its battle the connection drops again: the bot is local, the battle goes on,
+        // and the conceded match's result reaches the server.
+        GameHost.Tap("battleMenuPrefab(Clone)/battleButton");
+        WaitForBattleScene();
+        Assert.Equal(MatchType.RankedBot, GameMenuManager.matchData.matchType);
+        GameHost.Wait(10f);
+        GameHost.Tap("mulliganButton");
+        GameHost.Wait(5f);
+        PhotonNetwork.Disconnect();
+        GameHost.Wait(3f);
+        Assert.False(PhotonNetwork.connected);
+        Assert.Equal(BattleStage.MatchProper, GameObject.Find("BattleManager").GetComponent<BattleManager>().battleStage);
+        GameHost.Tap("settingsButton");
+        GameHost.Wait(1f);
+        GameHost.Tap("settingsNormalButtons");
+        GameHost.Wait(15f);
+        Assert.Contains("mainText: \"Defeat\"", GameHost.Screen());
+        Assert.False(account.ReadOnlyData.ContainsKey("LastOpponentInfo"));
+    }
+}
