@@ -35,6 +35,7 @@ public static class GameHost
             Root("SearchOpponentManager", typeof(PhotonView), typeof(SearchOpponentManager));
             Root("MainMenuButtons", typeof(MainMenuButtons));
             Root("MenuAnimController", typeof(MenuAnimController));
+            Root("Reporter", typeof(Reporter));
             Root("GameMenuManager", typeof(GameMenuManager));
         });
         EngineLoop.RegisterScene("Battle", () =>
@@ -42,6 +43,7 @@ public static class GameHost
             Root("Main Camera", typeof(Camera));
             Root("BattleCommsManager", typeof(PhotonView), typeof(BattleCommsManager));
             Root("BattleManager", typeof(BattleManager));
+            Root("Reporter", typeof(Reporter));
         });
         SceneManager.LoadScene("Intro");
     }

@@ -448,6 +448,10 @@ public class MenuTests
         GameHost.Wait(1f);
         foreach (var card in PlayFabServer.Catalog.Where(i => i.ItemClass == "Card"))
             Assert.Contains(me.Inventory, i => i.ItemId == card.ItemId);
+        // The debug console opens.
+        GameHost.Tap("debugConsoleButton");
+        GameHost.Wait(1f);
+        Assert.True(GameHost.Find("Reporter").GetComponent<Reporter>().openedExternally);
         // The asset-bundle test popup opens (no bundle downloaded here) and closes.
         GameHost.Tap("assetBundlesButton");
         GameHost.Wait(1f);
