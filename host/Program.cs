@@ -12,8 +12,11 @@ public static class GameHost
     public static bool showLog;
 
     // The player's set-up: folders, the scenes' root objects, then the boot scene "Intro".
+    static string device;
+
     public static void Start(string saveFolder)
     {
+        device = saveFolder;
         EngineLoop.Reset();
         Directory.CreateDirectory(saveFolder);
         Application.persistentDataPath = saveFolder;
@@ -185,8 +188,9 @@ public static class GameHost
                 case "type": Type(w[1], w.Length > 2 ? w[2] : ""); break;
                 case "wait": Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
                 case "screen": output.Write(Screen()); break;
+                case "restart": Start(device); break;   // the app closed and opened again; the server keeps its state
                 case "quit": return false;
-                default: output.WriteLine("commands: tap NAME | drag NAME TO | type NAME TEXT | wait SECONDS | screen | quit"); break;
+                default: output.WriteLine("commands: tap NAME | drag NAME TO | type NAME TEXT | wait SECONDS | screen | restart | quit"); break;
             }
         }
         catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
