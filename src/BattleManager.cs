@@ -742,6 +742,7 @@ public partial class BattleManager : MonoBehaviour
 
     private void CommunicateBattleAction(BattleAction battleAction){
         PlayerAction playerAction = ParsePlayerAction(battleAction);
+        if (matchType == MatchType.Replay) return; // a replay plays its logs back; it must not add to them
         if (battleAction.isPlayer){
             playerActionsLog.Add(playerAction);
                 if(IsNetworkedGame()) commsManager.RemoteSendPlayerAction(playerAction);

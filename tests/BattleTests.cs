@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using PlayFab.Internal;
 using UnityEngine;
 using Xunit;
@@ -8,9 +9,9 @@ public class BattleTests
 {
     static string NewFolder() => Path.Combine(Path.GetTempPath(), "battle-test-" + Guid.NewGuid().ToString("N"));
 
-    // A player past the tutorial and the campaign: a guest logs in once, the server then holds what finishing them stores,
-    // and the game starts again on the same device.
-    static void StartAsVeteran()
+    // A player past the tutorial and the campaign: a guest logs in once, the server then holds what finishing them stores
+    // (and what edit changes), and the game starts again on the same device.
+    static void StartAsVeteran(Action<PlayFabAccount> edit = null)
     {
         string folder = NewFolder();
         PlayFabServer.Reset();
@@ -20,14 +21,15 @@ public class BattleTests
         account.DisplayName = "Veteran";
         account.Statistics["Rating"] = 1000;
         account.ReadOnlyData["TipsData"] = "{\"campaignCompleted\":true,\"firstDeckObtained\":true}";
+        edit?.Invoke(account);
         GameHost.Start(folder);
         GameHost.Wait(20f);
     }
 
     // From the battle menu: the practice popup, the hard difficulty, play; up to the mulligan (the draws seeded).
-    static void StartPracticeMatch()
+    static void StartPracticeMatch(Action<PlayFabAccount> edit = null)
     {
-        StartAsVeteran();
+        StartAsVeteran(edit);
         UnityEngine.Random.InitState(4);
         GameHost.Tap("practiceButton");
         GameHost.Wait(2f);
@@ -140,6 +142,147 @@ public class BattleTests
         GameHost.Tap("settingsNormalButtons");
         GameHost.Wait(15f);
         Assert.Contains("mainText: \"Defeat\"", GameHost.Screen());
+    }
+
+    // Press on a spot and hold it (a long touch), then look at what the screen shows while held; release.
+    static string WhileHeld(string at)
+    {
+        string[] xy = at.Split(',');
+        Vector3 p = new Vector3(int.Parse(xy[0]), int.Parse(xy[1]), 0f);
+        Input.SetPointer(p, true);
+        GameHost.Wait(0.5f);
+        string screen = GameHost.Screen();
+        Input.SetPointer(p, false);
+        GameHost.Wait(0.5f);
+        return screen;
+    }
+
+    static string At(Component c)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(c.transform.position);
+        return (int)p.x + "," + (int)p.y;
+    }
+
+    [Fact]
+    public void InABattleThePlayerLooksAtCardsReordersTheHandAimsATacticUsesTheWarlordsAbilityAndReadsTheLog()
+    {
+        // The deck holds six Bolter Volleys (a tactic aimed at an enemy) in place of six units; turns pass until one is drawn.
+        StartPracticeMatch(a => a.ReadOnlyData["PlayerDecks"] = a.ReadOnlyData["PlayerDecks"].Replace("\"SOH_Legionary\":2", "\"SOH_Bolter\":6")
+            .Replace("\"SOH_Justaerin\":2,", "").Replace("\"SOH_Catulan\":2,", ""));
+        GameHost.Tap("mulliganButton");
+        WaitForPlayerTurn();
+        Predicate<CardScript> isBolter = c => c.rawCardData.uniqueId == "SOH_Bolter";
+        for (int turn = 0; turn < 6 && !Battle.playerHand.currentHand.Exists(isBolter); turn++)
+        {
+            GameHost.Tap("clockButton");
+            GameHost.Wait(1f);
+            WaitForPlayerTurn();
+        }
+        CardScript hero = Battle.GetHero(true), enemyHero = Battle.GetHero(false);
+        float aim = Battle.DeviceVariables().targetYOffset;
+
+        // Holding the deck shows how many cards are left in it; holding a warlord shows its big card.
+        int left = 30 - Battle.playerHand.currentHand.Count;
+        Assert.Contains("deckSizeText: \"Cards left: " + left + "\"", WhileHeld(At(Battle.playerDeck)));
+        Assert.DoesNotContain("deckSizeText", GameHost.Screen());
+        string held = WhileHeld(At(enemyHero, aim / 2));
+        string bigCard = string.Join("\n", held.Split('\n').SkipWhile(l => !l.EndsWith("cardToDisplay")).Take(12));
+        Assert.Contains("nameText: \"Khârn\"", bigCard);
+        Assert.DoesNotContain("cardToDisplay", GameHost.Screen());
+
+        // The first card of the hand is dragged along the hand onto the last slot: it is the last card now.
+        var hand = Battle.playerHand.currentHand;
+        CardScript first = hand[0];
+        GameHost.Drag(At(first), At(hand[hand.Count - 1]));
+        GameHost.Wait(1f);
+        Assert.Same(first, hand[hand.Count - 1]);
+
+        // The tactic dropped on the player's own warlord is refused (back in the hand); on the enemy warlord it deals 2.
+        CardScript bolter = hand.Find(isBolter);
+        int health = enemyHero.currentHealth;
+        GameHost.Drag(At(bolter), At(hero, aim));
+        GameHost.Wait(2f);
+        Assert.Equal(CardStateOptions.inHand, bolter.cardState);
+        GameHost.Drag(At(bolter), At(enemyHero, aim));
+        GameHost.Wait(4f);
+        Assert.Equal(CardStateOptions.inCemetery, bolter.cardState);
+        Assert.Equal(health - 2, enemyHero.currentHealth);
+
+        // A tap on the warlord shows its active ability; a tap on that pays 1 mana and draws a card.
+        int mana = Battle.playerManager.GetUnusedMana(), cards = hand.Count;
+        GameHost.Tap(At(hero));
+        GameHost.Wait(1f);
+        GameHost.Tap("activeSkillDesc");
+        GameHost.Wait(4f);
+        Assert.Equal(mana - 1, Battle.playerManager.GetUnusedMana());
+        Assert.Equal(cards + 1, hand.Count);
+
+        // The cemetery log lists both.
+        GameHost.Tap("cemeteryButton");
+        GameHost.Wait(1f);
+        string log = GameHost.Screen();
+        Assert.Contains("Horus Aximand</link></b> uses an ability", log);
+        Assert.Contains("Bolter Volley</link></b> on <b><link=\"1,", log);
+    }
+
+    [Fact]
+    public void InABattleTheTurnTimesOutThePlayerGreetsMutesTheOpponentTogglesMusicConcedesAndSharesTheResult()
+    {
+        StartPracticeMatch();
+        GameHost.Tap("mulliganButton");
+        WaitForPlayerTurn();
+
+        // Left idle, the clock counts the last seconds down, then ends the turn by itself.
+        GameHost.Wait(52f);
+        Assert.True(Battle.IsPlayerTurn());
+        Assert.Matches("clockText: \"[0-9]+\"", GameHost.Screen());
+        GameHost.Wait(10f);
+        Assert.False(Battle.IsPlayerTurn());
+        WaitForPlayerTurn();
+
+        // The greeting emote: the player's warlord says it, then the AI's warlord answers.
+        GameHost.Tap("chatButton");
+        GameHost.Wait(1f);
+        GameHost.Tap("greetButton");
+        GameHost.Wait(1f);
+        Assert.Contains("Greetings, brother.", GameHost.Screen());
+        GameHost.Wait(2f);
+        Assert.Contains("Blood for the Blood God!", GameHost.Screen());
+        GameHost.Wait(3f);
+
+        // In the battle settings: mute the opponent, music off and on again (kept in the player's local data).
+        string saved = Path.Combine(Application.persistentDataPath, "PlayerData.dat");
+        GameHost.Tap("settingsButton");
+        GameHost.Wait(1f);
+        GameHost.Tap("muteChatButton");
+        GameHost.Tap("musicButton");
+        Assert.Contains("\"musicOn\":false", File.ReadAllText(saved));
+        GameHost.Tap("musicButton");
+        Assert.Contains("\"musicOn\":true", File.ReadAllText(saved));
+        GameHost.Tap("settingsButton");
+        GameHost.Wait(1f);
+
+        // Muted, the opponent's answer no longer shows.
+        GameHost.Tap("chatButton");
+        GameHost.Wait(1f);
+        GameHost.Tap("greetButton");
+        GameHost.Wait(1f);
+        Assert.Contains("Greetings, brother.", GameHost.Screen());
+        GameHost.Wait(2f);
+        Assert.DoesNotContain("Blood for the Blood God!", GameHost.Screen());
+
+        // Concede; at the result door the share button takes the tap, and the game (whose sharing is empty) stays there.
+        GameHost.Tap("settingsButton");
+        GameHost.Wait(1f);
+        GameHost.Tap("settingsNormalButtons");
+        GameHost.Wait(15f);
+        GameHost.Tap("shareButton");
+        GameHost.Wait(2f);
+        Assert.Contains("mainText: \"Defeat\"", GameHost.Screen());
+        Assert.NotNull(GameObject.Find("BattleManager"));
+        GameHost.Tap("10,10");
+        GameHost.Wait(10f);
+        Assert.Null(GameObject.Find("BattleManager"));
     }
 
     [Fact]

@@ -217,10 +217,9 @@ public class DeckTests
         GameHost.Wait(2f);
         GameHost.Tap("AllDecksButton");
         GameHost.Wait(1f);
-        GameHost.Tap("EraseButton");                       // the only deck can't be deleted
+        GameHost.Tap("EraseButton");                       // the only deck can't be deleted: no question is asked
         GameHost.Wait(1f);
-        GameHost.Tap("confirmationPopup");
-        GameHost.Wait(1f);
+        Assert.Null(GameHost.Find("confirmationPopup"));
         Assert.Single(StoredDecks);
 
         GameHost.Tap("DuplicateButton");

@@ -229,7 +229,7 @@ public class MenuTests
 
         GameHost.Tap("editBadge");
         GameHost.Wait(1f);
-        GameHost.Tap("badgeElementPrefab(Clone)/badgeButtons");
+        GameHost.Tap("badgeElementPrefab(Clone)/badgeButtons0");
         GameHost.Tap("warcryElementPrefab(Clone)/warcryButton");
         GameHost.Wait(1f);
         Assert.Equal("Chat_Messages/warcry-Warcry_Glory", Shown("profilePopup(Clone)/warcryText"));

@@ -122,6 +122,20 @@ namespace PlayFab.Internal
                     .Select(PlayFabServer.FindItem).Where(i => i != null).SelectMany(i => i.Contents).SelectMany(id => PlayFabServer.Grant(Me, id)).ToList();
             }
             public void ReturnEvent() { Out = Obj("ActiveEvent"); }
+            // The battle log, newest first: the finished match as the client describes it (its matchInfo, or the flat fields of a
+            // practice match); the client then saves the match's recording under the entry's recordingIndex.
+            public void LogMatch(int matchType)
+            {
+                var info = Arg("matchInfo") as JObject ?? ArgsObject;
+                var log = List("BattleLogData");
+                float won = (float?)Arg("matchWon") ?? 0f;
+                log.Insert(0, JObject.FromObject(new
+                {
+                    enemyId = (string)info["opponentId"], matchWin = won == 1f, matchLose = won == 0f, matchType, ownName = Str("playerName"),
+                    enemyName = (string)info["opponentName"], ownHeroName = (string)info["playerHeroId"], enemyHeroName = (string)info["opponentHeroId"], recordingIndex = log.Count
+                }));
+                Set("BattleLogData", log);
+            }
             public void ReturnMatchResult()
             {
                 Me.ReadOnlyData.Remove("LastOpponentInfo");
@@ -312,10 +326,10 @@ namespace PlayFab.Internal
                 if (last.HasValues && c.Arg("matchWon") != null) { last["Result"] = c.Arg("matchWon"); c.Set("LastOpponentInfo", last); }
                 c.Return("Result", true);
             },
-            ["onRankedMatchFinished"] = c => c.ReturnMatchResult(),
-            ["onUnrankedMatchFinished"] = c => c.ReturnMatchResult(),
+            ["onRankedMatchFinished"] = c => { c.LogMatch(10); c.ReturnMatchResult(); },
+            ["onUnrankedMatchFinished"] = c => { c.LogMatch(170); c.ReturnMatchResult(); },
             ["onCampaignMatchFinished"] = c => c.ReturnMatchResult(),
-            ["onPracticeMatchFinished"] = c => c.ReturnMatchResult(),
+            ["onPracticeMatchFinished"] = c => { c.LogMatch(90); c.ReturnMatchResult(); },
             ["onEventMatchFinished"] = c =>
             {
                 var e = c.Obj("ActiveEvent");

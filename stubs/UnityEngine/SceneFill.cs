@@ -28,7 +28,7 @@ namespace UnityEngine
     // data/fields.json {"DeclaringType.field": {"ComponentType": {"member": value}}}: the object made for that field (child, list
     //    item or prefab) carries those components with those members set; a string for a GameObject / Transform / component
     //    member names the nearest ancestor of that name, else the scene root of that name. For a list field, an array of
-    //    those: one new item each (named field0, field1...). "DeclaringType.field/child" adds a child that no field holds.
+    //    those: one new item each (named field0, field1...). {"GameObject": {"active": false}} makes the object start hidden. "DeclaringType.field/child" adds a child that no field holds.
     // Each new object whose components take touch messages gets a small BoxCollider2D on a spot of its own, so a tap reaches it.
     // New objects have their own fields filled, down to MaxDepth levels.
     internal static class SceneFill
@@ -297,6 +297,12 @@ namespace UnityEngine
             if (!(entry is Newtonsoft.Json.Linq.JObject components)) return;
             foreach (var component in components)
             {
+                // {"GameObject": {"active": false}}: the object starts hidden, as a scene keeps a closed popup.
+                if (component.Key == "GameObject")
+                {
+                    go.activeSelfFlag = (bool)component.Value["active"];
+                    continue;
+                }
                 Type t = FindType(component.Key);
                 Component c = go.Find(t) ?? go.AddRaw(t);
                 foreach (var member in (Newtonsoft.Json.Linq.JObject)component.Value)

@@ -337,7 +337,7 @@ public partial class BattleManager : MonoBehaviour
                 }
                 break;
             case UIstateOptions.postBattle:
-                if (Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.Escape))
+                if ((Input.GetMouseButtonDown(0) && !IsButtonInPos(mousePos)) || Input.GetKeyDown(KeyCode.Escape))
                 {
                     SceneManager.LoadScene("GameMenu");
                 }

@@ -132,6 +132,6 @@ public class BattleLogUIElement : MonoBehaviour
 
     public void ClickBattleRecording()
     {
-
+        manager.PlayBattleRecording("" + matchData.recordingIndex);
     }
 }

@@ -2334,9 +2334,9 @@ public class GameMenuManager : MonoBehaviour
                 CustomDebug.Log("Found match recording");
                 matchData = new MatchData(PlayModes.Replay, playerData, 1);
                 matchData.SetMatchRecording(matchRecording, playerData);
+                StartCoroutine(StartBattle());
             }
         }, string.Empty);
-        StartCoroutine(StartBattle());
     }
 
     public void ClickTryConnect()
