@@ -188,10 +188,11 @@ public static class GameHost
                 case "type": Type(w[1], w.Length > 2 ? w[2] : ""); break;
                 case "wait": Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
                 case "screen": output.Write(Screen()); break;
+                case "where": Vector3 at = ScreenPoint(string.Join(" ", w.Skip(1))); output.WriteLine(at.x.ToString("0", CultureInfo.InvariantCulture) + "," + at.y.ToString("0", CultureInfo.InvariantCulture)); break;
                 case "back": Input.SetKey(KeyCode.Escape, true); Frame(); Input.SetKey(KeyCode.Escape, false); Frame(); break;   // the device's back key
                 case "restart": Start(device); break;   // the app closed and opened again; the server keeps its state
                 case "quit": return false;
-                default: output.WriteLine("commands: tap NAME | drag NAME TO | type NAME TEXT | wait SECONDS | screen | back | restart | quit"); break;
+                default: output.WriteLine("commands: tap NAME | drag NAME TO | type NAME TEXT | wait SECONDS | screen | where NAME | back | restart | quit"); break;
             }
         }
         catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
