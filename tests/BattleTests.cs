@@ -9,22 +9,7 @@ public class BattleTests
 {
     static string NewFolder() => Path.Combine(Path.GetTempPath(), "battle-test-" + Guid.NewGuid().ToString("N"));
 
-    // A player past the tutorial and the campaign: a guest logs in once, the server then holds what finishing them stores
-    // (and what edit changes), and the game starts again on the same device.
-    static void StartAsVeteran(Action<PlayFabAccount> edit = null)
-    {
-        string folder = NewFolder();
-        PlayFabServer.Reset();
-        GameHost.Start(folder);
-        GameHost.Wait(20f);
-        PlayFabAccount account = Assert.Single(PlayFabServer.Accounts);
-        account.DisplayName = "Veteran";
-        account.Statistics["Rating"] = 1000;
-        account.ReadOnlyData["TipsData"] = "{\"campaignCompleted\":true,\"firstDeckObtained\":true}";
-        edit?.Invoke(account);
-        GameHost.Start(folder);
-        GameHost.Wait(20f);
-    }
+    static void StartAsVeteran(Action<PlayFabAccount> edit = null) => Players.Returning(NewFolder(), edit);
 
     // From the battle menu: the practice popup, the hard difficulty, play; up to the mulligan (the draws seeded).
     static void StartPracticeMatch(Action<PlayFabAccount> edit = null)

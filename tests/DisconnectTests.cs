@@ -11,20 +11,7 @@ public class DisconnectTests
 {
     static string NewFolder() => Path.Combine(Path.GetTempPath(), "disconnect-test-" + Guid.NewGuid().ToString("N"));
 
-    static PlayFabAccount StartAsVeteran()
-    {
-        string folder = NewFolder();
-        PlayFabServer.Reset();
-        GameHost.Start(folder);
-        GameHost.Wait(20f);
-        PlayFabAccount account = Assert.Single(PlayFabServer.Accounts);
-        account.DisplayName = "Veteran";
-        account.Statistics["Rating"] = 1000;
-        account.ReadOnlyData["TipsData"] = "{\"campaignCompleted\":true,\"firstDeckObtained\":true}";
-        GameHost.Start(folder);
-        GameHost.Wait(20f);
-        return account;
-    }
+    static PlayFabAccount StartAsVeteran() => Players.Returning(NewFolder());
 
     // The matchmaking waits real seconds (VarsGlobal.waitForHumanBeforeAI) for a human: run frames until the Battle scene.
     static void WaitForBattleScene()

@@ -7,21 +7,7 @@ using Xunit;
 
 public class RankedTests
 {
-    // A player past the tutorial and the campaign: a guest logs in once, the server then holds the name, the rating and
-    // the tips that finishing them stores, and the game starts again on the same device.
-    static PlayFabAccount StartAsVeteran(string folder)
-    {
-        PlayFabServer.Reset();
-        GameHost.Start(folder);
-        GameHost.Wait(20f);
-        PlayFabAccount account = Assert.Single(PlayFabServer.Accounts);
-        account.DisplayName = "Veteran";
-        account.Statistics["Rating"] = 1000;
-        account.ReadOnlyData["TipsData"] = "{\"campaignCompleted\":true,\"firstDeckObtained\":true}";
-        GameHost.Start(folder);
-        GameHost.Wait(20f);
-        return account;
-    }
+    static PlayFabAccount StartAsVeteran(string folder) => Players.Returning(folder);
 
     static string NewFolder() => Path.Combine(Path.GetTempPath(), "ranked-test-" + Guid.NewGuid().ToString("N"));
 

@@ -36,16 +36,7 @@ public class ReplayTests
     {
         // A player past the tutorial and the campaign, with the dev tools on (a replay steps on the chat button).
         string folder = Path.Combine(Path.GetTempPath(), "replay-test-" + Guid.NewGuid().ToString("N"));
-        PlayFabServer.Reset();
-        GameHost.Start(folder);
-        GameHost.Wait(20f);
-        PlayFabAccount account = Assert.Single(PlayFabServer.Accounts);
-        account.DisplayName = "Veteran";
-        account.Statistics["Rating"] = 1000;
-        account.ReadOnlyData["TipsData"] = "{\"campaignCompleted\":true,\"firstDeckObtained\":true}";
-        account.ReadOnlyData["ActivateDevTools"] = "true";
-        GameHost.Start(folder);
-        GameHost.Wait(20f);
+        PlayFabAccount account = Players.Returning(folder, a => a.ReadOnlyData["ActivateDevTools"] = "true");
 
         // A ranked match against the bot: keep the hand, play a unit on the player's turn, end it, then concede.
         UnityEngine.Random.InitState(4);

@@ -1,0 +1,27 @@
+using System;
+using System.IO;
+using PlayFab.Internal;
+using Xunit;
+
+// The set-up that the job tests share: a new device, and a player returning to it.
+static class Players
+{
+    public static string NewDevice() => Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+    // A player past the tutorial and the campaign: a guest logs in once on the device, the server then holds what
+    // finishing them stores (and what edit changes), and the game starts again on the same device.
+    public static PlayFabAccount Returning(string device, Action<PlayFabAccount> edit = null)
+    {
+        PlayFabServer.Reset();
+        GameHost.Start(device);
+        GameHost.Wait(20f);
+        PlayFabAccount account = Assert.Single(PlayFabServer.Accounts);
+        account.DisplayName = "Veteran";
+        account.Statistics["Rating"] = 1000;
+        account.ReadOnlyData["TipsData"] = "{\"campaignCompleted\":true,\"firstDeckObtained\":true}";
+        edit?.Invoke(account);
+        GameHost.Start(device);
+        GameHost.Wait(20f);
+        return account;
+    }
+}
