@@ -118,7 +118,7 @@ public class DeckTests
         GameHost.Tap("armyButtons1");            // the World Eaters tab: the cards the player owns of that army
         GameHost.Wait(1f);
         screen = Screen;
-        Assert.Contains("menuTitle: \"MainMenu/Collection/ArmyName/WorldEaters\"", screen);
+        Assert.Contains("menuTitle: \"" + I2.Loc.LocalizationManager.GetTranslation("MainMenu/Collection/ArmyName/WorldEaters") + "\"", screen);
         Assert.Contains("nameText: \"Berzerker\"", screen);
         Assert.DoesNotContain("nameText: \"Legionary\"", screen);
         Assert.Equal(3, Count("albumCardPrefab(Clone)"));
@@ -170,7 +170,7 @@ public class DeckTests
         GameHost.Wait(1f);
         GameHost.Tap("deckListManager");                   // select this warlord
         GameHost.Wait(1f);
-        Assert.Contains("cardNameText: \"MenuDeck/HUD/Warlord: Khârn\"", Screen);
+        Assert.Contains("cardNameText: \"" + I2.Loc.LocalizationManager.GetTranslation("MenuDeck/HUD/Warlord") + ": Khârn\"", Screen);
         GameHost.Tap("AllDecksButton");                    // an empty deck can't be saved: the popup asks to complete it
         GameHost.Wait(1f);
         Assert.Contains("popupText: \"" + I2.Loc.LocalizationManager.GetTranslation("MenuDeck/HUD/UnfinishedDeck") + "\"", Screen);

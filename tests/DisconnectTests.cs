@@ -13,13 +13,6 @@ public class DisconnectTests
 
     static PlayFabAccount StartAsVeteran() => Players.Returning(NewFolder());
 
-    // The matchmaking waits real seconds (VarsGlobal.waitForHumanBeforeAI) for a human: run frames until the Battle scene.
-    static void WaitForBattleScene()
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (GameObject.Find("BattleManager") == null && clock.Elapsed.TotalSeconds < 30) GameHost.Wait(0.5f);
-    }
-
     [Fact]
     public void LosingTheConnectionCallsTheSearchOffAndABotBattleOutlivesIt()
     {
@@ -41,7 +34,7 @@ public class DisconnectTests
         // Searching again finds the bot; in its battle the connection drops again: the bot is local, the battle goes on,
         // and the conceded match's result reaches the server.
         GameHost.Tap("battleMenuPrefab(Clone)/battleButton");
-        WaitForBattleScene();
+        Players.WaitForBattleScene();
         Assert.Equal(MatchType.RankedBot, GameMenuManager.matchData.matchType);
         GameHost.Wait(10f);
         GameHost.Tap("mulliganButton");

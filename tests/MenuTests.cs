@@ -224,15 +224,15 @@ public class MenuTests
         Assert.Equal("1200<sprite name=Trophies>", Shown("profilePopup(Clone)/rating"));
         // An achievement's card: its name and the three ranks' descriptions.
         GameHost.Tap("achievmentImages1");
-        Assert.Matches("^Achievements/.+/name$", Shown("profilePopup(Clone)/achName"));
-        Assert.EndsWith("/desc_2", Shown("profilePopup(Clone)/achDesc2"));
+        Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("Achievements/WinRank/name"), Shown("profilePopup(Clone)/achName"));
+        Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("Achievements/WinRank/desc_2"), Shown("profilePopup(Clone)/achDesc2"));
 
         GameHost.Tap("editBadge");
         GameHost.Wait(1f);
         GameHost.Tap("badgeElementPrefab(Clone)/badgeButtons0");
         GameHost.Tap("warcryElementPrefab(Clone)/warcryButton");
         GameHost.Wait(1f);
-        Assert.Equal("Chat_Messages/warcry-Warcry_Glory", Shown("profilePopup(Clone)/warcryText"));
+        Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("Chat_Messages/warcry-Warcry_Glory"), Shown("profilePopup(Clone)/warcryText"));
         // The starter deck carries the old badge; the player links the new badge and war cry to the deck.
         Assert.Equal("No", Shown("editBadgeObjects/linkButton/toggleText"));
         GameHost.Tap("editBadgeObjects/linkButton");
@@ -285,7 +285,7 @@ public class MenuTests
 
         GameHost.Tap("eventsButton");
         GameHost.Wait(2f);
-        Assert.Equal("Event_Description/Event/Arena1", Shown("eventNameLocText"));
+        Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("Event_Description/Event/Arena1"), Shown("eventNameLocText"));
         Assert.Matches("^[0-9]+d [0-9]+h$", Shown("eventInfoUI/timeleftText"));
 
         GameHost.Tap("leaderboardButtonHolder");
@@ -314,7 +314,7 @@ public class MenuTests
         Assert.Equal(7, me.Currencies["C3"]);
         Assert.Equal("{}", me.ReadOnlyData["ActiveEvent"]);
         // The next event is shown, ready to enter.
-        Assert.Equal("Event_Description/Event/Arena1", Shown("eventNameLocText"));
+        Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("Event_Description/Event/Arena1"), Shown("eventNameLocText"));
     }
 
     [Fact]
@@ -342,7 +342,7 @@ public class MenuTests
         GameHost.Tap("okButton");
         GameHost.Wait(2f);
         Assert.Equal("{}", me.ReadOnlyData["ActiveEvent"]);
-        Assert.Equal("Event_Description/Event/Arena1", Shown("eventNameLocText"));
+        Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("Event_Description/Event/Arena1"), Shown("eventNameLocText"));
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using PlayFab.Internal;
 using Xunit;
@@ -23,5 +24,14 @@ static class Players
         GameHost.Start(device);
         GameHost.Wait(20f);
         return account;
+    }
+
+    // The matchmaking waits real seconds (VarsGlobal.waitForHumanBeforeAI) for a human: run frames until the Battle scene,
+    // then let the battle set itself up.
+    public static void WaitForBattleScene()
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (UnityEngine.GameObject.Find("BattleManager") == null && clock.Elapsed.TotalSeconds < 30) GameHost.Wait(0.5f);
+        GameHost.Wait(2f);
     }
 }

@@ -11,13 +11,6 @@ public class RankedTests
 
     static string NewFolder() => Path.Combine(Path.GetTempPath(), "ranked-test-" + Guid.NewGuid().ToString("N"));
 
-    // The matchmaking waits real seconds (VarsGlobal.waitForHumanBeforeAI) for a human: run frames until the Battle scene.
-    static void WaitForBattleScene()
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (GameObject.Find("BattleManager") == null && clock.Elapsed.TotalSeconds < 30) GameHost.Wait(0.5f);
-    }
-
     [Fact]
     public void RankedSearchFindsNoHumanAndStartsABotBattle()
     {
@@ -25,7 +18,7 @@ public class RankedTests
         Assert.Contains("eloText: \"1000\"", GameHost.Screen());
 
         GameHost.Tap("battleMenuPrefab(Clone)/battleButton");
-        WaitForBattleScene();
+        Players.WaitForBattleScene();
 
         Assert.NotNull(GameObject.Find("BattleManager"));
         Assert.Equal(MatchType.RankedBot, GameMenuManager.matchData.matchType);
@@ -39,7 +32,7 @@ public class RankedTests
         string folder = NewFolder();
         PlayFabAccount account = StartAsVeteran(folder);
         GameHost.Tap("battleMenuPrefab(Clone)/battleButton");
-        WaitForBattleScene();
+        Players.WaitForBattleScene();
         Assert.True(account.ReadOnlyData.ContainsKey("LastOpponentInfo"));
 
         // The game is closed during the battle and started again.

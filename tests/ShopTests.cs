@@ -64,7 +64,7 @@ public class ShopTests
         Assert.Contains("100 <sprite name=Gold>", GameHost.Screen());
 
         string[] titles = { "Crates", "Special offers", "Daily cards", "Cosmetics", "Coins", "Tickets", "Coupon" };
-        string[] shown = { "Basic crate", "Crate bundle", "Berzerker", "Badge_Skull", "Bag of coins", "Pack of tickets", "couponInput" };
+        string[] shown = { "Basic crate", "Crate bundle", "Berzerker", I2.Loc.LocalizationManager.GetTranslation("Cosmetic_Name/Badge_Skull"), "Bag of coins", "Pack of tickets", "couponInput" };
         for (int tab = 0; tab < titles.Length; tab++)
         {
             GameHost.Tap("tabButtons" + tab);
@@ -143,7 +143,7 @@ public class ShopTests
         Assert.Contains("priceText: \"Open\"", GameHost.Screen());
         GameHost.Tap("buttonNormal");
         GameHost.Wait(2f);
-        Assert.Contains("SOH_Legionary", GameHost.Screen());
+        Assert.Contains("\"" + I2.Loc.LocalizationManager.GetTranslation("Card_FullName/SOH_Legionary") + "\"", GameHost.Screen());
         GameHost.Tap("crateSpritesHolder");
         GameHost.Wait(2f);
         GameHost.Tap("crateSpritesHolder");
@@ -211,13 +211,13 @@ public class ShopTests
     public void TheLevelUpCrateThenTheAchievementCrate()
     {
         PlayFabAccount account = StartVeteran(a => a.Statistics["Xp"] = 150);
-        Assert.Contains("mainTextLoc: \"MainMenu/General/LevelReward\"", GameHost.Screen());
+        Assert.Contains("mainTextLoc: \"" + I2.Loc.LocalizationManager.GetTranslation("MainMenu/General/LevelReward") + "\"", GameHost.Screen());
         OpenCrate("assortedCrate");
         Assert.Equal(1, Uses(account, "WE_Centurion"));
         Assert.Contains("\"currentLevel\":2", account.ReadOnlyData["LevelData"]);
 
         // the finished campaign's achievement is next
-        Assert.Contains("subTextLoc: \"Achievements/Campaign/name\"", GameHost.Screen());
+        Assert.Contains("subTextLoc: \"" + I2.Loc.LocalizationManager.GetTranslation("Achievements/Campaign/name") + "\"", GameHost.Screen());
         OpenCrate("assortedCrate");
         Assert.Equal(1, Uses(account, "WE_Rampager"));
         Assert.Contains("{\"id\":\"Campaign\",\"rank\":1}", account.ReadOnlyData["AchievementsData"]);
@@ -232,12 +232,12 @@ public class ShopTests
             a.ReadOnlyData["AchievementsData"] = "[{\"id\":\"Campaign\",\"rank\":3}]";
             a.ReadOnlyData["UserPromotions"] = "{\"promotionsData\":[{\"promotionId\":\"spring\",\"redeemed\":false}]}";
         });
-        Assert.Contains("mainTextLoc: \"MainMenu/Season/SeasonPrize\"", GameHost.Screen());
+        Assert.Contains("mainTextLoc: \"" + I2.Loc.LocalizationManager.GetTranslation("MainMenu/Season/SeasonPrize") + "\"", GameHost.Screen());
         OpenCrate("assortedCrate");
         Assert.Equal(1, Uses(account, "WE_Destroyer"));
         Assert.Contains("\"LastSeasonPrize\":1", account.ReadOnlyData["PlayerSeason"]);
 
-        Assert.Contains("mainTextLoc: \"MainMenu/Promo/PromoTitle-spring\"", GameHost.Screen());
+        Assert.Contains("mainTextLoc: \"" + I2.Loc.LocalizationManager.GetTranslation("MainMenu/Promo/PromoTitle-spring") + "\"", GameHost.Screen());
         OpenCrate("assortedCrate");
         Assert.Contains(account.Inventory, i => i.ItemId == "Cardback_Red");
         Assert.Contains("\"redeemed\":true", account.ReadOnlyData["UserPromotions"]);

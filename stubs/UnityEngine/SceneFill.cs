@@ -27,7 +27,7 @@ namespace UnityEngine
     //    under a group child when DataFolder/layout.json names one ({"DeclaringType.field": "group"}).
     // data/fields.json {"DeclaringType.field": {"ComponentType": {"member": value}}}: the object made for that field (child, list
     //    item or prefab) carries those components with those members set; a string for a GameObject / Transform / component
-    //    member names the nearest ancestor of that name, else the scene root of that name. For a list field, an array of
+    //    member names the nearest ancestor of that name, else the scene root of that name, else the object's child of that name. For a list field, an array of
     //    those: one new item each (named field0, field1...). {"GameObject": {"active": false}} makes the object start hidden. "DeclaringType.field/child" adds a child that no field holds.
     // Each new object whose components take touch messages gets a small BoxCollider2D on a spot of its own, so a tap reaches it.
     // New objects have their own fields filled, down to MaxDepth levels.
@@ -316,12 +316,14 @@ namespace UnityEngine
             }
         }
 
-        // The nearest ancestor of that name, else the scene root of that name: the object, or its component of the type.
+        // The nearest ancestor of that name, else the scene root of that name, else the object's own child of that name:
+        // the object, or its component of the type.
         static object Named(GameObject from, string name, Type type)
         {
             Transform t = from.transform;
             while (t != null && t.name != name) t = t.parent;
-            GameObject go = t != null ? t.gameObject : EngineLoop.objects.FirstOrDefault(o => !o.destroyed && o.transform.parent == null && o.name == name);
+            GameObject go = t != null ? t.gameObject : EngineLoop.objects.FirstOrDefault(o => !o.destroyed && o.transform.parent == null && o.name == name)
+                ?? ChildNamed(from.transform, name)?.gameObject;
             if (go == null || type == typeof(GameObject)) return go;
             return typeof(Transform).IsAssignableFrom(type) ? go.transform : (object)go.Find(type);
         }
