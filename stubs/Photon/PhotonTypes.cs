@@ -56,7 +56,6 @@ public class AuthenticationValues
 
 public enum DisconnectCause
 {
-    ExceptionOnConnect = 1023
 }
 
 public class ServerSettings

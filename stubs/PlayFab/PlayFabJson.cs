@@ -56,12 +56,6 @@ namespace PlayFab.Json
             return token is JValue v ? v.Value : null;
         }
 
-        // Anything (model, anonymous object, JsonObject) -> JsonObject / JsonArray / primitive.
-        internal static object ToJson(object value)
-        {
-            return value == null ? null : FromToken(JToken.FromObject(value, JsonSerializer.Create(Settings)));
-        }
-
         // Reads `object`, JsonObject and JsonArray members as SimpleJson does.
         private class SimpleJsonConverter : JsonConverter
         {

@@ -91,15 +91,13 @@ namespace PlayFab.ClientModels
     public class LoginResult
     {
         public string PlayFabId;
-        public string SessionTicket;
         public bool NewlyCreated;
-        public DateTime? LastLoginTime;
         public GetPlayerCombinedInfoResultPayload InfoResultPayload;
     }
 
     public class LoginWithAndroidDeviceIDRequest
     {
-        public string TitleId, AndroidDeviceId, AndroidDevice, OS;
+        public string TitleId, AndroidDeviceId;
         public bool? CreateAccount;
         public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
     }
@@ -118,7 +116,7 @@ namespace PlayFab.ClientModels
     }
 
     public class AddUsernamePasswordRequest { public string Username, Email, Password; }
-    public class AddUsernamePasswordResult { public string Username; }
+    public class AddUsernamePasswordResult { }
     public class UpdateUserTitleDisplayNameRequest { public string DisplayName; }
     public class UpdateUserTitleDisplayNameResult { public string DisplayName; }
     public class LinkGoogleAccountRequest { public string ServerAuthCode; public bool? ForceLink; }
@@ -146,7 +144,6 @@ namespace PlayFab.ClientModels
     public class PlayerProfileViewConstraints { public bool ShowDisplayName, ShowTags, ShowLastLogin; }
     public class PlayerProfileModel
     {
-        public string PlayerId, DisplayName;
         public DateTime? LastLogin;
         public List<TagModel> Tags;
     }
@@ -168,7 +165,6 @@ namespace PlayFab.ClientModels
     public class GetUserInventoryRequest { }
     public class GetUserInventoryResult
     {
-        public List<ItemInstance> Inventory;
         public Dictionary<string, int> VirtualCurrency;
     }
 

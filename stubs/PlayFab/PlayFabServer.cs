@@ -11,7 +11,6 @@ namespace PlayFab.Internal
     public class PlayFabAccount
     {
         public string PlayFabId, AndroidDeviceId, GoogleId, Email, Password, Username, DisplayName;
-        public DateTime Created;
         public DateTime? LastLogin;
         public Dictionary<string, string> UserData = new Dictionary<string, string>();
         public Dictionary<string, string> ReadOnlyData = new Dictionary<string, string>();
@@ -23,7 +22,7 @@ namespace PlayFab.Internal
 
     public class CatalogItem
     {
-        public string ItemId, ItemClass, DisplayName;
+        public string ItemId, ItemClass;
         public Dictionary<string, uint> VirtualCurrencyPrices = new Dictionary<string, uint>();
         public int? UsageCount;          // consumable: uses granted per item (stacks on one instance)
         public int Rarity;               // a card's rarity: its index in the title data's cardSellValue
@@ -112,7 +111,7 @@ namespace PlayFab.Internal
 
         public static PlayFabAccount CreateAccount()
         {
-            var account = new PlayFabAccount { PlayFabId = NewId(), Created = Now() };
+            var account = new PlayFabAccount { PlayFabId = NewId() };
             foreach (var c in CatalogData.VirtualCurrencies) account.Currencies[c.Key] = c.Value;
             Accounts.Add(account);
             return account;
@@ -128,7 +127,7 @@ namespace PlayFab.Internal
 
         public static LoginResult LogIn(PlayFabAccount account, bool created, GetPlayerCombinedInfoRequestParams info)
         {
-            var result = new LoginResult { PlayFabId = account.PlayFabId, SessionTicket = account.PlayFabId + "-" + NewId(), NewlyCreated = created, LastLoginTime = account.LastLogin };
+            var result = new LoginResult { PlayFabId = account.PlayFabId, NewlyCreated = created };
             account.LastLogin = Now();
             Current = account;
             result.InfoResultPayload = info == null ? null : Payload(account, info);
@@ -171,8 +170,6 @@ namespace PlayFab.Internal
             show = show ?? new PlayerProfileViewConstraints();
             return new PlayerProfileModel
             {
-                PlayerId = a.PlayFabId,
-                DisplayName = show.ShowDisplayName ? a.DisplayName : null,
                 LastLogin = show.ShowLastLogin ? a.LastLogin : null,
                 Tags = show.ShowTags ? a.Tags.Select(t => new TagModel { TagValue = "title." + PlayFabSettings.TitleId + "." + t }).ToList() : null
             };

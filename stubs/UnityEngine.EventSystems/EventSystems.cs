@@ -20,10 +20,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public PointerEventData(EventSystem eventSystem)
-        {
-        }
-
         public bool dragging { get; set; }
     }
 
@@ -46,12 +42,10 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        // Stand-in only: whether the simulated pointer is over a UI object (set by the host or a test).
-        public bool pointerOverGameObject;
-
+        // Stand-in: the simulated pointer is never over a UI object.
         public bool IsPointerOverGameObject()
         {
-            return pointerOverGameObject;
+            return false;
         }
     }
 }

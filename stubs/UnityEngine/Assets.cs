@@ -40,9 +40,7 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
-        // Stand-in only: the last file name asked for (no file is written).
-        public static string LastScreenshotPath;
-
-        public static void CaptureScreenshot(string filename) { LastScreenshotPath = filename; }
+        // Stand-in: no file is written.
+        public static void CaptureScreenshot(string filename) { }
     }
 }

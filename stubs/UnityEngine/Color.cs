@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Color and Color32 (engine value types; not the real Unity code).
-using System;
 
 namespace UnityEngine
 {
@@ -21,15 +20,6 @@ namespace UnityEngine
 
     public struct Color32
     {
-        public byte r;
-        public byte g;
-        public byte b;
-        public byte a;
-
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-        static byte ToByte(float f) => (byte)Math.Round(Math.Clamp(f, 0f, 1f) * 255f);
-
-        public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+        public static implicit operator Color32(Color c) => new Color32();
     }
 }

@@ -44,9 +44,6 @@ namespace UnityEngine
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(values, Formatting.Indented));
         }
 
-        public static string GetString(string key) => Values.TryGetValue(key, out object v) && v is string s ? s : "";
-        public static void SetString(string key, string value) => Set(key, value);
-        public static int GetInt(string key) => Values.TryGetValue(key, out object v) && (v is long || v is int) ? Convert.ToInt32(v) : 0;
         public static void SetInt(string key, int value) => Set(key, value);
     }
 }
