@@ -50,10 +50,7 @@ public class BattleTests
         Assert.Contains("nameInBattle: \"Veteran\"", GameHost.Screen());
 
         // Concede from the battle settings; the door shows the defeat, a tap goes back to the menu.
-        GameHost.Tap("settingsButton");
-        GameHost.Wait(1f);
-        GameHost.Tap("settingsNormalButtons");
-        GameHost.Wait(15f);
+        Players.Concede();
         Assert.Contains("mainText: \"Defeat\"", GameHost.Screen());
         GameHost.Tap("10,10");
         GameHost.Wait(10f);
@@ -122,10 +119,7 @@ public class BattleTests
         Assert.True(attacked);
         Assert.True(refused);
 
-        GameHost.Tap("settingsButton");
-        GameHost.Wait(1f);
-        GameHost.Tap("settingsNormalButtons");
-        GameHost.Wait(15f);
+        Players.Concede();
         Assert.Contains("mainText: \"Defeat\"", GameHost.Screen());
     }
 
@@ -257,10 +251,7 @@ public class BattleTests
         Assert.DoesNotContain("Blood for the Blood God!", GameHost.Screen());
 
         // Concede; at the result door the share button takes the tap, and the game (whose sharing is empty) stays there.
-        GameHost.Tap("settingsButton");
-        GameHost.Wait(1f);
-        GameHost.Tap("settingsNormalButtons");
-        GameHost.Wait(15f);
+        Players.Concede();
         GameHost.Tap("shareButton");
         GameHost.Wait(2f);
         Assert.Contains("mainText: \"Defeat\"", GameHost.Screen());

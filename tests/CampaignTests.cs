@@ -76,10 +76,7 @@ public class CampaignTests
         // Stage 2: conceded; the stage stays to be won.
         PlayStage();
         Assert.Contains("nameInBattle: \"Renegade Champion\"", GameHost.Screen());
-        GameHost.Tap("settingsButton");
-        GameHost.Wait(1f);
-        GameHost.Tap("settingsNormalButtons");
-        GameHost.Wait(15f);
+        Players.Concede();
         Assert.Contains("mainText: \"Defeat\"", GameHost.Screen());
         GameHost.Tap("10,10");
         GameHost.Wait(10f);

@@ -43,10 +43,7 @@ public class DisconnectTests
         GameHost.Wait(3f);
         Assert.False(PhotonNetwork.connected);
         Assert.Equal(BattleStage.MatchProper, GameObject.Find("BattleManager").GetComponent<BattleManager>().battleStage);
-        GameHost.Tap("settingsButton");
-        GameHost.Wait(1f);
-        GameHost.Tap("settingsNormalButtons");
-        GameHost.Wait(15f);
+        Players.Concede();
         Assert.Contains("mainText: \"Defeat\"", GameHost.Screen());
         Assert.False(account.ReadOnlyData.ContainsKey("LastOpponentInfo"));
     }

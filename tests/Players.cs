@@ -34,4 +34,13 @@ static class Players
         while (UnityEngine.GameObject.Find("BattleManager") == null && clock.Elapsed.TotalSeconds < 30) GameHost.Wait(0.5f);
         GameHost.Wait(2f);
     }
+
+    // Concede from the battle settings, up to the result door.
+    public static void Concede()
+    {
+        GameHost.Tap("settingsButton");
+        GameHost.Wait(1f);
+        GameHost.Tap("settingsNormalButtons");
+        GameHost.Wait(15f);
+    }
 }

@@ -54,10 +54,7 @@ public class ReplayTests
         GameHost.Wait(1f);
         WaitForPlayerTurn();
         string recordedBoard = Board();
-        GameHost.Tap("settingsButton");
-        GameHost.Wait(1f);
-        GameHost.Tap("settingsNormalButtons");
-        GameHost.Wait(15f);
+        Players.Concede();
         GameHost.Tap("10,10");
         GameHost.Wait(10f);
 
@@ -90,10 +87,7 @@ public class ReplayTests
         Assert.Equal(recordedBoard, Board());
 
         // The player leaves the replay; it is not logged as a match of its own.
-        GameHost.Tap("settingsButton");
-        GameHost.Wait(1f);
-        GameHost.Tap("settingsNormalButtons");
-        GameHost.Wait(15f);
+        Players.Concede();
         GameHost.Tap("10,10");
         GameHost.Wait(10f);
         Assert.Null(GameObject.Find("BattleManager"));
