@@ -202,20 +202,23 @@ public static class GameHost
         return true;
     }
 
-    // dotnet run --project host [--log] [--save FOLDER] [COMMAND-FILE]
+    // dotnet run --project host [--log] [--save FOLDER] [--server FOLDER] [COMMAND-FILE]
     public static void Main(string[] args)
     {
-        string save = Path.Combine(Path.GetTempPath(), "cardgame-host");
+        string save = Path.Combine(Path.GetTempPath(), "cardgame-host"), server = Path.Combine(Path.GetTempPath(), "cardgame-server");
         TextReader input = Console.In;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--log") showLog = true;
             else if (args[i] == "--save") save = args[++i];
+            else if (args[i] == "--server") server = args[++i];
             else input = File.OpenText(args[i]);
         }
+        ServerFolder.Use(server);
         Start(save);
         Frame();
         string line;
-        while ((line = input.ReadLine()) != null && Command(line, Console.Out)) { }
+        while (!Application.QuitRequested && (line = input.ReadLine()) != null && Command(line, Console.Out)) { }
+        if (Application.QuitRequested) EngineLoop.Quit();   // the game quit: the player ends
     }
 }

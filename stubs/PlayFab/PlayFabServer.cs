@@ -1,4 +1,5 @@
-// Stand-in only (no PlayFab counterpart): the game's PlayFab title as an in-process server, with its state in memory.
+// Stand-in only (no PlayFab counterpart): the game's PlayFab title as an in-process server, with its state in memory
+// (the host may keep it in a folder: BeforeRequest and AfterRequest).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,26 +34,44 @@ namespace PlayFab.Internal
     class CatalogFile { public Dictionary<string, int> VirtualCurrencies; public List<CatalogItem> Items; }
     class NewsFile { public string NewsId, Title; public object Body; }
 
+    // What the server keeps: accounts, guilds, recordings, used receipts, the id counter and the title data.
+    public class PlayFabState
+    {
+        public List<PlayFabAccount> Accounts = new List<PlayFabAccount>();
+        public Dictionary<string, string> Guilds = new Dictionary<string, string>();  // shared group data by guild id (JSON)
+        public Dictionary<string, string> Recordings = new Dictionary<string, string>();
+        public HashSet<string> UsedReceipts = new HashSet<string>();
+        public Dictionary<string, string> TitleData;    // from <DataFolder>/playfab/title-data.json the first time
+        public int NextId;
+    }
+
     // The server: accounts and each player's state, plus the title's data read from <DataFolder>/playfab/.
     public static class PlayFabServer
     {
-        public static List<PlayFabAccount> Accounts = new List<PlayFabAccount>();
-        public static PlayFabAccount Current;                       // the account this client is logged in as
+        static PlayFabState state = new PlayFabState();
+        public static PlayFabAccount Current;                       // the account this client is logged in as (the device's)
         public static Func<DateTime> Now = () => DateTime.UtcNow;   // server clock, replaceable by tests
-        public static Dictionary<string, string> Guilds = new Dictionary<string, string>();  // shared group data by guild id (JSON)
-        public static Dictionary<string, string> Recordings = new Dictionary<string, string>();
-        public static HashSet<string> UsedReceipts = new HashSet<string>();
+        public static Action BeforeRequest, AfterRequest;           // the host's: read the state if it changed, write it
 
-        static Dictionary<string, string> titleData;
+        // Replaced as a whole when the host reads it; the client stays logged in as the same player.
+        public static PlayFabState State
+        {
+            get { return state; }
+            set { state = value; if (Current != null) Current = Find(a => a.PlayFabId == Current.PlayFabId); }
+        }
+
+        public static List<PlayFabAccount> Accounts { get { return state.Accounts; } }
+        public static Dictionary<string, string> Guilds { get { return state.Guilds; } }
+        public static Dictionary<string, string> Recordings { get { return state.Recordings; } }
+        public static HashSet<string> UsedReceipts { get { return state.UsedReceipts; } }
+
         static CatalogFile catalog;
         static Dictionary<string, GetStoreItemsResult> stores;
         static List<NewsFile> news;
-        static int nextId;
 
         public static void Reset()
         {
-            Accounts.Clear(); Guilds.Clear(); Recordings.Clear(); UsedReceipts.Clear();
-            Current = null; titleData = null; catalog = null; stores = null; news = null; nextId = 0;
+            Current = null; state = new PlayFabState(); catalog = null; stores = null; news = null;
         }
 
         static T Load<T>(string file) where T : class
@@ -67,10 +86,10 @@ namespace PlayFab.Internal
         {
             get
             {
-                if (titleData == null)
-                    titleData = (Load<Dictionary<string, object>>("title-data.json") ?? new Dictionary<string, object>())
+                if (state.TitleData == null)
+                    state.TitleData = (Load<Dictionary<string, object>>("title-data.json") ?? new Dictionary<string, object>())
                         .ToDictionary(p => p.Key, p => AsText(p.Value));
-                return titleData;
+                return state.TitleData;
             }
         }
 
@@ -103,7 +122,7 @@ namespace PlayFab.Internal
 
         public static CatalogItem FindItem(string itemId) { return Catalog.Find(c => c.ItemId == itemId); }
 
-        public static string NewId() { return (++nextId).ToString("X16"); }
+        public static string NewId() { return (++state.NextId).ToString("X16"); }
 
         public static long NowMillis() { return new DateTimeOffset(Now()).ToUnixTimeMilliseconds(); }
 

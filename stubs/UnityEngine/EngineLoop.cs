@@ -429,6 +429,12 @@ namespace UnityEngine
             }
         }
 
+        // The player ending after Application.Quit: OnApplicationQuit to each behaviour.
+        public static void Quit()
+        {
+            foreach (MonoBehaviour mb in Ordered()) Messages.Send(mb, "OnApplicationQuit");
+        }
+
         public static void Reset()
         {
             foreach (WeakReference<Object> w in Object.all)
