@@ -429,10 +429,11 @@ namespace UnityEngine
             }
         }
 
-        // The player ending after Application.Quit: OnApplicationQuit to each behaviour.
+        // The player ending after Application.Quit: OnApplicationQuit to each active behaviour.
         public static void Quit()
         {
-            foreach (MonoBehaviour mb in Ordered()) Messages.Send(mb, "OnApplicationQuit");
+            foreach (MonoBehaviour mb in Ordered())
+                if (mb.isActiveAndEnabled) Messages.Send(mb, "OnApplicationQuit");
         }
 
         public static void Reset()
