@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Mailchimp.Internal;
+using Newtonsoft.Json.Linq;
 using PlayFab.Internal;
 using Xunit;
 
@@ -150,18 +152,22 @@ public class AccountTests : IDisposable
     }
 
     [Fact]
-    public void NewsletterSubscriptionFailsWithoutNetwork()
+    public void NewsletterSubscribesTheAddressOnce()
     {
+        MailchimpServer.Lists.Clear();
         PlayFabAccount me = StartPastTutorial("Alice", "alice@example.com");
 
         string screen = Do("tap settingsButton", "wait 1", "tap newsletterButton", "wait 1");
         Assert.Contains("messageText: \"Subscribe to the newsletter?\"", screen);
         screen = Do("tap confirmationPopup", "wait 1");
-
-        // The list's web address cannot be reached here: the player is not marked as subscribed.
         Assert.DoesNotContain("Subscribe to the newsletter?", screen);
-        Assert.False(PlayerDataManager.singletonManager.tipsData.suscribedGameFlag);
-        Assert.DoesNotContain("\"suscribedGameFlag\":true", me.UserData.GetValueOrDefault("TipsData", ""));
+        Assert.Contains("\"suscribedGameFlag\":true", me.UserData.GetValueOrDefault("TipsData", ""));
+
+        // A second subscription of the same address is refused: the list keeps the one member.
+        Do("tap settingsButton", "wait 1", "tap newsletterButton", "wait 1", "tap confirmationPopup", "wait 1");
+        JObject member = Assert.Single(Assert.Single(MailchimpServer.Lists.Values));
+        Assert.Equal("alice@example.com", (string)member["email_address"]);
+        Assert.Equal("Alice", (string)member["merge_fields"]["FNAME"]);
     }
 
     [Fact]

@@ -1,4 +1,6 @@
-// Stand-in for Unity's UnityEngine.Networking (UnityWebRequest for asset bundles and posts; there is no CDN here, so every request ends with a network error; not the real Unity code).
+// Stand-in for Unity's UnityEngine.Networking (UnityWebRequest for asset bundles and posts; there is no CDN here, so every request ends with a network error, except the newsletter list's, which the list server's replacement answers; not the real Unity code).
+using System;
+using Mailchimp.Internal;
 using UnityEngine;
 
 namespace UnityEngine.Networking
@@ -9,9 +11,11 @@ namespace UnityEngine.Networking
 
         public string error { get; private set; }
 
+        private string uri, postData;
+
         public static UnityWebRequest Post(string uri, string postData)
         {
-            return new UnityWebRequest();
+            return new UnityWebRequest { uri = uri, postData = postData };
         }
 
         public void SetRequestHeader(string name, string value)
@@ -20,6 +24,12 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
+            if (uri != null && new Uri(uri).Host == MailchimpServer.Host)
+            {
+                // An HTTP error status is not a network error; Unity names it by its status line.
+                if (MailchimpServer.Post(new Uri(uri).AbsolutePath, postData) == 400) error = "HTTP/1.1 400 Bad Request";
+                return new UnityWebRequestAsyncOperation();
+            }
             isNetworkError = true;
             error = "Cannot resolve destination host";
             return new UnityWebRequestAsyncOperation();
@@ -28,7 +38,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation
     {
-        // The request has already failed when it is sent.
+        // The request has already been answered when it is sent.
         public bool isDone { get { return true; } }
 
         public float progress { get { return 1f; } }
