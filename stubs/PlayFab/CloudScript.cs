@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Firebase.Internal;
 using Newtonsoft.Json.Linq;
 using PlayFab.ClientModels;
 using PlayFab.Json;
@@ -33,7 +34,17 @@ namespace PlayFab.Internal
             // Guilds: shared group data {membersData:{members:[...]}, clanData:{...}} by guild id; the player's GuildData {guildName, guildID}.
             public string GuildId { get { return (string)Obj("GuildData")["guildID"]; } }
             public JObject Guild(string id) { string s; return id != null && PlayFabServer.Guilds.TryGetValue(id, out s) ? JObject.Parse(s) : null; }
-            public void SaveGuild(string id, JObject g) { PlayFabServer.Guilds[id] = g.ToString(Newtonsoft.Json.Formatting.None); Publish(id, g); }
+            public void SaveGuild(string id, JObject g) { PlayFabServer.Guilds[id] = g.ToString(Newtonsoft.Json.Formatting.None); Publish(id, g); PublishToFirebase(id, g); }
+            // The guild's record in the Firebase database, where the client searches guilds by name.
+            static void PublishToFirebase(string id, JObject g)
+            {
+                var d = g["clanData"];
+                FirebaseServer.Set("guilds/" + id, JObject.FromObject(new
+                {
+                    id, associateId = (string)d["associatedId"], name = (string)d["name"], description = (string)d["description"], badge = (int?)d["badgeId"] ?? 0,
+                    region = (int?)d["region"] ?? 0, access = (int?)d["accesibility"] ?? 0, titleId = PlayFabSettings.TitleId
+                }));
+            }
             // A guild's leaderboard entry lives on its leader's account (clanData.associatedId): GuildId/GuildDesc tags, ClanSpots[region] (spots left, 0 when closed), ClanRating.
             static void Publish(string id, JObject g)
             {
@@ -346,7 +357,13 @@ namespace PlayFab.Internal
                 c.Me.Statistics["Rating"] = Math.Max(c.Stat("Rating"), 30);
                 c.Me.Statistics["Xp"] = Math.Max(c.Stat("Xp"), 90);
             },
-            ["onRecordFactionPoints"] = Nothing,
+            // a won event match: a point for the player's faction in the event's faction values (Firebase)
+            ["onRecordFactionPoints"] = c =>
+            {
+                var e = c.Obj("ActiveEvent");
+                string path = "factions/" + e["TimedEventID"] + "/" + ((int?)e["Faction"] ?? 0);
+                FirebaseServer.Set(path, ((int?)FirebaseServer.Get(path) ?? 0) + 1);
+            },
             ["saveMatchRecording"] = c =>
             {
                 if (c.Str("recordName") != null && c.Arg("battleRecord") != null)
@@ -452,7 +469,8 @@ namespace PlayFab.Internal
                 messages.Add(JObject.FromObject(new { origin = 1, id = PlayFabServer.NewId(), titleEN = c.Str("Title"), messageEN = c.Str("MessageContainer"), createdDate = now, expireDate = now + 7L * 24 * 3600 * 1000 }));
                 g["clanData"]["lodgeMessages"] = messages;
             }),
-            ["onChatMessageSend"] = Nothing,
+            // the client records each line it said in a channel: kept in the Firebase database as the channel's history
+            ["onChatMessageSend"] = c => FirebaseServer.Set("chat/" + c.Str("Id") + "/" + PlayFabServer.NewId(), JToken.Parse(c.Str("Message"))),
 
             // other players
             ["onBlockPlayer"] = c =>

@@ -53,6 +53,7 @@ namespace PlayFab.Internal
         {
             Accounts.Clear(); Guilds.Clear(); Recordings.Clear(); UsedReceipts.Clear();
             Current = null; titleData = null; catalog = null; stores = null; news = null; nextId = 0;
+            Firebase.Internal.FirebaseServer.Reset();
         }
 
         static T Load<T>(string file) where T : class

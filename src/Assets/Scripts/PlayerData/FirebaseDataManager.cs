@@ -1,48 +1,85 @@
 using System;
 using System.Collections.Generic;
+using Firebase;
+using Firebase.Database;
+using Firebase.Extensions;
 using UnityEngine;
 
-// The game's reads from its Firebase database: chat history, the guild list for searches, faction values and the deep-link code.
-// No Firebase app runs in this build, so isFirebaseAvailable stays false and the database holds no data:
-// chat channels start without history, the guild list is empty and the faction values stay as they are.
+// The game's reads from its Firebase database (filled by the game's server): chat history, the guild list for searches,
+// faction values and the deep-link code.
 public class FirebaseDataManager : MonoBehaviour
 {
-    public static bool isFirebaseAvailable => false;
+    public static bool isFirebaseAvailable;
 
     public string deeplinkCode = string.Empty;
 
     public List<GuildDataFirebase> allGuildData = new List<GuildDataFirebase>();
 
+    private Dictionary<string, List<ChatMessageData>> chatLines = new Dictionary<string, List<ChatMessageData>>();
+
+    void Awake()
+    {
+        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(task => isFirebaseAvailable = task.Result == DependencyStatus.Available);
+    }
+
     public void GetChatHistory(string channel, Action<bool> callback)
     {
-        CustomDebug.Log("GetChatHistory " + channel + ": no stored history");
-        if (callback != null)
+        FirebaseDatabase.DefaultInstance.GetReference("chat").Child(channel).GetValueAsync().ContinueWithOnMainThread(task =>
         {
+            if (task.IsFaulted)
+            {
+                callback(false);
+                return;
+            }
+            List<ChatMessageData> lines = new List<ChatMessageData>();
+            foreach (DataSnapshot line in task.Result.Children)
+            {
+                ChatMessageData data = JsonUtility.FromJson<ChatMessageData>(line.GetRawJsonValue());
+                data.dbKey = line.Key;
+                lines.Add(data);
+            }
+            chatLines[channel] = lines;
             callback(true);
-        }
+        });
     }
 
     public List<ChatMessageData> GetChatLines(string channel)
     {
-        return new List<ChatMessageData>();
+        List<ChatMessageData> lines;
+        return chatLines.TryGetValue(channel, out lines) ? lines : new List<ChatMessageData>();
     }
 
     public void GetGuildsData(Action<bool> callback)
     {
-        CustomDebug.Log("GetGuildsData: no guild data");
-        allGuildData.Clear();
-        if (callback != null)
+        FirebaseDatabase.DefaultInstance.GetReference("guilds").GetValueAsync().ContinueWithOnMainThread(task =>
         {
+            if (task.IsFaulted)
+            {
+                callback(false);
+                return;
+            }
+            allGuildData.Clear();
+            foreach (DataSnapshot guild in task.Result.Children)
+            {
+                allGuildData.Add(JsonUtility.FromJson<GuildDataFirebase>(guild.GetRawJsonValue()));
+            }
             callback(true);
-        }
+        });
     }
 
     public void GetFactionValues(string eventId, Action callback)
     {
-        CustomDebug.Log("GetFactionValues " + eventId + ": no faction data");
-        if (callback != null)
+        FirebaseDatabase.DefaultInstance.GetReference("factions").Child(eventId).GetValueAsync().ContinueWithOnMainThread(task =>
         {
-            callback();
-        }
+            if (!task.IsFaulted)
+            {
+                PlayerDataManager.singletonManager.faction0Points = Convert.ToInt32(task.Result.Child("0").Value);
+                PlayerDataManager.singletonManager.faction1Points = Convert.ToInt32(task.Result.Child("1").Value);
+            }
+            if (callback != null)
+            {
+                callback();
+            }
+        });
     }
 }
