@@ -1,8 +1,12 @@
 // The stand-in servers' state kept in a folder (--server): one JSON file, read again when it changed on disk (an operator's
 // edit, another device's run) and written after each request the client makes.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using Firebase.Internal;
+using Mailchimp.Internal;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using PlayFab.Internal;
 
 static class ServerFolder
@@ -11,6 +15,8 @@ static class ServerFolder
     class Saved
     {
         public PlayFabState PlayFab { get { return PlayFabServer.State; } set { PlayFabServer.State = value; } }
+        public JObject Firebase { get { return FirebaseServer.Root; } set { FirebaseServer.Root = value; } }
+        public Dictionary<string, List<JObject>> Mailchimp { get { return MailchimpServer.Lists; } set { MailchimpServer.Lists = value; } }
     }
 
     static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace };

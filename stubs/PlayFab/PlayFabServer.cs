@@ -72,6 +72,7 @@ namespace PlayFab.Internal
         public static void Reset()
         {
             Current = null; state = new PlayFabState(); catalog = null; stores = null; news = null;
+            Firebase.Internal.FirebaseServer.Reset();
         }
 
         static T Load<T>(string file) where T : class
