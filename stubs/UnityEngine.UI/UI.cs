@@ -29,6 +29,15 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
+        // The scene's onClick listener (a persistent call): the object and the message it is sent.
+        [SerializeField] private GameObject m_OnClickTarget;
+        [SerializeField] private string m_OnClickMessage;
+
+        // A tap on the button clicks it while it is interactable, as Unity's event system does.
+        void OnTouchUpAsButton(Vector2 position)
+        {
+            if (interactable && m_OnClickTarget != null) m_OnClickTarget.SendMessage(m_OnClickMessage, SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     public class InputField : Selectable

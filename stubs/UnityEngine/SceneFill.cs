@@ -29,6 +29,7 @@ namespace UnityEngine
     //    item or prefab) carries those components with those members set; a string for a GameObject / Transform / component
     //    member names the nearest ancestor of that name, else the scene root of that name, else the object's child of that name. For a list field, an array of
     //    those: one new item each (named field0, field1...). {"GameObject": {"active": false}} makes the object start hidden. "DeclaringType.field/child" adds a child that no field holds.
+    //    A member set to null stays empty (a saved scene's None).
     // Each new object whose components take touch messages gets a small BoxCollider2D on a spot of its own, so a tap reaches it.
     // New objects have their own fields filled, down to MaxDepth levels.
     internal static class SceneFill
@@ -38,11 +39,13 @@ namespace UnityEngine
         static Dictionary<string, string[]> prefabs;
         static readonly Dictionary<string, object> fieldData = new Dictionary<string, object>();
         static readonly Dictionary<string, object> prefabAssets = new Dictionary<string, object>();
+        static readonly HashSet<(object, string)> none = new HashSet<(object, string)>();   // members that fields.json sets to null
 
         internal static void Reset()
         {
             assets.Clear();
             fieldData.Clear();
+            none.Clear();
             prefabAssets.Clear();
             prefabs = null;
             layout = null;
@@ -62,7 +65,7 @@ namespace UnityEngine
             for (Type t = target.GetType(); t != null && t.Namespace == null && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || none.Contains((target, f.Name))) continue;
                     object v = f.GetValue(target);
                     if (v is Object) continue;
                     if (v != null)
@@ -290,6 +293,7 @@ namespace UnityEngine
                 GameObject child = new GameObject(childKey.Substring(key.Length + 1), false, go.asset);
                 child.transform.Link(go.transform);
                 SetFields(child, childKey);
+                FillObject(child, 1);
                 Touchable(child);
             }
             if (!Fields().TryGetValue(key, out var entry)) return;
@@ -312,6 +316,7 @@ namespace UnityEngine
                     Type mt = fi?.FieldType ?? pi.PropertyType;
                     object value = mt == typeof(GameObject) || typeof(Component).IsAssignableFrom(mt) ? Named(go, (string)member.Value, mt) : member.Value.ToObject(mt);
                     if (fi != null) fi.SetValue(c, value); else pi.SetValue(c, value);
+                    if (member.Value.Type == Newtonsoft.Json.Linq.JTokenType.Null) none.Add((c, member.Key));
                 }
             }
         }
