@@ -145,8 +145,8 @@ public class BattleTests
     [Fact]
     public void InABattleThePlayerLooksAtCardsReordersTheHandAimsATacticUsesTheWarlordsAbilityAndReadsTheLog()
     {
-        // The deck holds six Bolter Volleys (a tactic aimed at an enemy) in place of six units; turns pass until one is drawn.
-        StartPracticeMatch(a => a.ReadOnlyData["PlayerDecks"] = a.ReadOnlyData["PlayerDecks"].Replace("\"SOH_Legionary\":2", "\"SOH_Bolter\":6")
+        // The deck holds six Bolter Volleys (a tactic aimed at an enemy), four in place of units; turns pass until one is drawn.
+        StartPracticeMatch(a => a.ReadOnlyData["PlayerDecks"] = a.ReadOnlyData["PlayerDecks"].Replace("\"SOH_Bolter\":2", "\"SOH_Bolter\":6")
             .Replace("\"SOH_Justaerin\":2,", "").Replace("\"SOH_Catulan\":2,", ""));
         GameHost.Tap("mulliganButton");
         WaitForPlayerTurn();
@@ -222,7 +222,7 @@ public class BattleTests
         // The greeting emote: the player's warlord says it, then the AI's warlord answers.
         GameHost.Tap("chatButton");
         GameHost.Wait(1f);
-        GameHost.Tap("greetButton");
+        GameHost.Tap("chatButtons0");
         GameHost.Wait(1f);
         Assert.Contains("Greetings, brother.", GameHost.Screen());
         GameHost.Wait(2f);
@@ -244,7 +244,7 @@ public class BattleTests
         // Muted, the opponent's answer no longer shows.
         GameHost.Tap("chatButton");
         GameHost.Wait(1f);
-        GameHost.Tap("greetButton");
+        GameHost.Tap("chatButtons0");
         GameHost.Wait(1f);
         Assert.Contains("Greetings, brother.", GameHost.Screen());
         GameHost.Wait(2f);

@@ -85,7 +85,7 @@ public class ShopTests
         PlayFabAccount account = StartVeteran();
         int ogryns = Uses(account, "IA_Ogryn");
         OpenShop();
-        GameHost.Tap("buttonNormal");
+        GameHost.Tap("shopItemsPrefab(Clone)/buttonNormal");
         GameHost.Wait(2f);
 
         Assert.Equal(400, account.Currencies["C1"]);
@@ -126,8 +126,8 @@ public class ShopTests
     {
         PlayFabAccount account = StartVeteran(a => a.Currencies["C1"] = 50);
         OpenShop();
-        Assert.NotNull(Active("buttonNormal/inactiveSprite"));
-        GameHost.Tap("buttonNormal");
+        Assert.NotNull(Active("shopItemsPrefab(Clone)/buttonNormal/inactiveSprite"));
+        GameHost.Tap("shopItemsPrefab(Clone)/buttonNormal");
         GameHost.Wait(2f);
         Assert.Equal(50, account.Currencies["C1"]);
         Assert.DoesNotContain(account.Inventory, i => i.ItemId == "crate_basic");
@@ -141,7 +141,7 @@ public class ShopTests
         int ogryns = Uses(account, "IA_Ogryn");
         OpenShop();
         Assert.Contains("priceText: \"Open\"", GameHost.Screen());
-        GameHost.Tap("buttonNormal");
+        GameHost.Tap("shopItemsPrefab(Clone)/buttonNormal");
         GameHost.Wait(2f);
         Assert.Contains("\"" + I2.Loc.LocalizationManager.GetTranslation("Card_FullName/SOH_Legionary") + "\"", GameHost.Screen());
         GameHost.Tap("crateSpritesHolder");
