@@ -39,11 +39,34 @@ public class RankedTests
         GameHost.Start(folder);
         GameHost.Wait(20f);
 
-        // The login sent the unfinished match's result to the server, which cleared it, and the menu says so.
+        // The login sent the unfinished match's result (a defeat) to the server, which cleared it, and the menu says so.
         Assert.False(account.ReadOnlyData.ContainsKey("LastOpponentInfo"));
         string screen = GameHost.Screen();
-        Assert.Contains("eloText: \"1000\"", screen);
+        Assert.Contains("eloText: \"970\"", screen);
         Assert.Contains("Your last match was left unfinished and has been recorded", screen);
+    }
+
+    [Fact]
+    public void ARankedWinAndALossMoveTheRatingAndExperience()
+    {
+        // A ranked match won when the game closed (the server holds its result) is settled at the next login: up one step.
+        PlayFabAccount account = Players.Returning(NewFolder(), a => a.ReadOnlyData["LastOpponentInfo"] = "{\"OpponentId\":\"AI\",\"MatchType\":\"Ranked\",\"Result\":1}");
+        Assert.Equal(1030, account.Statistics["Rating"]);
+        Assert.Equal(100, account.Statistics["Xp"]);
+        Assert.Equal(520, account.Currencies["C1"]);
+
+        // A ranked match conceded: down one step, the XP of a defeat.
+        GameHost.Tap("messagePopup");
+        GameHost.Wait(1f);
+        GameHost.Tap("battleMenuPrefab(Clone)/battleButton");
+        Players.WaitForBattleScene();
+        GameHost.Wait(10f);
+        GameHost.Tap("mulliganButton");
+        GameHost.Wait(5f);
+        Players.Concede();
+        Assert.Contains("(-30)", GameHost.Screen());
+        Assert.Equal(1000, account.Statistics["Rating"]);
+        Assert.Equal(130, account.Statistics["Xp"]);
     }
 
     [Fact]

@@ -259,9 +259,13 @@ public class ShopTests
         GameHost.Wait(1f);
 
         GameHost.Type("couponInput", "WELCOME");
+        Assert.Contains("Butcher", OpenCrate("okButton"));
+
+        // the same coupon a second time: refused, nothing more granted
+        GameHost.Type("couponInput", "WELCOME");
         GameHost.Tap("okButton");
         GameHost.Wait(2f);
-        Assert.Contains("Butcher", GameHost.Screen());
+        Assert.Contains("messageText: \"This coupon is not valid\"", GameHost.Screen());
         Assert.Equal(1, Uses(account, "WE_Butcher"));
         Assert.Contains(account.Inventory, i => i.ItemId == "Badge_Skull");
     }

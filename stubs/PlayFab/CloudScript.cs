@@ -124,7 +124,7 @@ namespace PlayFab.Internal
             public void ReturnEvent() { Out = Obj("ActiveEvent"); }
             // The battle log, newest first: the finished match as the client describes it (its matchInfo, or the flat fields of a
             // practice match); the client then saves the match's recording under the entry's recordingIndex.
-            public void LogMatch(int matchType)
+            public void LogMatch(int matchType, int xp)
             {
                 var info = Arg("matchInfo") as JObject ?? ArgsObject;
                 var log = List("BattleLogData");
@@ -132,20 +132,38 @@ namespace PlayFab.Internal
                 log.Insert(0, JObject.FromObject(new
                 {
                     enemyId = (string)info["opponentId"], matchWin = won == 1f, matchLose = won == 0f, matchType, ownName = Str("playerName"),
-                    enemyName = (string)info["opponentName"], ownHeroName = (string)info["playerHeroId"], enemyHeroName = (string)info["opponentHeroId"], recordingIndex = log.Count
+                    enemyName = (string)info["opponentName"], ownHeroName = (string)info["playerHeroId"], enemyHeroName = (string)info["opponentHeroId"], recordingIndex = log.Count, ownExp = xp
                 }));
                 Set("BattleLogData", log);
+            }
+            // A match's figures (XpPerVictory, XpPerDefeat, RatingStep, Reward) applied: the XP, the rating one step up on a win and down
+            // on a loss (floored at 0), the coins and a daily-quest victory (while the quest is on) per win. Answers the XP gained.
+            public int Score(JToken figures)
+            {
+                float result = (float?)(Arg("matchWon") ?? Arg("PlayerResult")) ?? 0f;   // PlayerResult: a match left unfinished, settled at login
+                int xp = (int?)figures?[result == 1f ? "XpPerVictory" : "XpPerDefeat"] ?? 0, rating = Stat("Rating"), reward = result == 1f ? (int?)figures?["Reward"] ?? 0 : 0, coins;
+                Me.Statistics["Xp"] = Stat("Xp") + xp;
+                Me.Statistics["Rating"] = Math.Max(0, rating + ((int?)figures?["RatingStep"] ?? 0) * (result == 1f ? 1 : result == 0f ? -1 : 0));
+                Me.Currencies.TryGetValue("C1", out coins);
+                Me.Currencies["C1"] = coins + reward;
+                Return("EarnedRating", Stat("Rating") - rating); Return("Reward", reward);
+                var counters = Obj("DailyCounters");
+                counters["DailyQuestVictories"] = ((int?)counters["DailyQuestVictories"] ?? 0) + 1;
+                if (result == 1f && ((long?)counters["DailyQuestActivationTime"] ?? 0) <= PlayFabServer.NowMillis()) Set("DailyCounters", counters);
+                return xp;
             }
             public void ReturnMatchResult()
             {
                 Me.ReadOnlyData.Remove("LastOpponentInfo");
-                Return("XP", Stat("Xp")); Return("NewRating", Stat("Rating")); Return("EarnedRating", 0); Return("Reward", 0);
+                Return("XP", Stat("Xp")); Return("NewRating", Stat("Rating"));
                 Return("DailyCounters", Obj("DailyCounters")); Return("BattleLogData", List("BattleLogData"));
             }
             public void ReturnSeason()
             {
                 var season = Title("CurrentSeason") as JObject ?? new JObject();
                 var playerSeason = Obj("PlayerSeason");
+                // a season change keeps the last season's rating under the statistic that the game reads for the season crate
+                if ((int?)playerSeason["LastSeasonLogin"] < (int?)season["SeasonNumber"]) Me.Statistics[(string)season["PreviousStatisticName"]] = Stat("Rating");
                 playerSeason["LastSeasonLogin"] = season["SeasonNumber"] ?? 0;
                 if (playerSeason["LastSeasonPrize"] == null) playerSeason["LastSeasonPrize"] = 0;
                 Return("PlayerSeason", Set("PlayerSeason", playerSeason));
@@ -277,8 +295,17 @@ namespace PlayFab.Internal
                 c.Set("AchievementsData", list);
                 c.Prize("AchievementCrate");
             },
-            // a coupon code is a catalog item of class Coupon; any other code answers CustomError.ErrorItemsNotGranted (60)
-            ["redeemCoupon"] = c => { var coupon = PlayFabServer.FindItem(c.Str("CouponCode") ?? ""); if (coupon == null || coupon.ItemClass != "Coupon") c.Return("Error", 60); else c.Prize(coupon.ItemId); },
+            // a coupon code is a catalog item of class Coupon, granted once per player (RedeemedCoupons); any other code, or a second
+            // redemption, answers CustomError.ErrorItemsNotGranted (60)
+            ["redeemCoupon"] = c =>
+            {
+                var coupon = PlayFabServer.FindItem(c.Str("CouponCode") ?? "");
+                var redeemed = c.List("RedeemedCoupons");
+                if (coupon == null || coupon.ItemClass != "Coupon" || redeemed.Any(r => (string)r == coupon.ItemId)) { c.Return("Error", 60); return; }
+                redeemed.Add(coupon.ItemId);
+                c.Set("RedeemedCoupons", redeemed);
+                c.Prize(coupon.ItemId);
+            },
             ["claimNewLevel"] = c => { c.Set("LevelData", new JObject { ["currentLevel"] = c.Int("id") }); c.Prize("LevelUpCrate"); },
             ["claimArenaPrize"] = c =>
             {
@@ -326,14 +353,15 @@ namespace PlayFab.Internal
                 if (last.HasValues && c.Arg("matchWon") != null) { last["Result"] = c.Arg("matchWon"); c.Set("LastOpponentInfo", last); }
                 c.Return("Result", true);
             },
-            ["onRankedMatchFinished"] = c => { c.LogMatch(10); c.ReturnMatchResult(); },
-            ["onUnrankedMatchFinished"] = c => { c.LogMatch(170); c.ReturnMatchResult(); },
-            ["onCampaignMatchFinished"] = c => c.ReturnMatchResult(),
-            ["onPracticeMatchFinished"] = c => { c.LogMatch(90); c.ReturnMatchResult(); },
+            // each match type's figures are the title data's MatchResults entry; an event's, the event's own
+            ["onRankedMatchFinished"] = c => { c.LogMatch(10, c.Score(Title("MatchResults")?["Ranked"])); c.ReturnMatchResult(); },
+            ["onUnrankedMatchFinished"] = c => { c.LogMatch(170, c.Score(Title("MatchResults")?["Unranked"])); c.ReturnMatchResult(); },
+            ["onCampaignMatchFinished"] = c => { c.Score(Title("MatchResults")?["Campaign"]); c.ReturnMatchResult(); },
+            ["onPracticeMatchFinished"] = c => { c.LogMatch(90, c.Score(Title("MatchResults")?["Practice"])); c.ReturnMatchResult(); },
             ["onEventMatchFinished"] = c =>
             {
                 var e = c.Obj("ActiveEvent");
-                c.ReturnMatchResult();
+                c.Score(Title((string)e["TimedEventID"] ?? "")); c.ReturnMatchResult();
                 c.Return("attempts", e["AttemptsLeft"] ?? 0); c.Return("CurrentStage", e["CurrentStage"] ?? 0);
                 c.Return("EventCompleted", e["EventCompletedFlag"] ?? false); c.Return("Prize", e["PrizeArray"]);
                 c.Return("PrizeQty", e["PrizeQty"] ?? 0); c.Return("GainedEventRating", 0);
