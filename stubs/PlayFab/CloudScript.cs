@@ -137,13 +137,14 @@ namespace PlayFab.Internal
                 Set("BattleLogData", log);
             }
             // A match's figures (XpPerVictory, XpPerDefeat, RatingStep, Reward) applied: the XP, the rating one step up on a win and down
-            // on a loss (floored at 0), the coins and a daily-quest victory (while the quest is on) per win. Answers the XP gained.
+            // on a loss (floored at one step, the tutorial's: the game takes a rating of 0 for a player who has not won the tutorial),
+            // the coins and a daily-quest victory (while the quest is on) per win. Answers the XP gained.
             public int Score(JToken figures)
             {
                 float result = (float?)(Arg("matchWon") ?? Arg("PlayerResult")) ?? 0f;   // PlayerResult: a match left unfinished, settled at login
-                int xp = (int?)figures?[result == 1f ? "XpPerVictory" : "XpPerDefeat"] ?? 0, rating = Stat("Rating"), reward = result == 1f ? (int?)figures?["Reward"] ?? 0 : 0, coins;
+                int xp = (int?)figures?[result == 1f ? "XpPerVictory" : "XpPerDefeat"] ?? 0, step = (int?)figures?["RatingStep"] ?? 0, rating = Stat("Rating"), reward = result == 1f ? (int?)figures?["Reward"] ?? 0 : 0, coins;
                 Me.Statistics["Xp"] = Stat("Xp") + xp;
-                Me.Statistics["Rating"] = Math.Max(0, rating + ((int?)figures?["RatingStep"] ?? 0) * (result == 1f ? 1 : result == 0f ? -1 : 0));
+                Me.Statistics["Rating"] = Math.Max(step, rating + step * (result == 1f ? 1 : result == 0f ? -1 : 0));
                 Me.Currencies.TryGetValue("C1", out coins);
                 Me.Currencies["C1"] = coins + reward;
                 Return("EarnedRating", Stat("Rating") - rating); Return("Reward", reward);
