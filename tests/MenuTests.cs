@@ -367,7 +367,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void EnteringAnEventPaysTicketsAndTooFewAreRefused()
+    public void EnteringAnEventPaysTicketsThenTheWarlordAndDeckArePickedAndTooFewTicketsAreRefused()
     {
         PlayFabAccount me = StartVeteran(NewFolder());
         GameHost.Tap("eventsButton");
@@ -378,7 +378,26 @@ public class MenuTests
         GameHost.Wait(2f);
         Assert.Equal("3", Shown("ticketsText"));
         Assert.Equal(3, me.Currencies["C3"]);
-        Assert.Equal(2, (int)JObject.Parse(me.ReadOnlyData["ActiveEvent"])["AmountPaid"]);
+        JObject run = JObject.Parse(me.ReadOnlyData["ActiveEvent"]);
+        Assert.Equal(2, (int)run["AmountPaid"]);
+        Assert.Equal(3, (int)run["AttemptsLeft"]);
+
+        // Pick the second warlord, then the second of its decks.
+        Func<string, string, JObject> pick = (option, popup) =>
+        {
+            GameHost.Tap(option);
+            GameHost.Wait(1f);
+            GameHost.Tap(popup + "/selectButton");
+            GameHost.Wait(3f);
+            return JObject.Parse(me.ReadOnlyData["ActiveEvent"]);
+        };
+        Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("Card_Name/" + run["SelectableHeroes"][1]), Shown("warlord2"));
+        run = pick("warlord2Button", "selectWarlordPopupPrefab(Clone)");
+        Assert.Equal((string)run["SelectableHeroes"][1], (string)run["PlayerHeroId"]);
+        Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("MenuDeck/ClosedDeck/" + run["SelectableDecks"][1]), Shown("deck2"));
+        run = pick("deck2Button", "selectDeckPopupPrefab(Clone)");
+        Assert.Equal((string)run["SelectableDecks"][1], (string)run["PlayerDeckId"]);
+        Assert.NotNull(GameHost.Find("playEventUI/playButton"));
 
         // Another player with one ticket can't enter.
         string folder = NewFolder();
@@ -393,6 +412,32 @@ public class MenuTests
         Assert.Equal(1, poor.Currencies["C3"]);
         Assert.False(poor.ReadOnlyData.ContainsKey("ActiveEvent"));
         Assert.Equal("1", Shown("ticketsText"));
+    }
+
+    [Fact]
+    public void AnEventMatchIsAClosedDeckMatchAgainstTheBotAndItsLossEndsTheLastChance()
+    {
+        PlayFabAccount me = StartWithEventRun(NewFolder(), "{\"TimedEventID\":\"Arena1\",\"AmountPaid\":2,\"AttemptsLeft\":1,\"CurrentStage\":1,"
+            + "\"PlayerHeroId\":\"WE_Angron\",\"PlayerDeckId\":\"Event_Angron2\"}");
+        GameHost.Tap("eventsButton");
+        GameHost.Wait(2f);
+        GameHost.Tap("playEventUI/playButton");
+        Players.WaitForBattleScene();
+        Assert.Equal(MatchType.ClosedDeckBot, GameMenuManager.matchData.matchType);
+        // The player's warlord is the run's; the bot's is one of the event decks' warlords.
+        string battle = GameHost.Screen();
+        Assert.Matches("playerManager\\n(.*\\n)*? +fullNameText: \"Angron\"", battle);
+        Assert.Matches("enemyManager\\n(.*\\n)*? +fullNameText: \"(Horus Aximand|Ezekyle Abaddon|Khârn|Angron)\"", battle);
+
+        Players.Concede();
+        GameHost.Tap("10,10");
+        GameHost.Wait(10f);
+        JObject run = JObject.Parse(me.ReadOnlyData["ActiveEvent"]);
+        Assert.Equal(0, (int)run["AttemptsLeft"]);
+        Assert.True((bool)run["EventCompletedFlag"]);
+        Assert.Equal("crate_basic", (string)run["PrizeArray"][0]["CrateId"]);
+        Assert.StartsWith("1 ", Shown("totalVictoriesText"));
+        Assert.NotNull(GameHost.Find("currentCratePrize"));
     }
 
     [Fact]
@@ -414,9 +459,9 @@ public class MenuTests
     {
         string folder = NewFolder();
         StartVeteran(folder);
-        // The server lists a new optional content bundle.
+        // The server lists a new optional content bundle, which its content files don't hold.
         PlayFabServer.TitleData["AssetBundlesData"] = "{\"AndroidBundles\":{\"bundlesList\":[{\"bundleVersion\":1,\"bundleId\":\"cards2\",\"bundleSize\":5242880,"
-            + "\"mandatoryBundle\":false}],\"Version\":1},\"IOSBundles\":{\"bundlesList\":[],\"Version\":0}}";
+            + "\"mandatoryBundle\":false}],\"Version\":2},\"IOSBundles\":{\"bundlesList\":[],\"Version\":0}}";
         GameHost.Start(folder);
         GameHost.Wait(20f);
         Assert.Equal("New content is available (5 MB). Download it now?", Shown("assetDownloadPopupPrefab(Clone)/messageText"));

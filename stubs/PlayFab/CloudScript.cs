@@ -332,7 +332,18 @@ namespace PlayFab.Internal
             ["onPracticeMatchFinished"] = c => { c.LogMatch(90); c.ReturnMatchResult(); },
             ["onEventMatchFinished"] = c =>
             {
+                // a win moves the run a stage on, a loss takes a chance; with none left the run ends with the prize of the
+                // last of the event's prizesData that its stage reached
                 var e = c.Obj("ActiveEvent");
+                if ((float?)c.Arg("matchWon") == 1f) e["CurrentStage"] = ((int?)e["CurrentStage"] ?? 0) + 1;
+                else e["AttemptsLeft"] = ((int?)e["AttemptsLeft"] ?? 0) - 1;
+                if ((int?)e["AttemptsLeft"] <= 0)
+                {
+                    var prize = (Title((string)e["TimedEventID"] ?? "")?["prizesData"] as JArray ?? new JArray()).LastOrDefault(p => (int)p["StagePrize"] <= (int?)e["CurrentStage"]);
+                    e["EventCompletedFlag"] = true;
+                    e["PrizeArray"] = prize == null ? new JArray() : JArray.FromObject(new[] { new { CrateId = (string)prize["PrizeData"]["CatalogItem"], PrizeQty = 1 } });
+                }
+                c.Set("ActiveEvent", e);
                 c.ReturnMatchResult();
                 c.Return("attempts", e["AttemptsLeft"] ?? 0); c.Return("CurrentStage", e["CurrentStage"] ?? 0);
                 c.Return("EventCompleted", e["EventCompletedFlag"] ?? false); c.Return("Prize", e["PrizeArray"]);
@@ -367,7 +378,8 @@ namespace PlayFab.Internal
                 c.Me.Currencies.TryGetValue("C3", out tickets);
                 if (tickets < paid) throw new PlayFabRefusal(PlayFabErrorCode.InsufficientFunds, "Insufficient funds");
                 c.Me.Currencies["C3"] = tickets - paid;
-                c.Set("ActiveEvent", JObject.FromObject(new { TimedEventID = c.Str("TimedEventId"), AmountPaid = paid, SelectableHeroes = c.Arg("DeckIds") }));
+                c.Set("ActiveEvent", JObject.FromObject(new { TimedEventID = c.Str("TimedEventId"), AmountPaid = paid, SelectableHeroes = c.Arg("DeckIds"),
+                    AttemptsLeft = (int?)Title(c.Str("TimedEventId") ?? "")?["InitialChances"] ?? 0, CurrentStage = 0, PlayerHeroId = "", PlayerDeckId = "" }));
                 c.ReturnEvent();
             },
             ["selectEventHero"] = c =>

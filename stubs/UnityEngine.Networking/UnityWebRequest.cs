@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Networking (UnityWebRequest for asset bundles and posts; there is no CDN here, so every request ends with a network error; not the real Unity code).
+// Stand-in for Unity's UnityEngine.Networking (UnityWebRequest for asset bundles and posts; a file URL is read from this machine, as Unity reads file:// URLs; there is no CDN or other host here, so every other request ends with a network error; not the real Unity code).
+using System;
 using UnityEngine;
 
 namespace UnityEngine.Networking
@@ -8,6 +9,8 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
 
         public string error { get; private set; }
+
+        internal string uri;
 
         public static UnityWebRequest Post(string uri, string postData)
         {
@@ -20,6 +23,8 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
+            if (uri != null && Uri.TryCreate(uri, UriKind.Absolute, out Uri file) && file.IsFile && System.IO.File.Exists(file.LocalPath))
+                return new UnityWebRequestAsyncOperation();
             isNetworkError = true;
             error = "Cannot resolve destination host";
             return new UnityWebRequestAsyncOperation();
@@ -28,7 +33,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation
     {
-        // The request has already failed when it is sent.
+        // The request has ended (read, or failed) when it is sent.
         public bool isDone { get { return true; } }
 
         public float progress { get { return 1f; } }
@@ -38,7 +43,7 @@ namespace UnityEngine.Networking
     {
         public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc)
         {
-            return new UnityWebRequest();
+            return new UnityWebRequest { uri = uri };
         }
     }
 
@@ -46,7 +51,7 @@ namespace UnityEngine.Networking
     {
         public static AssetBundle GetContent(UnityWebRequest www)
         {
-            return null;
+            return www.isNetworkError ? null : AssetBundle.LoadFromFile(new Uri(www.uri).LocalPath);
         }
     }
 }

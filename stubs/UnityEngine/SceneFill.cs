@@ -226,12 +226,16 @@ namespace UnityEngine
         {
             if (assets.TryGetValue(ft, out ScriptableObject so) && so != null) return so;
             string path = EngineLoop.DataFolder == null ? null : Path.Combine(EngineLoop.DataFolder, ft.Name + ".json");
-            if (path != null && File.Exists(path))
-                so = (ScriptableObject)typeof(JsonUtility).GetMethods().First(m => m.Name == "FromJson" && m.IsGenericMethod).MakeGenericMethod(ft).Invoke(null, new object[] { File.ReadAllText(path) });
-            else
-                so = (ScriptableObject)Activator.CreateInstance(ft, true);
-            so.name = ft.Name;
-            assets[ft] = so;
+            return assets[ft] = Load(ft, path != null && File.Exists(path) ? File.ReadAllText(path) : null, ft.Name, depth);
+        }
+
+        // A ScriptableObject from its JSON (with its defaults when there is none), filled and awakened; also a bundle's asset.
+        internal static ScriptableObject Load(Type ft, string json, string name, int depth = 0)
+        {
+            ScriptableObject so = json != null
+                ? (ScriptableObject)typeof(JsonUtility).GetMethods().First(m => m.Name == "FromJson" && m.IsGenericMethod).MakeGenericMethod(ft).Invoke(null, new object[] { json })
+                : (ScriptableObject)Activator.CreateInstance(ft, true);
+            so.name = name;
             if (depth < MaxDepth) Fill(so, null, depth + 1, null, true);
             Messages.Send(so, "Awake");
             Messages.Send(so, "OnEnable");
