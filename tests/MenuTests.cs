@@ -417,7 +417,7 @@ public class MenuTests
     [Fact]
     public void AnEventMatchIsAClosedDeckMatchAgainstTheBotAndItsLossEndsTheLastChance()
     {
-        PlayFabAccount me = StartWithEventRun(NewFolder(), "{\"TimedEventID\":\"Arena1\",\"AmountPaid\":2,\"AttemptsLeft\":1,\"CurrentStage\":1,"
+        PlayFabAccount me = StartWithEventRun(NewFolder(), "{\"TimedEventID\":\"Arena1\",\"AmountPaid\":2,\"AttemptsLeft\":1,\"CurrentStage\":0,"
             + "\"PlayerHeroId\":\"WE_Angron\",\"PlayerDeckId\":\"Event_Angron2\"}");
         GameHost.Tap("eventsButton");
         GameHost.Wait(2f);
@@ -436,7 +436,7 @@ public class MenuTests
         Assert.Equal(0, (int)run["AttemptsLeft"]);
         Assert.True((bool)run["EventCompletedFlag"]);
         Assert.Equal("crate_basic", (string)run["PrizeArray"][0]["CrateId"]);
-        Assert.StartsWith("1 ", Shown("totalVictoriesText"));
+        Assert.StartsWith("0 ", Shown("totalVictoriesText"));
         Assert.NotNull(GameHost.Find("currentCratePrize"));
     }
 

@@ -333,13 +333,14 @@ namespace PlayFab.Internal
             ["onEventMatchFinished"] = c =>
             {
                 // a win moves the run a stage on, a loss takes a chance; with none left the run ends with the prize of the
-                // last of the event's prizesData that its stage reached
+                // last of the event's prizesData that its stage reached, else the first (as PlayEventUI highlights it)
                 var e = c.Obj("ActiveEvent");
                 if ((float?)c.Arg("matchWon") == 1f) e["CurrentStage"] = ((int?)e["CurrentStage"] ?? 0) + 1;
                 else e["AttemptsLeft"] = ((int?)e["AttemptsLeft"] ?? 0) - 1;
                 if ((int?)e["AttemptsLeft"] <= 0)
                 {
-                    var prize = (Title((string)e["TimedEventID"] ?? "")?["prizesData"] as JArray ?? new JArray()).LastOrDefault(p => (int)p["StagePrize"] <= (int?)e["CurrentStage"]);
+                    var prizes = Title((string)e["TimedEventID"] ?? "")?["prizesData"] as JArray ?? new JArray();
+                    var prize = prizes.LastOrDefault(p => (int)p["StagePrize"] <= (int?)e["CurrentStage"]) ?? prizes.FirstOrDefault();
                     e["EventCompletedFlag"] = true;
                     e["PrizeArray"] = prize == null ? new JArray() : JArray.FromObject(new[] { new { CrateId = (string)prize["PrizeData"]["CatalogItem"], PrizeQty = 1 } });
                 }
