@@ -372,7 +372,19 @@ namespace PlayFab.Internal
             ["onPracticeMatchFinished"] = c => { c.LogMatch(90, c.Score(Title("MatchResults")?["Practice"])); c.ReturnMatchResult(); },
             ["onEventMatchFinished"] = c =>
             {
+                // a win moves the run a stage on, a loss takes a chance; with none left the run ends with the prize of the
+                // last of the event's prizesData that its stage reached, else the first (as PlayEventUI highlights it)
                 var e = c.Obj("ActiveEvent");
+                if ((float?)c.Arg("matchWon") == 1f) e["CurrentStage"] = ((int?)e["CurrentStage"] ?? 0) + 1;
+                else e["AttemptsLeft"] = ((int?)e["AttemptsLeft"] ?? 0) - 1;
+                if ((int?)e["AttemptsLeft"] <= 0)
+                {
+                    var prizes = Title((string)e["TimedEventID"] ?? "")?["prizesData"] as JArray ?? new JArray();
+                    var prize = prizes.LastOrDefault(p => (int)p["StagePrize"] <= (int?)e["CurrentStage"]) ?? prizes.FirstOrDefault();
+                    e["EventCompletedFlag"] = true;
+                    e["PrizeArray"] = prize == null ? new JArray() : JArray.FromObject(new[] { new { CrateId = (string)prize["PrizeData"]["CatalogItem"], PrizeQty = 1 } });
+                }
+                c.Set("ActiveEvent", e);
                 c.Score(Title((string)e["TimedEventID"] ?? "")); c.ReturnMatchResult();
                 c.Return("attempts", e["AttemptsLeft"] ?? 0); c.Return("CurrentStage", e["CurrentStage"] ?? 0);
                 c.Return("EventCompleted", e["EventCompletedFlag"] ?? false); c.Return("Prize", e["PrizeArray"]);
@@ -413,7 +425,8 @@ namespace PlayFab.Internal
                 c.Me.Currencies.TryGetValue("C3", out tickets);
                 if (tickets < paid) throw new PlayFabRefusal(PlayFabErrorCode.InsufficientFunds, "Insufficient funds");
                 c.Me.Currencies["C3"] = tickets - paid;
-                c.Set("ActiveEvent", JObject.FromObject(new { TimedEventID = c.Str("TimedEventId"), AmountPaid = paid, SelectableHeroes = c.Arg("DeckIds") }));
+                c.Set("ActiveEvent", JObject.FromObject(new { TimedEventID = c.Str("TimedEventId"), AmountPaid = paid, SelectableHeroes = c.Arg("DeckIds"),
+                    AttemptsLeft = (int?)Title(c.Str("TimedEventId") ?? "")?["InitialChances"] ?? 0, CurrentStage = 0, PlayerHeroId = "", PlayerDeckId = "" }));
                 c.ReturnEvent();
             },
             ["selectEventHero"] = c =>

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Networking (UnityWebRequest for asset bundles and posts; there is no CDN here, so every request ends with a network error, except the newsletter list's, which the list server's replacement answers; not the real Unity code).
+// Stand-in for Unity's UnityEngine.Networking (UnityWebRequest for asset bundles and posts; a file URL is read from this machine, as Unity reads file:// URLs; the newsletter list's posts go to the list server's replacement; there is no CDN or other host here, so every other request ends with a network error; not the real Unity code).
 using System;
 using Mailchimp.Internal;
 using UnityEngine;
@@ -11,7 +11,8 @@ namespace UnityEngine.Networking
 
         public string error { get; private set; }
 
-        private string uri, postData;
+        internal string uri;
+        private string postData;
 
         public static UnityWebRequest Post(string uri, string postData)
         {
@@ -30,6 +31,8 @@ namespace UnityEngine.Networking
                 if (MailchimpServer.Post(new Uri(uri).AbsolutePath, postData) == 400) error = "HTTP/1.1 400 Bad Request";
                 return new UnityWebRequestAsyncOperation();
             }
+            if (uri != null && Uri.TryCreate(uri, UriKind.Absolute, out Uri file) && file.IsFile && System.IO.File.Exists(file.LocalPath))
+                return new UnityWebRequestAsyncOperation();
             isNetworkError = true;
             error = "Cannot resolve destination host";
             return new UnityWebRequestAsyncOperation();
@@ -38,7 +41,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation
     {
-        // The request has already been answered when it is sent.
+        // The request has ended (read, or failed) when it is sent.
         public bool isDone { get { return true; } }
 
         public float progress { get { return 1f; } }
@@ -48,7 +51,7 @@ namespace UnityEngine.Networking
     {
         public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc)
         {
-            return new UnityWebRequest();
+            return new UnityWebRequest { uri = uri };
         }
     }
 
@@ -56,7 +59,7 @@ namespace UnityEngine.Networking
     {
         public static AssetBundle GetContent(UnityWebRequest www)
         {
-            return null;
+            return www.isNetworkError ? null : AssetBundle.LoadFromFile(new Uri(www.uri).LocalPath);
         }
     }
 }
