@@ -122,6 +122,19 @@ public static class GameHost
 
     public static void Tap(string name) => Drag(name, name);
 
+    // Press on the object, keep the finger there for that much game time, release: a long touch.
+    // Returns the screen as it was while held.
+    public static string Hold(string name, float seconds)
+    {
+        Vector3 at = ScreenPoint(name);
+        Input.SetPointer(at, true);
+        Wait(seconds);
+        string held = Screen();
+        Input.SetPointer(at, false);
+        Frame();
+        return held;
+    }
+
     // Why a touch on the named object would not reach it: no collider of its own there, or another one on top.
     public static string Untouchable(string name)
     {
@@ -179,10 +192,12 @@ public static class GameHost
             {
                 case "tap":
                 case "drag":
+                case "hold":
                     string target = w[0] == "tap" ? string.Join(" ", w.Skip(1)) : w[1];
                     string why = Untouchable(target);
                     if (why != null) output.WriteLine("? " + why);
                     if (w[0] == "tap") Tap(target);
+                    else if (w[0] == "hold") output.Write(Hold(w[1], float.Parse(w[2], CultureInfo.InvariantCulture)));
                     else Drag(w[1], w[2]);
                     break;
                 case "type": Type(w[1], w.Length > 2 ? w[2] : ""); break;
@@ -192,7 +207,7 @@ public static class GameHost
                 case "back": Input.SetKey(KeyCode.Escape, true); Frame(); Input.SetKey(KeyCode.Escape, false); Frame(); break;   // the device's back key
                 case "restart": Start(device); break;   // the app closed and opened again; the server keeps its state
                 case "quit": return false;
-                default: output.WriteLine("commands: tap NAME | drag NAME TO | type NAME TEXT | wait SECONDS | screen | where NAME | back | restart | quit"); break;
+                default: output.WriteLine("commands: tap NAME | drag NAME TO | hold NAME SECONDS | type NAME TEXT | wait SECONDS | screen | where NAME | back | restart | quit"); break;
             }
         }
         catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
