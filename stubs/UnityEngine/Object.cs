@@ -62,6 +62,7 @@ namespace UnityEngine
             }
             GameObject clone = Cloner.CloneTree(source, out Dictionary<Object, Object> map);
             clone.name = source.name + "(Clone)";
+            SceneFill.Respot(map);
             if (position.HasValue) clone.transform.position = position.Value;
             if (rotation.HasValue) clone.transform.rotation = rotation.Value;
             EngineLoop.Activate(clone);

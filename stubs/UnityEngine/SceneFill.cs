@@ -48,6 +48,8 @@ namespace UnityEngine
             layout = null;
             fields = null;
             spots = 0;
+            spotOf.Clear();
+            spotted.Clear();
         }
 
         internal static void FillObject(GameObject go, int depth)
@@ -329,16 +331,36 @@ namespace UnityEngine
         }
 
         static int spots;
+        static readonly Dictionary<string, int> spotOf = new Dictionary<string, int>();
+        static readonly HashSet<GameObject> spotted = new HashSet<GameObject>();
         static readonly string[] TouchMessages = { "OnTouchDown", "OnTouchUp", "OnTouchUpAsButton", "OnTouchDrag", "OnTouchExit" };
 
-        // A scene would give a button its collider and its place on the screen: a small box on a grid spot of its own.
+        // A scene would give a button its collider and its place on the screen: a small box on a grid spot of its own,
+        // kept by the object's path, so that a scene loaded again (the next battle) has its buttons where they were.
         static void Touchable(GameObject go)
         {
             if (go.Find(typeof(Collider2D)) != null || !go.components.Any(c => c is MonoBehaviour && TouchMessages.Any(m => c.GetType().GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null))) return;
             BoxCollider2D box = (BoxCollider2D)go.AddRaw(typeof(BoxCollider2D));
             box.size = new Vector2(0.1f, 0.1f);
-            int spot = spots++;
+            string path = (go.asset ? "asset:" : "") + PathOf(go.transform);
+            if (!spotOf.TryGetValue(path, out int spot)) spotOf[path] = spot = spots++;
+            Place(go, spot);
+        }
+
+        static void Place(GameObject go, int spot)
+        {
+            spotted.Add(go);
             go.transform.position = new Vector3(-2.5f + 0.15f * (spot % 34), -4.5f + 0.15f * (spot / 34 % 600), 0f);
+        }
+
+        static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+        // Instantiate: each object of the copy whose original sat on a spot gets a new spot, so that the rows of a list
+        // made from one prefab each take their own touches.
+        internal static void Respot(Dictionary<Object, Object> map)
+        {
+            foreach (KeyValuePair<Object, Object> pair in map)
+                if (pair.Key is GameObject original && spotted.Contains(original)) Place((GameObject)pair.Value, spots++);
         }
 
         static Type FindType(string name) =>
