@@ -85,7 +85,7 @@ namespace TMPro
     {
         // Stand-in layout: the text's lines run down from its position, LineHeight apart, each character CharWidth wide
         // (rich-text tags take no room). A point on a link's characters finds that link's index in textInfo.linkInfo.
-        public const float LineHeight = 0.01f, CharWidth = 0.002f;
+        public const float LineHeight = 0.15f, CharWidth = 0.06f;
 
         public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
         {
