@@ -29,7 +29,8 @@ namespace UnityEngine
     //    item or prefab) carries those components with those members set; a string for a GameObject / Transform / component
     //    member names the nearest ancestor of that name, else the scene root of that name, else the object's child of that name. For a list field, an array of
     //    those: one new item each (named field0, field1...). {"GameObject": {"active": false}} makes the object start hidden. "DeclaringType.field/child" adds a child that no field holds.
-    // Each new object whose components take touch messages gets a small BoxCollider2D on a spot of its own, so a tap reaches it.
+    // Each new object whose components take touch messages gets a small BoxCollider2D on a spot of its own (the same spot for the
+    // same path when a scene is loaded again), so a tap reaches it; Instantiate gives the copies of those objects new spots.
     // New objects have their own fields filled, down to MaxDepth levels.
     internal static class SceneFill
     {
