@@ -30,7 +30,8 @@ namespace UnityEngine
     //    member names the nearest ancestor of that name, else the scene root of that name, else the object's child of that name. For a list field, an array of
     //    those: one new item each (named field0, field1...). {"GameObject": {"active": false}} makes the object start hidden. "DeclaringType.field/child" adds a child that no field holds.
     //    A member set to null stays empty (a saved scene's None).
-    // Each new object whose components take touch messages gets a small BoxCollider2D on a spot of its own, so a tap reaches it.
+    // Each new object whose components take touch messages gets a small BoxCollider2D on a spot of its own (the same spot for the
+    // same path when a scene is loaded again), so a tap reaches it; Instantiate gives the copies of those objects new spots.
     // New objects have their own fields filled, down to MaxDepth levels.
     internal static class SceneFill
     {
@@ -51,6 +52,8 @@ namespace UnityEngine
             layout = null;
             fields = null;
             spots = 0;
+            spotOf.Clear();
+            spotted.Clear();
         }
 
         internal static void FillObject(GameObject go, int depth)
@@ -338,16 +341,36 @@ namespace UnityEngine
         }
 
         static int spots;
+        static readonly Dictionary<string, int> spotOf = new Dictionary<string, int>();
+        static readonly HashSet<GameObject> spotted = new HashSet<GameObject>();
         static readonly string[] TouchMessages = { "OnTouchDown", "OnTouchUp", "OnTouchUpAsButton", "OnTouchDrag", "OnTouchExit" };
 
-        // A scene would give a button its collider and its place on the screen: a small box on a grid spot of its own.
+        // A scene would give a button its collider and its place on the screen: a small box on a grid spot of its own,
+        // kept by the object's path, so that a scene loaded again (the next battle) has its buttons where they were.
         static void Touchable(GameObject go)
         {
             if (go.Find(typeof(Collider2D)) != null || !go.components.Any(c => c is MonoBehaviour && TouchMessages.Any(m => c.GetType().GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null))) return;
             BoxCollider2D box = (BoxCollider2D)go.AddRaw(typeof(BoxCollider2D));
             box.size = new Vector2(0.1f, 0.1f);
-            int spot = spots++;
+            string path = (go.asset ? "asset:" : "") + PathOf(go.transform);
+            if (!spotOf.TryGetValue(path, out int spot)) spotOf[path] = spot = spots++;
+            Place(go, spot);
+        }
+
+        static void Place(GameObject go, int spot)
+        {
+            spotted.Add(go);
             go.transform.position = new Vector3(-2.5f + 0.15f * (spot % 34), -4.5f + 0.15f * (spot / 34 % 600), 0f);
+        }
+
+        static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+        // Instantiate: each object of the copy whose original sat on a spot gets a new spot, so that the rows of a list
+        // made from one prefab each take their own touches.
+        internal static void Respot(Dictionary<Object, Object> map)
+        {
+            foreach (KeyValuePair<Object, Object> pair in map)
+                if (pair.Key is GameObject original && spotted.Contains(original)) Place((GameObject)pair.Value, spots++);
         }
 
         static Type FindType(string name) =>
