@@ -64,9 +64,7 @@ public class GuildTests
 
     static int Position(PlayFabAccount player) => (int)Guild()["membersData"]["members"].Single(m => (string)m["id"] == player.PlayFabId)["position"];
 
-    // A tap at the spot of a button of that player's row in the member list. The rows are clones of one prefab and share
-    // their spots (no list layout in the engine stand-in), so the button tapped must be one that only that row shows,
-    // or the row must be the first one.
+    // A tap at the spot of a button of that player's row in the member list (each row, a copy of one prefab, has spots of its own).
     static void TapInRow(string memberName, string button)
     {
         Transform row = UnityEngine.Object.FindObjectsOfType<GuildMemberItem>().Single(i => i.guildMember.name == memberName).transform;
