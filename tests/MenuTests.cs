@@ -429,6 +429,9 @@ public class MenuTests
         Assert.Matches("playerManager\\n(.*\\n)*? +fullNameText: \"Angron\"", battle);
         Assert.Matches("enemyManager\\n(.*\\n)*? +fullNameText: \"(Horus Aximand|Ezekyle Abaddon|Khârn|Angron)\"", battle);
 
+        GameHost.Wait(10f);
+        GameHost.Tap("mulliganButton");
+        GameHost.Wait(5f);
         Players.Concede();
         GameHost.Tap("10,10");
         GameHost.Wait(10f);
