@@ -258,7 +258,7 @@ public class GuildTests
         // Bob promotes Alice one rank and demotes her again from her row in the member list.
         Resume(bob);
         GameHost.Tap("guildButton");
-        GameHost.Wait(15f);   // the next refresh of the guild's data sets up the rows' edit buttons
+        GameHost.Wait(2f);
         TapInRow("Alice", "editMemberButton");
         GameHost.Wait(1f);
         TapInRow("Alice", "rightArrow");
