@@ -217,7 +217,7 @@ public static class GameHost
         return true;
     }
 
-    // dotnet run --project host [--log] [--save FOLDER] [--server FOLDER] [COMMAND-FILE]
+    // dotnet run --project host [--log] [--save FOLDER] [--server FOLDER] [--link URL] [COMMAND-FILE]
     public static void Main(string[] args)
     {
         string save = Path.Combine(Path.GetTempPath(), "cardgame-host"), server = Path.Combine(Path.GetTempPath(), "cardgame-server");
@@ -227,6 +227,7 @@ public static class GameHost
             if (args[i] == "--log") showLog = true;
             else if (args[i] == "--save") save = args[++i];
             else if (args[i] == "--server") server = args[++i];
+            else if (args[i] == "--link") Application.absoluteURL = args[++i];   // the game opened from a link
             else input = File.OpenText(args[i]);
         }
         ServerFolder.Use(server);

@@ -25,6 +25,7 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isEditor => platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor;
         public static string version { get; set; } = "1.0.0";
+        public static string absoluteURL { get; set; } = "";   // the deep link that opened the app
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         // The game's shipped StreamingAssets: data/StreamingAssets when the host has set the data folder.
         static string streamingPath;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Firebase;
 using Firebase.Database;
+using Firebase.DynamicLinks;
 using Firebase.Extensions;
 using UnityEngine;
 
@@ -20,6 +21,13 @@ public class FirebaseDataManager : MonoBehaviour
     void Awake()
     {
         FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(task => isFirebaseAvailable = task.Result == DependencyStatus.Available);
+        DynamicLinks.DynamicLinkReceived += OnDynamicLink;
+    }
+
+    // The link that opened the game names a promotion in its last path segment.
+    void OnDynamicLink(object sender, ReceivedDynamicLinkEventArgs args)
+    {
+        deeplinkCode = args.ReceivedDynamicLink.Url.Segments[args.ReceivedDynamicLink.Url.Segments.Length - 1];
     }
 
     public void GetChatHistory(string channel, Action<bool> callback)
