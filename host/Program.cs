@@ -13,6 +13,7 @@ public static class GameHost
 
     // The player's set-up: folders, the scenes' root objects, then the boot scene "Intro".
     static string device;
+    static bool restart;
 
     public static void Start(string saveFolder)
     {
@@ -205,7 +206,7 @@ public static class GameHost
                 case "screen": output.Write(Screen()); break;
                 case "where": Vector3 at = ScreenPoint(string.Join(" ", w.Skip(1))); output.WriteLine(at.x.ToString("0", CultureInfo.InvariantCulture) + "," + at.y.ToString("0", CultureInfo.InvariantCulture)); break;
                 case "back": Input.SetKey(KeyCode.Escape, true); Frame(); Input.SetKey(KeyCode.Escape, false); Frame(); break;   // the device's back key
-                case "restart": Start(device); break;   // the app closed and opened again; the server keeps its state
+                case "restart": restart = true; return false;   // the app closed and opened again (Open)
                 case "quit": return false;
                 default: output.WriteLine("commands: tap NAME | drag NAME TO | hold NAME SECONDS | type NAME TEXT | wait SECONDS | screen | where NAME | back | restart | quit"); break;
             }
@@ -230,11 +231,19 @@ public static class GameHost
             else if (args[i] == "--link") Application.absoluteURL = args[++i];   // the game opened from a link
             else input = File.OpenText(args[i]);
         }
+        Open(save, server, showLog, input);
+    }
+
+    // The app opened on the device, also again after a restart (in a new process: NewProcess); the commands run until quit.
+    public static void Open(string save, string server, bool log, TextReader input)
+    {
+        showLog = log;
         ServerFolder.Use(server);
         Start(save);
         Frame();
         string line;
         while (!Application.QuitRequested && (line = input.ReadLine()) != null && Command(line, Console.Out)) { }
-        if (Application.QuitRequested) EngineLoop.Quit();   // the game quit: the player ends
+        if (Application.QuitRequested || restart) EngineLoop.Quit();   // the game quit, or the app closes: the player ends
+        if (restart) NewProcess.Open(save, server, log, input);
     }
 }
