@@ -217,7 +217,7 @@ public class ShopTests
         Assert.Contains("\"currentLevel\":2", account.ReadOnlyData["LevelData"]);
 
         // the finished campaign's achievement is next
-        Assert.Contains("subTextLoc: \"" + I2.Loc.LocalizationManager.GetTranslation("Achievements/Campaign/name") + "\"", GameHost.Screen());
+        Assert.Contains("subText: \"" + I2.Loc.LocalizationManager.GetTranslation("Achievements/Campaign/name") + "\"", GameHost.Screen());
         OpenCrate("assortedCrate");
         Assert.Equal(1, Uses(account, "WE_Rampager"));
         Assert.Contains("{\"id\":\"Campaign\",\"rank\":1}", account.ReadOnlyData["AchievementsData"]);

@@ -5,7 +5,8 @@ using UnityEngine;
 
 namespace I2.Loc
 {
-    // Puts its term's translation into the TMP_Text on its GameObject: when it starts, when the term is set, and when the language changes.
+    // Puts its term's translation into the TMP_Text on its GameObject: when it starts, when the term is set, and when the language
+    // changes; a text already localized in the current language is left as it is until then (I2's LastLocalizedLanguage).
     public class Localize : MonoBehaviour
     {
         public enum TermModification { DontModify, ToUpper }
@@ -14,6 +15,7 @@ namespace I2.Loc
 
         public string mTerm = string.Empty;
         public TermModification PrimaryTermModifier;
+        [System.NonSerialized] string localizedIn;
 
         public string Term
         {
@@ -26,15 +28,16 @@ namespace I2.Loc
         public void SetTerm(string primary)
         {
             if (!string.IsNullOrEmpty(primary)) mTerm = primary;
-            OnLocalize();
+            OnLocalize(true);
         }
 
-        void OnLocalize()
+        void OnLocalize(bool force = false)
         {
             if (string.IsNullOrEmpty(mTerm)) return;
             if (!shown.Contains(this)) shown.Add(this);
             var text = GetComponent<TMP_Text>();
-            if (text == null) return;
+            if (text == null || !force && localizedIn == LocalizationManager.CurrentLanguage) return;
+            localizedIn = LocalizationManager.CurrentLanguage;
             string translation = LocalizationManager.GetTranslation(mTerm);
             text.text = PrimaryTermModifier == TermModification.ToUpper ? translation.ToUpper() : translation;
         }
