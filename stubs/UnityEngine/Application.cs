@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Application, RuntimePlatform and NetworkReachability (engine; not the real Unity code).
+// Stand-in for Unity's UnityEngine.Application, RuntimePlatform, NetworkReachability and LogType (engine; not the real Unity code).
 using System.IO;
 
 namespace UnityEngine
@@ -17,8 +17,14 @@ namespace UnityEngine
         ReachableViaLocalAreaNetwork = 2
     }
 
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
     public static class Application
     {
+        // Each message that the logger lets through (Debug), for a log viewer.
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static LogCallback logMessageReceived;
+
         static string dataPath = Path.Combine(Path.GetTempPath(), "game-persistent");
 
         // The setters are stand-in only: the host (or a test) plays the device.

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Debug and ILogger (engine logging, written to standard error; not the real Unity code).
+// Stand-in for Unity's UnityEngine.Debug and ILogger (engine logging, written to standard error and to Application.logMessageReceived; not the real Unity code).
 using System;
 
 namespace UnityEngine
@@ -17,13 +17,15 @@ namespace UnityEngine
 
         public static ILogger unityLogger { get; } = new ConsoleLogger();
 
-        static void Write(string prefix, object message)
+        static void Write(LogType type, string prefix, object message)
         {
-            if (unityLogger.logEnabled) Console.Error.WriteLine(prefix + message);
+            if (!unityLogger.logEnabled) return;
+            Console.Error.WriteLine(prefix + message);
+            Application.logMessageReceived?.Invoke(message?.ToString(), "", type);
         }
 
-        public static void Log(object message) => Write("", message);
-        public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogError(object message) => Write("Error: ", message);
+        public static void Log(object message) => Write(LogType.Log, "", message);
+        public static void LogWarning(object message) => Write(LogType.Warning, "Warning: ", message);
+        public static void LogError(object message) => Write(LogType.Error, "Error: ", message);
     }
 }
