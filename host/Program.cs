@@ -230,6 +230,7 @@ public static class GameHost
             else input = File.OpenText(args[i]);
         }
         ServerFolder.Use(server);
+        Application.OpenBrowser = url => Console.WriteLine("browser: " + url);   // the device opens the address in its browser
         Start(save);
         Frame();
         string line;

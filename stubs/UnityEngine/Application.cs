@@ -46,11 +46,12 @@ namespace UnityEngine
             set { dataPath = value; }
         }
 
-        // Stand-in only: what the game asked the device to do.
+        // Stand-in only: what the game asked the device to do; the host opens the browser (OpenBrowser).
         public static string LastOpenedURL;
         public static bool QuitRequested;
+        public static System.Action<string> OpenBrowser;
 
-        public static void OpenURL(string url) { LastOpenedURL = url; }
+        public static void OpenURL(string url) { LastOpenedURL = url; OpenBrowser?.Invoke(url); }
         public static void Quit() { QuitRequested = true; }
     }
 
