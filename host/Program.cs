@@ -239,6 +239,7 @@ public static class GameHost
     {
         showLog = log;
         ServerFolder.Use(server);
+        Application.OpenBrowser = url => Console.WriteLine("browser: " + url);   // the device opens the address in its browser
         Start(save);
         Frame();
         string line;

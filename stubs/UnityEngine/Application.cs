@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Application, RuntimePlatform and NetworkReachability (engine; not the real Unity code).
+// Stand-in for Unity's UnityEngine.Application, RuntimePlatform, NetworkReachability and LogType (engine; not the real Unity code).
 using System.IO;
 
 namespace UnityEngine
@@ -17,8 +17,14 @@ namespace UnityEngine
         ReachableViaLocalAreaNetwork = 2
     }
 
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
     public static class Application
     {
+        // Each message that the logger lets through (Debug), for a log viewer.
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static LogCallback logMessageReceived;
+
         static string dataPath = Path.Combine(Path.GetTempPath(), "game-persistent");
 
         // The setters are stand-in only: the host (or a test) plays the device.
@@ -41,11 +47,12 @@ namespace UnityEngine
             set { dataPath = value; }
         }
 
-        // Stand-in only: what the game asked the device to do.
+        // Stand-in only: what the game asked the device to do; the host opens the browser (OpenBrowser).
         public static string LastOpenedURL;
         public static bool QuitRequested;
+        public static System.Action<string> OpenBrowser;
 
-        public static void OpenURL(string url) { LastOpenedURL = url; }
+        public static void OpenURL(string url) { LastOpenedURL = url; OpenBrowser?.Invoke(url); }
         public static void Quit() { QuitRequested = true; }
     }
 
