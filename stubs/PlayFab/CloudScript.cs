@@ -134,7 +134,8 @@ namespace PlayFab.Internal
             }
             public void ReturnEvent() { Out = Obj("ActiveEvent"); }
             // The battle log, newest first: the finished match as the client describes it (its matchInfo, or the flat fields of a
-            // practice match); the client then saves the match's recording under the entry's recordingIndex.
+            // practice match); the client then saves the match's recording under the entry's recordingIndex. The player's XP after the
+            // match is its total, and its level (ownLevel, read through GetHeroLevel).
             public void LogMatch(int matchType, int xp)
             {
                 var info = Arg("matchInfo") as JObject ?? ArgsObject;
@@ -143,7 +144,8 @@ namespace PlayFab.Internal
                 log.Insert(0, JObject.FromObject(new
                 {
                     enemyId = (string)info["opponentId"], matchWin = won == 1f, matchLose = won == 0f, matchType, ownName = Str("playerName"),
-                    enemyName = (string)info["opponentName"], ownHeroName = (string)info["playerHeroId"], enemyHeroName = (string)info["opponentHeroId"], recordingIndex = log.Count, ownExp = xp
+                    enemyName = (string)info["opponentName"], ownHeroName = (string)info["playerHeroId"], enemyHeroName = (string)info["opponentHeroId"], recordingIndex = log.Count, ownExp = xp,
+                    ownTotalExp = Stat("Xp"), ownLevel = Stat("Xp")
                 }));
                 Set("BattleLogData", log);
             }
