@@ -134,18 +134,18 @@ namespace PlayFab.Internal
             }
             public void ReturnEvent() { Out = Obj("ActiveEvent"); }
             // The battle log, newest first: the finished match as the client describes it (its matchInfo, or the flat fields of a
-            // practice match); the client then saves the match's recording under the entry's recordingIndex. The player's XP after the
-            // match is its total, and its level (ownLevel, read through GetHeroLevel).
+            // practice match or, in PascalCase, of a match settled at login); the client then saves the match's recording under the
+            // entry's recordingIndex. The player's XP after the match is its total, and its level (ownLevel, read through GetHeroLevel).
             public void LogMatch(int matchType, int xp)
             {
                 var info = Arg("matchInfo") as JObject ?? ArgsObject;
+                Func<string, string> field = name => (string)info.GetValue(name, StringComparison.OrdinalIgnoreCase);
                 var log = List("BattleLogData");
-                float won = (float?)Arg("matchWon") ?? 0f;
+                float won = (float?)(Arg("matchWon") ?? Arg("PlayerResult")) ?? 0f;
                 log.Insert(0, JObject.FromObject(new
                 {
-                    enemyId = (string)info["opponentId"], matchWin = won == 1f, matchLose = won == 0f, matchType, ownName = Str("playerName"),
-                    enemyName = (string)info["opponentName"], ownHeroName = (string)info["playerHeroId"], enemyHeroName = (string)info["opponentHeroId"], recordingIndex = log.Count, ownExp = xp,
-                    ownTotalExp = Stat("Xp"), ownLevel = Stat("Xp")
+                    enemyId = field("opponentId"), matchWin = won == 1f, matchLose = won == 0f, matchType, ownName = Str("playerName"), enemyName = field("opponentName"),
+                    ownHeroName = field("playerHeroId"), enemyHeroName = field("opponentHeroId"), recordingIndex = log.Count, ownExp = xp, ownTotalExp = Stat("Xp"), ownLevel = Stat("Xp")
                 }));
                 Set("BattleLogData", log);
             }
