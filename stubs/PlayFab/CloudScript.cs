@@ -529,11 +529,14 @@ namespace PlayFab.Internal
                 var other = PlayFabServer.Find(a => a.PlayFabId == c.Str("otherPlayFabId"));
                 if (other == null) return;
                 var o = new Call { Me = other };
+                // rankedWon: the won ranked matches of the player's battle log; achievementsData: each claimed achievement's rank by id
                 c.Return("Data", JObject.FromObject(new
                 {
                     playerId = other.PlayFabId, playerName = other.DisplayName, ladderRating = o.Stat("Rating"), xp = o.Stat("Xp"),
+                    rankedWon = o.List("BattleLogData").Count(m => (int?)m["matchType"] == 10 && (bool?)m["matchWin"] == true),
                     level = (int?)o.Obj("LevelData")["currentLevel"] ?? 1, lastLoginTime = other.LastLogin.HasValue ? new DateTimeOffset(other.LastLogin.Value).ToUnixTimeMilliseconds() : 0,
-                    legendaryPoints = o.Stat("LegendPoints"), guildName = (string)o.Obj("GuildData")["guildName"], cosmeticData = o.Get("CosmeticData"),
+                    legendaryPoints = o.Stat("LegendPoints"), guildName = (string)o.Obj("GuildData")["guildName"], guildBadge = (int?)o.Guild(o.GuildId)?["clanData"]["badgeId"] ?? 0,
+                    cosmeticData = o.Get("CosmeticData"), achievementsData = new JObject(o.List("AchievementsData").Select(a => new JProperty((string)a["id"], a["rank"]))),
                     acceptInvites = !other.Tags.Contains("NotInv")
                 }));
             },
