@@ -162,10 +162,10 @@ public class MenuTests
         PlayFabAccount me = StartVeteran(folder);
         // The player's guild left a message for its members.
         JoinGuild(me, "\"lodgeMessages\":[{\"origin\":1,\"id\":\"rally1\",\"titleEN\":\"Rally!\",\"messageEN\":\"Everyone to the arena.\","
-            + "\"createdDate\":2000,\"expireDate\":4102444800000}]");
+            + "\"createdDate\":1583020800000,\"expireDate\":4102444800000}]");
         GameHost.Start(folder);
         GameHost.Wait(20f);
-        Assert.Equal("2", Shown("messagesButton/buttonText"));
+        Assert.Equal("3", Shown("messagesButton/buttonText"));
 
         GameHost.Tap("messagesButton");
         GameHost.Wait(1f);
