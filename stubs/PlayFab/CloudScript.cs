@@ -134,16 +134,18 @@ namespace PlayFab.Internal
             }
             public void ReturnEvent() { Out = Obj("ActiveEvent"); }
             // The battle log, newest first: the finished match as the client describes it (its matchInfo, or the flat fields of a
-            // practice match); the client then saves the match's recording under the entry's recordingIndex.
+            // practice match or, in PascalCase, of a match settled at login); the client then saves the match's recording under the
+            // entry's recordingIndex. The player's XP after the match is its total, and its level (ownLevel, read through GetHeroLevel).
             public void LogMatch(int matchType, int xp)
             {
                 var info = Arg("matchInfo") as JObject ?? ArgsObject;
+                Func<string, string> field = name => (string)info.GetValue(name, StringComparison.OrdinalIgnoreCase);
                 var log = List("BattleLogData");
-                float won = (float?)Arg("matchWon") ?? 0f;
+                float won = (float?)(Arg("matchWon") ?? Arg("PlayerResult")) ?? 0f;
                 log.Insert(0, JObject.FromObject(new
                 {
-                    enemyId = (string)info["opponentId"], matchWin = won == 1f, matchLose = won == 0f, matchType, ownName = Str("playerName"),
-                    enemyName = (string)info["opponentName"], ownHeroName = (string)info["playerHeroId"], enemyHeroName = (string)info["opponentHeroId"], recordingIndex = log.Count, ownExp = xp
+                    enemyId = field("opponentId"), matchWin = won == 1f, matchLose = won == 0f, matchType, ownName = Str("playerName"), enemyName = field("opponentName"),
+                    ownHeroName = field("playerHeroId"), enemyHeroName = field("opponentHeroId"), recordingIndex = log.Count, ownExp = xp, ownTotalExp = Stat("Xp"), ownLevel = Stat("Xp")
                 }));
                 Set("BattleLogData", log);
             }
@@ -527,11 +529,14 @@ namespace PlayFab.Internal
                 var other = PlayFabServer.Find(a => a.PlayFabId == c.Str("otherPlayFabId"));
                 if (other == null) return;
                 var o = new Call { Me = other };
+                // rankedWon: the won ranked matches of the player's battle log; achievementsData: each claimed achievement's rank by id
                 c.Return("Data", JObject.FromObject(new
                 {
                     playerId = other.PlayFabId, playerName = other.DisplayName, ladderRating = o.Stat("Rating"), xp = o.Stat("Xp"),
+                    rankedWon = o.List("BattleLogData").Count(m => (int?)m["matchType"] == 10 && (bool?)m["matchWin"] == true),
                     level = (int?)o.Obj("LevelData")["currentLevel"] ?? 1, lastLoginTime = other.LastLogin.HasValue ? new DateTimeOffset(other.LastLogin.Value).ToUnixTimeMilliseconds() : 0,
-                    legendaryPoints = o.Stat("LegendPoints"), guildName = (string)o.Obj("GuildData")["guildName"], cosmeticData = o.Get("CosmeticData"),
+                    legendaryPoints = o.Stat("LegendPoints"), guildName = (string)o.Obj("GuildData")["guildName"], guildBadge = (int?)o.Guild(o.GuildId)?["clanData"]["badgeId"] ?? 0,
+                    cosmeticData = o.Get("CosmeticData"), achievementsData = new JObject(o.List("AchievementsData").Select(a => new JProperty((string)a["id"], a["rank"]))),
                     acceptInvites = !other.Tags.Contains("NotInv")
                 }));
             },
