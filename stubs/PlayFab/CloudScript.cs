@@ -32,9 +32,25 @@ namespace PlayFab.Internal
             public void Return(string key, JToken value) { Out[key] = value ?? JValue.CreateNull(); }
 
             // Guilds: shared group data {membersData:{members:[...]}, clanData:{...}} by guild id; the player's GuildData {guildName, guildID}.
+            // A guild's rating is the sum of its members' ratings (as the client sums them); clanData.stats holds its other leaderboard
+            // values (the last season's rating) and clanData.season the season whose change it has kept.
             public string GuildId { get { return (string)Obj("GuildData")["guildID"]; } }
             public JObject Guild(string id) { string s; return id != null && PlayFabServer.Guilds.TryGetValue(id, out s) ? JObject.Parse(s) : null; }
-            public void SaveGuild(string id, JObject g) { PlayFabServer.Guilds[id] = g.ToString(Newtonsoft.Json.Formatting.None); Publish(id, g); PublishToFirebase(id, g); }
+            public void SaveGuild(string id, JObject g)
+            {
+                g["clanData"]["rating"] = Members(g).Sum(m => (int?)m["rating"] ?? 0);
+                PlayFabServer.Guilds[id] = g.ToString(Newtonsoft.Json.Formatting.None); Publish(id, g); PublishToFirebase(id, g);
+            }
+            public static JObject Stats(JObject g) { return (JObject)(g["clanData"]["stats"] ?? (g["clanData"]["stats"] = new JObject())); }
+            // After a match: the player's rating and event rating kept in the guild's record.
+            public void KeepInGuild()
+            {
+                var g = Guild(GuildId);
+                var m = g == null ? null : Member(g, Me.PlayFabId);
+                if (m == null) return;
+                m["rating"] = Stat("Rating"); m["eventrating"] = Stat("EventRating");
+                SaveGuild(GuildId, g);
+            }
             // The guild's record in the Firebase database, where the client searches guilds by name.
             static void PublishToFirebase(string id, JObject g)
             {
@@ -45,7 +61,7 @@ namespace PlayFab.Internal
                     region = (int?)d["region"] ?? 0, access = (int?)d["accesibility"] ?? 0, titleId = PlayFabSettings.TitleId
                 }));
             }
-            // A guild's leaderboard entry lives on its leader's account (clanData.associatedId): GuildId/GuildDesc tags, ClanSpots[region] (spots left, 0 when closed), ClanRating.
+            // A guild's leaderboard entry lives on its leader's account (clanData.associatedId): GuildId/GuildDesc tags, ClanSpots[region] (spots left, 0 when closed), ClanRating, its stats.
             static void Publish(string id, JObject g)
             {
                 var d = g["clanData"];
@@ -58,11 +74,12 @@ namespace PlayFab.Internal
                 leader.Statistics["ClanSpots"] = spots;
                 if ((int?)d["region"] > 0) leader.Statistics["ClanSpots" + d["region"]] = spots;
                 leader.Statistics["ClanRating"] = (int?)d["rating"] ?? 0;
+                foreach (var stat in Stats(g).Properties()) leader.Statistics[stat.Name] = (int)stat.Value;
             }
             static void Unpublish(PlayFabAccount a)
             {
                 a.Tags.RemoveAll(t => t.StartsWith("GuildId.") || t.StartsWith("GuildDesc."));
-                foreach (var stat in a.Statistics.Keys.Where(k => k.StartsWith("ClanSpots") || k == "ClanRating").ToList()) a.Statistics.Remove(stat);
+                foreach (var stat in a.Statistics.Keys.Where(k => k.StartsWith("Clan")).ToList()) a.Statistics.Remove(stat);
             }
             public void MakeMeLeader(JObject g)
             {
@@ -167,15 +184,34 @@ namespace PlayFab.Internal
             public void ReturnMatchResult()
             {
                 Me.ReadOnlyData.Remove("LastOpponentInfo");
+                KeepInGuild();
                 Return("XP", Stat("Xp")); Return("NewRating", Stat("Rating"));
                 Return("DailyCounters", Obj("DailyCounters")); Return("BattleLogData", List("BattleLogData"));
+            }
+            // the rating a player ended the season with: the kept one once the season change reached the player
+            static int EndedWith(PlayFabAccount a, JObject season)
+            {
+                var o = new Call { Me = a };
+                return ((int?)o.Obj("PlayerSeason")["LastSeasonLogin"] ?? 0) < (int)season["SeasonNumber"] ? o.Stat("Rating") : o.Stat((string)season["PreviousStatisticName"]);
             }
             public void ReturnSeason()
             {
                 var season = Title("CurrentSeason") as JObject ?? new JObject();
                 var playerSeason = Obj("PlayerSeason");
-                // a season change keeps the last season's rating under the statistic that the game reads for the season crate
-                if ((int?)playerSeason["LastSeasonLogin"] < (int?)season["SeasonNumber"]) Me.Statistics[(string)season["PreviousStatisticName"]] = Stat("Rating");
+                // a season change keeps the last season's rating under the statistic that the game reads for the season crate, the
+                // player's place among all players by the rating each ended the season with (0 the first), and the guild's rating
+                if ((int?)playerSeason["LastSeasonLogin"] < (int?)season["SeasonNumber"])
+                {
+                    string previous = (string)season["PreviousStatisticName"];
+                    Set("LastSeasonPosition", PlayFabServer.Accounts.Count(a => EndedWith(a, season) > Stat("Rating")));
+                    Me.Statistics[previous] = Stat("Rating");
+                    var g = Guild(GuildId);
+                    if (g != null && ((int?)g["clanData"]["season"] ?? 0) < (int)season["SeasonNumber"])
+                    {
+                        Stats(g)["Clan" + previous] = g["clanData"]["rating"]; g["clanData"]["season"] = season["SeasonNumber"];
+                        SaveGuild(GuildId, g);
+                    }
+                }
                 playerSeason["LastSeasonLogin"] = season["SeasonNumber"] ?? 0;
                 if (playerSeason["LastSeasonPrize"] == null) playerSeason["LastSeasonPrize"] = 0;
                 Return("PlayerSeason", Set("PlayerSeason", playerSeason));
