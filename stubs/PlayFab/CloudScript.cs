@@ -33,7 +33,7 @@ namespace PlayFab.Internal
 
             // Guilds: shared group data {membersData:{members:[...]}, clanData:{...}} by guild id; the player's GuildData {guildName, guildID}.
             // A guild's rating is the sum of its members' ratings (as the client sums them); clanData.stats holds its other leaderboard
-            // values (the last season's rating) and clanData.season the season whose change it has kept.
+            // values (the last season's rating, each event's rating) and clanData.season the season whose change it has kept.
             public string GuildId { get { return (string)Obj("GuildData")["guildID"]; } }
             public JObject Guild(string id) { string s; return id != null && PlayFabServer.Guilds.TryGetValue(id, out s) ? JObject.Parse(s) : null; }
             public void SaveGuild(string id, JObject g)
@@ -42,13 +42,14 @@ namespace PlayFab.Internal
                 PlayFabServer.Guilds[id] = g.ToString(Newtonsoft.Json.Formatting.None); Publish(id, g); PublishToFirebase(id, g);
             }
             public static JObject Stats(JObject g) { return (JObject)(g["clanData"]["stats"] ?? (g["clanData"]["stats"] = new JObject())); }
-            // After a match: the player's rating and event rating kept in the guild's record.
-            public void KeepInGuild()
+            // After a match: the player's rating and event rating kept in the guild's record, and a guild statistic (an event's) raised.
+            public void KeepInGuild(string stat = null, int gained = 0)
             {
                 var g = Guild(GuildId);
                 var m = g == null ? null : Member(g, Me.PlayFabId);
                 if (m == null) return;
                 m["rating"] = Stat("Rating"); m["eventrating"] = Stat("EventRating");
+                if (stat != null) Stats(g)[stat] = ((int?)Stats(g)[stat] ?? 0) + gained;
                 SaveGuild(GuildId, g);
             }
             // The guild's record in the Firebase database, where the client searches guilds by name.
@@ -181,10 +182,10 @@ namespace PlayFab.Internal
                 if (result == 1f && ((long?)counters["DailyQuestActivationTime"] ?? 0) <= PlayFabServer.NowMillis()) Set("DailyCounters", counters);
                 return xp;
             }
-            public void ReturnMatchResult()
+            public void ReturnMatchResult(string guildStat = null, int gained = 0)
             {
                 Me.ReadOnlyData.Remove("LastOpponentInfo");
-                KeepInGuild();
+                KeepInGuild(guildStat, gained);
                 Return("XP", Stat("Xp")); Return("NewRating", Stat("Rating"));
                 Return("DailyCounters", Obj("DailyCounters")); Return("BattleLogData", List("BattleLogData"));
             }
@@ -421,10 +422,14 @@ namespace PlayFab.Internal
                     e["PrizeArray"] = prize == null ? new JArray() : JArray.FromObject(new[] { new { CrateId = (string)prize["PrizeData"]["CatalogItem"], PrizeQty = 1 } });
                 }
                 c.Set("ActiveEvent", e);
-                c.Score(Title((string)e["TimedEventID"] ?? "")); c.ReturnMatchResult();
+                // a win gains the event's EventRatingPerVictory: the player's EventRating and the guild's statistic of the event
+                var figures = Title((string)e["TimedEventID"] ?? "");
+                int gained = (float?)c.Arg("matchWon") == 1f ? (int?)figures?["EventRatingPerVictory"] ?? 0 : 0;
+                c.Me.Statistics["EventRating"] = c.Stat("EventRating") + gained;
+                c.Score(figures); c.ReturnMatchResult((string)figures?["EventStatName"], gained);
                 c.Return("attempts", e["AttemptsLeft"] ?? 0); c.Return("CurrentStage", e["CurrentStage"] ?? 0);
                 c.Return("EventCompleted", e["EventCompletedFlag"] ?? false); c.Return("Prize", e["PrizeArray"]);
-                c.Return("PrizeQty", e["PrizeQty"] ?? 0); c.Return("GainedEventRating", 0);
+                c.Return("PrizeQty", e["PrizeQty"] ?? 0); c.Return("GainedEventRating", gained);
             },
             ["onMatchCancelled"] = c => c.Me.ReadOnlyData.Remove("LastOpponentInfo"),
             ["onMatchCancelledByEnemy"] = Nothing,
