@@ -415,12 +415,13 @@ public class MenuTests
     }
 
     [Fact]
-    public void AnEventMatchIsAClosedDeckMatchAgainstTheBotAndItsLossEndsTheLastChance()
+    public void AnEventMatchIsAClosedDeckMatchAgainstTheBotAWinMovesTheRunOnAndALossEndsTheLastChance()
     {
         PlayFabAccount me = StartWithEventRun(NewFolder(), "{\"TimedEventID\":\"Arena1\",\"AmountPaid\":2,\"AttemptsLeft\":1,\"CurrentStage\":0,"
             + "\"PlayerHeroId\":\"WE_Angron\",\"PlayerDeckId\":\"Event_Angron2\"}");
         GameHost.Tap("eventsButton");
         GameHost.Wait(2f);
+        UnityEngine.Random.InitState(1);   // the draws seeded
         GameHost.Tap("playEventUI/playButton");
         Players.WaitForBattleScene();
         Assert.Equal(MatchType.ClosedDeckBot, GameMenuManager.matchData.matchType);
@@ -429,6 +430,53 @@ public class MenuTests
         Assert.Matches("playerManager\\n(.*\\n)*? +fullNameText: \"Angron\"", battle);
         Assert.Matches("enemyManager\\n(.*\\n)*? +fullNameText: \"(Horus Aximand|Ezekyle Abaddon|Khârn|Angron)\"", battle);
 
+        // The first match is won: each turn the units in hand are played, then the units and the warlord attack the enemy
+        // warlord (or a unit, when it may not be attacked), and the turn ends.
+        GameHost.Wait(10f);
+        GameHost.Tap("mulliganButton");
+        BattleManager bm = GameObject.Find("BattleManager").GetComponent<BattleManager>();
+        Func<CardScript, float, string> at = (card, dy) =>
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(card.transform.position - new Vector3(0f, dy, 0f));
+            return (int)p.x + "," + (int)p.y;
+        };
+        Func<bool> playing = () => bm.battleStage != BattleStage.PostBattle;
+        for (int turn = 0; turn < 30 && playing(); turn++)
+        {
+            for (int i = 0; i < 60 && playing() && !(bm.IsPlayerTurn() && bm.allowPlayerActionsFlag && bm.GetUIState() == UIstateOptions.normalBattle); i++)
+                GameHost.Wait(0.5f);
+            foreach (CardScript card in bm.GetCardsInHandList(true, false, false, true, false).Where(c => !c.targeted).ToList())
+                if (playing() && bm.CanPlayCard(card))
+                {
+                    GameHost.Drag(at(card, 0f), at(bm.GetHero(true), -2f));
+                    GameHost.Wait(4f);
+                }
+            foreach (CardScript unit in bm.GetUnitsInPlayList(true, true, true, false).ToList())
+            {
+                CardScript enemy = bm.GetHero(false), target = bm.IsValidAttackTarget(unit, enemy, false) ? enemy
+                    : bm.GetUnitsInPlayList(false, true, false, true).Find(u => bm.IsValidAttackTarget(unit, u, false));
+                if (!playing() || !bm.CanAttackCard(unit) || target == null) continue;
+                GameHost.Drag(at(unit, 0f), at(target, bm.DeviceVariables().targetYOffset));
+                GameHost.Wait(4f);
+            }
+            GameHost.Tap("clockButton");
+            GameHost.Wait(2f);
+        }
+        GameHost.Wait(5f);
+        Assert.Contains("mainText: \"Victory\"", GameHost.Screen());
+        GameHost.Tap("10,10");
+        GameHost.Wait(10f);
+        Assert.Equal(1, (int)JObject.Parse(me.ReadOnlyData["ActiveEvent"])["CurrentStage"]);
+        // The events menu, opened again, shows the faction bars with the point won, and the run.
+        GameHost.Tap("MainMenuButtons/battleButton");
+        GameHost.Wait(2f);
+        GameHost.Tap("eventsButton");
+        GameHost.Wait(2f);
+        Assert.Equal("Victories: 1", Shown("victoriesText"));
+
+        // The second match is conceded: the run's last chance is gone.
+        GameHost.Tap("playEventUI/playButton");
+        Players.WaitForBattleScene();
         GameHost.Wait(10f);
         GameHost.Tap("mulliganButton");
         GameHost.Wait(5f);
@@ -439,7 +487,7 @@ public class MenuTests
         Assert.Equal(0, (int)run["AttemptsLeft"]);
         Assert.True((bool)run["EventCompletedFlag"]);
         Assert.Equal("crate_basic", (string)run["PrizeArray"][0]["CrateId"]);
-        Assert.StartsWith("0 ", Shown("totalVictoriesText"));
+        Assert.StartsWith("1 ", Shown("totalVictoriesText"));
         Assert.NotNull(GameHost.Find("currentCratePrize"));
     }
 
