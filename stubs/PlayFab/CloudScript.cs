@@ -151,6 +151,8 @@ namespace PlayFab.Internal
                     .Select(PlayFabServer.FindItem).Where(i => i != null).SelectMany(i => i.Contents).SelectMany(id => PlayFabServer.Grant(Me, id)).ToList();
             }
             public void ReturnEvent() { Out = Obj("ActiveEvent"); }
+            // the match's result for the player (1 a win, 0 a loss); PlayerResult: a match left unfinished, settled at login
+            public float Result { get { return (float?)(Arg("matchWon") ?? Arg("PlayerResult")) ?? 0f; } }
             // The battle log, newest first: the finished match as the client describes it (its matchInfo, or the flat fields of a
             // practice match or, in PascalCase, of a match settled at login); the client then saves the match's recording under the
             // entry's recordingIndex. The player's XP after the match is its total, and its level (ownLevel, read through GetHeroLevel).
@@ -159,10 +161,9 @@ namespace PlayFab.Internal
                 var info = Arg("matchInfo") as JObject ?? ArgsObject;
                 Func<string, string> field = name => (string)info.GetValue(name, StringComparison.OrdinalIgnoreCase);
                 var log = List("BattleLogData");
-                float won = (float?)(Arg("matchWon") ?? Arg("PlayerResult")) ?? 0f;
                 log.Insert(0, JObject.FromObject(new
                 {
-                    enemyId = field("opponentId"), matchWin = won == 1f, matchLose = won == 0f, matchType, ownName = Str("playerName"), enemyName = field("opponentName"),
+                    enemyId = field("opponentId"), matchWin = Result == 1f, matchLose = Result == 0f, matchType, ownName = Str("playerName"), enemyName = field("opponentName"),
                     ownHeroName = field("playerHeroId"), enemyHeroName = field("opponentHeroId"), recordingIndex = log.Count, ownExp = xp, ownTotalExp = Stat("Xp"), ownLevel = Stat("Xp")
                 }));
                 Set("BattleLogData", log);
@@ -172,7 +173,7 @@ namespace PlayFab.Internal
             // the coins and a daily-quest victory (while the quest is on) per win. Answers the XP gained.
             public int Score(JToken figures)
             {
-                float result = (float?)(Arg("matchWon") ?? Arg("PlayerResult")) ?? 0f;   // PlayerResult: a match left unfinished, settled at login
+                float result = Result;
                 int xp = (int?)figures?[result == 1f ? "XpPerVictory" : "XpPerDefeat"] ?? 0, step = (int?)figures?["RatingStep"] ?? 0, rating = Stat("Rating"), reward = result == 1f ? (int?)figures?["Reward"] ?? 0 : 0, coins;
                 Me.Statistics["Xp"] = Stat("Xp") + xp;
                 Me.Statistics["Rating"] = Math.Max(step, rating + step * (result == 1f ? 1 : result == 0f ? -1 : 0));
@@ -414,7 +415,7 @@ namespace PlayFab.Internal
                 // a win moves the run a stage on, a loss takes a chance; with none left the run ends with the prize of the
                 // last of the event's prizesData that its stage reached, else the first (as PlayEventUI highlights it)
                 var e = c.Obj("ActiveEvent");
-                if ((float?)c.Arg("matchWon") == 1f) e["CurrentStage"] = ((int?)e["CurrentStage"] ?? 0) + 1;
+                if (c.Result == 1f) e["CurrentStage"] = ((int?)e["CurrentStage"] ?? 0) + 1;
                 else e["AttemptsLeft"] = ((int?)e["AttemptsLeft"] ?? 0) - 1;
                 if ((int?)e["AttemptsLeft"] <= 0)
                 {
@@ -426,7 +427,7 @@ namespace PlayFab.Internal
                 c.Set("ActiveEvent", e);
                 // a win gains the event's EventRatingPerVictory: the player's EventRating and the guild's statistic of the event
                 var figures = Title((string)e["TimedEventID"] ?? "");
-                int gained = (float?)c.Arg("matchWon") == 1f ? (int?)figures?["EventRatingPerVictory"] ?? 0 : 0;
+                int gained = c.Result == 1f ? (int?)figures?["EventRatingPerVictory"] ?? 0 : 0;
                 c.Me.Statistics["EventRating"] = c.Stat("EventRating") + gained;
                 c.Score(figures); c.ReturnMatchResult((string)figures?["EventStatName"], gained);
                 c.Return("attempts", e["AttemptsLeft"] ?? 0); c.Return("CurrentStage", e["CurrentStage"] ?? 0);
