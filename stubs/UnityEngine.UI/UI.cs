@@ -68,9 +68,33 @@ namespace UnityEngine.UI
 
     public class ScrollRect : MonoBehaviour
     {
+        [SerializeField] private RectTransform m_Content;
         [SerializeField] private bool m_Vertical = true;
+        private bool m_Dragging;
+        private float m_PointerY;
 
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
+
+        // Unity's event system hands a drag that starts on an object inside the view (the topmost collider under the
+        // finger) to the view, which moves its content up and down with the finger while vertical is on.
+        void Update()
+        {
+            Camera cam = m_Content != null ? Camera.main : null;
+            if (cam == null) return;
+            Vector2 finger = cam.ScreenToWorldPoint(Input.mousePosition);
+            if (Input.GetMouseButtonDown(0)) m_Dragging = Inside(finger);
+            else if (!Input.GetMouseButton(0)) m_Dragging = false;
+            else if (m_Dragging && m_Vertical) m_Content.position += new Vector3(0f, finger.y - m_PointerY, 0f);
+            m_PointerY = finger.y;
+        }
+
+        bool Inside(Vector2 point)
+        {
+            Collider2D[] hits = new Collider2D[1];
+            Transform t = Physics2D.OverlapPointNonAlloc(point, hits) > 0 ? hits[0].transform : null;
+            while (t != null && t != transform) t = t.parent;
+            return t != null;
+        }
     }
 
     public sealed class LayoutRebuilder

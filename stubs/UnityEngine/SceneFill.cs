@@ -24,7 +24,8 @@ namespace UnityEngine
     //  - GameObject / Transform: the scene root of that name (any case); a component: the first scene root carrying that type
     //    (left null in a prefab, which cannot point into the scene);
     //  - else a new child of the owner named after the field (with that component; inside the prefab for a prefab), placed
-    //    under a group child when DataFolder/layout.json names one ({"DeclaringType.field": "group"}).
+    //    under a group child when DataFolder/layout.json names one ({"DeclaringType.field": "group"}); a new group carries
+    //    what fields.json gives "DeclaringType.group" (e.g. a scroll view whose content is the field's object).
     // data/fields.json {"DeclaringType.field": {"ComponentType": {"member": value}}}: the object made for that field (child, list
     //    item or prefab) carries those components with those members set; a string for a GameObject / Transform / component
     //    member names the nearest ancestor of that name, else the scene root of that name, else the object's child of that name. For a list field, an array of
@@ -148,16 +149,18 @@ namespace UnityEngine
             GameObject child = new GameObject(f.Name, ft == typeof(RectTransform), owner.asset);
             Transform parent = owner.transform;
             // data/layout.json {"DeclaringType.field": "group"}: the field's object sits in a group under its owner.
+            bool newGroup = false;
             if (Layout().TryGetValue(f.DeclaringType.Name + "." + f.Name, out string group))
             {
                 parent = ChildNamed(owner.transform, group);
-                if (parent == null)
+                if (newGroup = parent == null)
                 {
                     parent = new GameObject(group, false, owner.asset).transform;
                     parent.Link(owner.transform);
                 }
             }
             child.transform.Link(parent);
+            if (newGroup) SetFields(parent.gameObject, f.DeclaringType.Name + "." + group);
             return Carrying(child, ft, depth, f.DeclaringType.Name + "." + f.Name);
         }
 
