@@ -24,7 +24,7 @@ namespace UnityEngine
     //  - GameObject / Transform: the scene root of that name (any case); a component: the first scene root carrying that type
     //    (left null in a prefab, which cannot point into the scene);
     //  - else a new child of the owner named after the field (with that component; inside the prefab for a prefab), placed
-    //    under a group child when DataFolder/layout.json names one ({"DeclaringType.field": "group"}).
+    //    under a group child when DataFolder/layout.json names one ({"DeclaringType.field": "group"}, or "group/inner").
     // data/fields.json {"DeclaringType.field": {"ComponentType": {"member": value}}}: the object made for that field (child, list
     //    item or prefab) carries those components with those members set; a string for a GameObject / Transform / component
     //    member names the nearest ancestor of that name, else the scene root of that name, else the object's child of that name. For a list field, an array of
@@ -147,16 +147,18 @@ namespace UnityEngine
                 return isGo ? (object)existing.gameObject : existing;
             GameObject child = new GameObject(f.Name, ft == typeof(RectTransform), owner.asset);
             Transform parent = owner.transform;
-            // data/layout.json {"DeclaringType.field": "group"}: the field's object sits in a group under its owner.
+            // data/layout.json {"DeclaringType.field": "group"}: the field's object sits in a group under its owner ("group/inner": in a group's group).
             if (Layout().TryGetValue(f.DeclaringType.Name + "." + f.Name, out string group))
-            {
-                parent = ChildNamed(owner.transform, group);
-                if (parent == null)
+                foreach (string name in group.Split('/'))
                 {
-                    parent = new GameObject(group, false, owner.asset).transform;
-                    parent.Link(owner.transform);
+                    Transform inner = ChildNamed(parent, name);
+                    if (inner == null)
+                    {
+                        inner = new GameObject(name, false, owner.asset).transform;
+                        inner.Link(parent);
+                    }
+                    parent = inner;
                 }
-            }
             child.transform.Link(parent);
             return Carrying(child, ft, depth, f.DeclaringType.Name + "." + f.Name);
         }
