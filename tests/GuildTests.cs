@@ -522,7 +522,7 @@ public class GuildTests
             // She reports him from his profile.
             GameHost.Tap("reportPlayerButton");
             GameHost.Wait(1f);
-            GameHost.Tap("reportPopupPrefab(Clone)");
+            GameHost.Tap("reportPopupPrefab(Clone)/reportButton");
             GameHost.Wait(1f);
             Assert.Contains("messageText: \"Thank you, the player is reported\"", GameHost.Screen());
             GameHost.Tap("messagePopup");
