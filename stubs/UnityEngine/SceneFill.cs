@@ -142,9 +142,9 @@ namespace UnityEngine
                 if (match != null) return owner != null && owner.asset ? null : match;
             }
             if (depth >= MaxDepth || owner == null) return null;
-            // A GameObject / Transform field takes the owner's child of its name when there is one (e.g. a layout group).
+            // A GameObject / Transform field takes the owner's child of its name when there is one (e.g. a layout group), with its fields.json entry.
             if ((isGo || isTransform) && ChildNamed(owner.transform, f.Name) is Transform existing && ft.IsInstanceOfType(isGo ? (object)existing.gameObject : existing))
-                return isGo ? (object)existing.gameObject : existing;
+                return Carrying(existing.gameObject, ft, depth, f.DeclaringType.Name + "." + f.Name);
             GameObject child = new GameObject(f.Name, ft == typeof(RectTransform), owner.asset);
             Transform parent = owner.transform;
             // data/layout.json {"DeclaringType.field": "group"}: the field's object sits in a group under its owner ("group/inner": in a group's group).
