@@ -24,8 +24,8 @@ namespace UnityEngine
     //  - GameObject / Transform: the scene root of that name (any case); a component: the first scene root carrying that type
     //    (left null in a prefab, which cannot point into the scene);
     //  - else a new child of the owner named after the field (with that component; inside the prefab for a prefab), placed
-    //    under a group child when DataFolder/layout.json names one ({"DeclaringType.field": "group"}); a new group carries
-    //    what fields.json gives "DeclaringType.group" (e.g. a scroll view whose content is the field's object).
+    //    under a group child when DataFolder/layout.json names one ({"DeclaringType.field": "group"}, or "group/inner"); a new
+    //    group carries what fields.json gives "DeclaringType.group" (e.g. a scroll view whose content is the field's object).
     // data/fields.json {"DeclaringType.field": {"ComponentType": {"member": value}}}: the object made for that field (child, list
     //    item or prefab) carries those components with those members set; a string for a GameObject / Transform / component
     //    member names the nearest ancestor of that name, else the scene root of that name, else the object's child of that name. For a list field, an array of
@@ -143,24 +143,27 @@ namespace UnityEngine
                 if (match != null) return owner != null && owner.asset ? null : match;
             }
             if (depth >= MaxDepth || owner == null) return null;
-            // A GameObject / Transform field takes the owner's child of its name when there is one (e.g. a layout group).
+            // A GameObject / Transform field takes the owner's child of its name when there is one (e.g. a layout group), with its fields.json entry.
             if ((isGo || isTransform) && ChildNamed(owner.transform, f.Name) is Transform existing && ft.IsInstanceOfType(isGo ? (object)existing.gameObject : existing))
-                return isGo ? (object)existing.gameObject : existing;
+                return Carrying(existing.gameObject, ft, depth, f.DeclaringType.Name + "." + f.Name);
             GameObject child = new GameObject(f.Name, ft == typeof(RectTransform), owner.asset);
             Transform parent = owner.transform;
-            // data/layout.json {"DeclaringType.field": "group"}: the field's object sits in a group under its owner.
-            bool newGroup = false;
+            // data/layout.json {"DeclaringType.field": "group"}: the field's object sits in a group under its owner ("group/inner": in a group's group).
             if (Layout().TryGetValue(f.DeclaringType.Name + "." + f.Name, out string group))
-            {
-                parent = ChildNamed(owner.transform, group);
-                if (newGroup = parent == null)
+                foreach (string name in group.Split('/'))
                 {
-                    parent = new GameObject(group, false, owner.asset).transform;
-                    parent.Link(owner.transform);
+                    Transform inner = ChildNamed(parent, name);
+                    if (inner == null)
+                    {
+                        inner = new GameObject(name, false, owner.asset).transform;
+                        inner.Link(parent);
+                        // A group that no field holds carries its own fields.json entry (a field's object gets it as the field).
+                        if (f.DeclaringType.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
+                            SetFields(inner.gameObject, f.DeclaringType.Name + "." + name);
+                    }
+                    parent = inner;
                 }
-            }
             child.transform.Link(parent);
-            if (newGroup) SetFields(parent.gameObject, f.DeclaringType.Name + "." + group);
             return Carrying(child, ft, depth, f.DeclaringType.Name + "." + f.Name);
         }
 
