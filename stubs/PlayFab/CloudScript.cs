@@ -192,29 +192,34 @@ namespace PlayFab.Internal
                 Return("XP", Stat("Xp")); Return("NewRating", Stat("Rating"));
                 Return("DailyCounters", Obj("DailyCounters")); Return("BattleLogData", List("BattleLogData"));
             }
-            // the rating a player ended the season with: the kept one once the season change reached the player
-            static int EndedWith(PlayFabAccount a, JObject season)
+            // A season change ends the season for every player and every guild at once, whoever notices it first (once per season
+            // number): each one's rating is kept under the statistic of the last season, the game's "Last season" boards
+            void EndSeason(JObject season, string previous)
             {
-                var o = new Call { Me = a };
-                return ((int?)o.Obj("PlayerSeason")["LastSeasonLogin"] ?? 0) < (int)season["SeasonNumber"] ? o.Stat("Rating") : o.Stat((string)season["PreviousStatisticName"]);
+                int number = (int)season["SeasonNumber"];
+                if (PlayFabServer.State.SeasonEnded >= number) return;
+                PlayFabServer.State.SeasonEnded = number;
+                foreach (var a in PlayFabServer.Accounts.Where(a => a.Statistics.ContainsKey("Rating") && (int?)new Call { Me = a }.Obj("PlayerSeason")["LastSeasonLogin"] < number))
+                    a.Statistics[previous] = a.Statistics["Rating"];
+                foreach (var id in PlayFabServer.Guilds.Keys.ToList())
+                {
+                    var g = Guild(id);
+                    if (((int?)g["clanData"]["season"] ?? 0) >= number) continue;
+                    Stats(g)["Clan" + previous] = g["clanData"]["rating"]; g["clanData"]["season"] = number;
+                    SaveGuild(id, g);
+                }
             }
             public void ReturnSeason()
             {
                 var season = Title("CurrentSeason") as JObject ?? new JObject();
                 var playerSeason = Obj("PlayerSeason");
-                // a season change keeps the last season's rating under the statistic that the game reads for the season crate, the
-                // player's place among all players by the rating each ended the season with (0 the first), and the guild's rating
+                // a season change reached the player: the season's end, and the player's place among all players by the rating each
+                // ended the season with (0 the first), for the end-of-season popup
                 if ((int?)playerSeason["LastSeasonLogin"] < (int?)season["SeasonNumber"])
                 {
                     string previous = (string)season["PreviousStatisticName"];
-                    Set("LastSeasonPosition", PlayFabServer.Accounts.Count(a => EndedWith(a, season) > Stat("Rating")));
-                    Me.Statistics[previous] = Stat("Rating");
-                    var g = Guild(GuildId);
-                    if (g != null && ((int?)g["clanData"]["season"] ?? 0) < (int)season["SeasonNumber"])
-                    {
-                        Stats(g)["Clan" + previous] = g["clanData"]["rating"]; g["clanData"]["season"] = season["SeasonNumber"];
-                        SaveGuild(GuildId, g);
-                    }
+                    EndSeason(season, previous);
+                    Set("LastSeasonPosition", PlayFabServer.Accounts.Count(a => new Call { Me = a }.Stat(previous) > Stat(previous)));
                 }
                 playerSeason["LastSeasonLogin"] = season["SeasonNumber"] ?? 0;
                 if (playerSeason["LastSeasonPrize"] == null) playerSeason["LastSeasonPrize"] = 0;

@@ -34,7 +34,7 @@ namespace PlayFab.Internal
     class CatalogFile { public Dictionary<string, int> VirtualCurrencies; public List<CatalogItem> Items; }
     class NewsFile { public string NewsId, Title; public object Body; }
 
-    // What the server keeps: accounts, guilds, recordings, used receipts, the id counter and the title data.
+    // What the server keeps: accounts, guilds, recordings, used receipts, the id counter, the title data and the season last ended.
     public class PlayFabState
     {
         public List<PlayFabAccount> Accounts = new List<PlayFabAccount>();
@@ -43,6 +43,7 @@ namespace PlayFab.Internal
         public HashSet<string> UsedReceipts = new HashSet<string>();
         public Dictionary<string, string> TitleData;    // from <DataFolder>/playfab/title-data.json the first time
         public int NextId;
+        public int SeasonEnded;                         // the season number whose change has ended the last season for all
     }
 
     // The server: accounts and each player's state, plus the title's data read from <DataFolder>/playfab/.
