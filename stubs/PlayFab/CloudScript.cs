@@ -570,7 +570,8 @@ namespace PlayFab.Internal
                 if (!blocked.Any(b => (string)b == c.Str("AccountId"))) blocked.Add(c.Str("AccountId"));
                 c.Return("BlockedPlayers", c.Set("BlockedPlayers", blocked));
             },
-            ["onReportPlayer"] = Nothing,
+            // each report is kept on the server (server.json: PlayFab.Reports), a second one of the same player too
+            ["onReportPlayer"] = c => PlayFabServer.State.Reports.Add(new PlayFabReport { ReporterId = c.Me.PlayFabId, PlayerId = c.Str("AccountId"), Date = PlayFabServer.Now() }),
             ["OnGetOtherPlayerData"] = c =>
             {
                 var other = PlayFabServer.Find(a => a.PlayFabId == c.Str("otherPlayFabId"));

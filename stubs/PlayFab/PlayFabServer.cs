@@ -34,7 +34,11 @@ namespace PlayFab.Internal
     class CatalogFile { public Dictionary<string, int> VirtualCurrencies; public List<CatalogItem> Items; }
     class NewsFile { public string NewsId, Title; public object Body; }
 
-    // What the server keeps: accounts, guilds, recordings, used receipts, the id counter, the title data and the season last ended.
+    // A player's report of another player (onReportPlayer), kept for the operator to read.
+    public class PlayFabReport { public string ReporterId, PlayerId; public DateTime Date; }
+
+    // What the server keeps: accounts, guilds, recordings, used receipts, the id counter, the title data, the season last ended
+    // and the players' reports.
     public class PlayFabState
     {
         public List<PlayFabAccount> Accounts = new List<PlayFabAccount>();
@@ -44,6 +48,7 @@ namespace PlayFab.Internal
         public Dictionary<string, string> TitleData;    // from <DataFolder>/playfab/title-data.json the first time
         public int NextId;
         public int SeasonEnded;                         // the season number whose change has ended the last season for all
+        public List<PlayFabReport> Reports = new List<PlayFabReport>();
     }
 
     // The server: accounts and each player's state, plus the title's data read from <DataFolder>/playfab/.
