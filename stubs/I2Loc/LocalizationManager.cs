@@ -6,13 +6,14 @@ using UnityEngine;
 
 namespace I2.Loc
 {
-    // Terms come from <EngineLoop.DataFolder>/terms.json: {"English": {"Term/Name": "Text", ...}, "Spanish": {...}}.
+    // Terms come from <EngineLoop.DataFolder>/terms.json: {"English": {"Term/Name": "Text", ...}, "Spanish": {...}}; the chosen
+    // language is kept on the device, in the PlayerPrefs ("I2 Language"), as I2 keeps it.
     public static class LocalizationManager
     {
         public static List<LanguageSourceData> Sources = new List<LanguageSourceData> { new LanguageSourceData() };
 
         static Dictionary<string, Dictionary<string, string>> terms;
-        static string termsPath, currentLanguage;
+        static string termsPath;
         static readonly Dictionary<string, string> codes = new Dictionary<string, string>
         {
             { "English", "en" }, { "Spanish", "es" }, { "French", "fr" }, { "German", "de" },
@@ -39,13 +40,12 @@ namespace I2.Loc
         {
             get
             {
-                if (currentLanguage == null || !Terms.ContainsKey(currentLanguage))
-                    currentLanguage = Terms.ContainsKey("English") ? "English" : GetAllLanguages()[0];
-                return currentLanguage;
+                string saved = PlayerPrefs.GetString("I2 Language");
+                return Terms.ContainsKey(saved) ? saved : Terms.ContainsKey("English") ? "English" : GetAllLanguages()[0];
             }
             set
             {
-                currentLanguage = value;
+                PlayerPrefs.SetString("I2 Language", value);
                 Localize.LocalizeAll();
             }
         }
@@ -57,12 +57,13 @@ namespace I2.Loc
 
         public static bool HasLanguage(string language) => Terms.ContainsKey(language);
 
-        // The term's text in the current (or the given) language; the term itself where there is none.
+        // The term's text in the current (or the given) language, else in the first language (I2's fallback); else the term itself.
         public static string GetTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true,
             bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null)
         {
             if (Term == null) return string.Empty;
-            return Terms.TryGetValue(overrideLanguage ?? CurrentLanguage, out var table) && table.TryGetValue(Term, out var text) ? text : Term;
+            if (Terms.TryGetValue(overrideLanguage ?? CurrentLanguage, out var table) && table.TryGetValue(Term, out var text)) return text;
+            return Terms[GetAllLanguages()[0]].TryGetValue(Term, out text) ? text : Term;
         }
 
         public static string GetTermTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true,

@@ -45,5 +45,9 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) => Set(key, value);
+
+        public static void SetString(string key, string value) => Set(key, value);
+
+        public static string GetString(string key) => Values.TryGetValue(key, out var value) && value is string s ? s : "";
     }
 }
