@@ -153,6 +153,16 @@ namespace PlayFab.Internal
             public void ReturnEvent() { Out = Obj("ActiveEvent"); }
             // the match's result for the player (1 a win, 0 a loss); PlayerResult: a match left unfinished, settled at login
             public float Result { get { return (float?)(Arg("matchWon") ?? Arg("PlayerResult")) ?? 0f; } }
+            // An achievement's progress as the client reads it at login (AchievementsCurrentData: [{id, count}]), changed and kept.
+            public int Progress(string id, Func<int, int> change)
+            {
+                var list = List("AchievementsCurrentData");
+                var entry = list.OfType<JObject>().FirstOrDefault(a => (string)a["id"] == id);
+                if (entry == null) list.Add(entry = new JObject { ["id"] = id, ["count"] = 0 });
+                entry["count"] = change((int)entry["count"]);
+                Set("AchievementsCurrentData", list);
+                return (int)entry["count"];
+            }
             // The battle log, newest first: the finished match as the client describes it (its matchInfo, or the flat fields of a
             // practice match or, in PascalCase, of a match settled at login); the client then saves the match's recording under the
             // entry's recordingIndex. The player's XP after the match is its total, and its level (ownLevel, read through GetHeroLevel).
@@ -233,7 +243,11 @@ namespace PlayFab.Internal
         static readonly Dictionary<string, Action<Call>> Functions = new Dictionary<string, Action<Call>>
         {
             // start-up and refresh
-            ["onUserConnected"] = c => { c.Return("ServerTime", PlayFabServer.NowMillis()); c.Return("DailyCounters", c.Obj("DailyCounters")); c.Return("SGDData", c.MyGuild()); },
+            ["onUserConnected"] = c =>
+            {
+                c.Return("ServerTime", PlayFabServer.NowMillis()); c.Return("DailyCounters", c.Obj("DailyCounters")); c.Return("SGDData", c.MyGuild());
+                c.Return("userConsecutiveLogins", c.Progress("userConsecutiveLogins", n => n));
+            },
             ["onRefreshUserData"] = c =>
             {
                 c.ReturnGuild();
@@ -406,7 +420,13 @@ namespace PlayFab.Internal
                 c.Return("Result", true);
             },
             // each match type's figures are the title data's MatchResults entry; an event's, the event's own
-            ["onRankedMatchFinished"] = c => { c.LogMatch(10, c.Score(Title("MatchResults")?["Ranked"])); c.ReturnMatchResult(); },
+            // a ranked result counts for the achievements PlayRank and, a win, WinRank
+            ["onRankedMatchFinished"] = c =>
+            {
+                c.Progress("rankedMatchesPlayed", n => n + 1);
+                if (c.Result == 1f) c.Progress("rankedMatchesWon", n => n + 1);
+                c.LogMatch(10, c.Score(Title("MatchResults")?["Ranked"])); c.ReturnMatchResult();
+            },
             ["onUnrankedMatchFinished"] = c => { c.LogMatch(170, c.Score(Title("MatchResults")?["Unranked"])); c.ReturnMatchResult(); },
             ["onCampaignMatchFinished"] = c => { c.Score(Title("MatchResults")?["Campaign"]); c.ReturnMatchResult(); },
             ["onPracticeMatchFinished"] = c => { c.LogMatch(90, c.Score(Title("MatchResults")?["Practice"])); c.ReturnMatchResult(); },
@@ -425,6 +445,7 @@ namespace PlayFab.Internal
                     e["PrizeArray"] = prize == null ? new JArray() : JArray.FromObject(new[] { new { CrateId = (string)prize["PrizeData"]["CatalogItem"], PrizeQty = 1 } });
                 }
                 c.Set("ActiveEvent", e);
+                if (c.Result == 1f) c.Progress("maxEventVictories", n => Math.Max(n, (int)e["CurrentStage"]));   // the best run's wins (Events)
                 // a win gains the event's EventRatingPerVictory: the player's EventRating and the guild's statistic of the event
                 var figures = Title((string)e["TimedEventID"] ?? "");
                 int gained = c.Result == 1f ? (int?)figures?["EventRatingPerVictory"] ?? 0 : 0;
@@ -598,6 +619,14 @@ namespace PlayFab.Internal
             function(call);
             result.FunctionResult = JsonWrapper.FromToken(call.Out);
             return result;
+        }
+
+        // The title's rule on each login, before the account's LastLogin moves on to now: userConsecutiveLogins counts the
+        // days in a row (UTC) with a login.
+        public static void LoggedIn(PlayFabAccount me)
+        {
+            int days = me.LastLogin.HasValue ? (PlayFabServer.Now().Date - me.LastLogin.Value.Date).Days : 1;
+            new Call { Me = me }.Progress("userConsecutiveLogins", n => days == 0 ? Math.Max(n, 1) : days == 1 ? n + 1 : 1);
         }
     }
 }

@@ -148,6 +148,7 @@ namespace PlayFab.Internal
         public static LoginResult LogIn(PlayFabAccount account, bool created, GetPlayerCombinedInfoRequestParams info)
         {
             var result = new LoginResult { PlayFabId = account.PlayFabId, NewlyCreated = created };
+            CloudScript.LoggedIn(account);
             account.LastLogin = Now();
             Current = account;
             result.InfoResultPayload = info == null ? null : Payload(account, info);
