@@ -240,6 +240,7 @@ public static class GameHost
         showLog = log;
         ServerFolder.Use(server);
         Application.OpenBrowser = url => Console.WriteLine("browser: " + url);   // the device opens the address in its browser
+        NativeShare.OpenShareSheet = (text, file) => Console.WriteLine("share: " + text + " " + file);   // and its share sheet
         Start(save);
         Frame();
         string line;

@@ -250,10 +250,11 @@ public class BattleTests
         GameHost.Wait(2f);
         Assert.DoesNotContain("Blood for the Blood God!", GameHost.Screen());
 
-        // Concede; at the result door the share button takes the tap, and the game (whose sharing is empty) stays there.
+        // Concede; at the result door the share button hands the result's picture and message to the device, and the game stays there.
         Players.Concede();
         GameHost.Tap("shareButton");
         GameHost.Wait(2f);
+        Assert.Equal("My battle against " + GameMenuManager.matchData.opponentId, NativeShare.LastSharedText);
         Assert.Contains("mainText: \"Defeat\"", GameHost.Screen());
         Assert.NotNull(GameObject.Find("BattleManager"));
         GameHost.Tap("10,10");

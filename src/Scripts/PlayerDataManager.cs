@@ -78,6 +78,14 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void FinishShareScreenPicture(string message, ShareLocation shareLocation)
 	{
+		string filePath = System.IO.Path.Combine(Application.persistentDataPath, "share.png");
+		ScreenCapture.CaptureScreenshot(filePath);
+		StartCoroutine(ShareWhenCaptured());
+		IEnumerator ShareWhenCaptured()
+		{
+			yield return new WaitForSeconds(0.3f);
+			NativeShare.Share(message, filePath);
+		}
 	}
 
 	public void ShareURL(string message, ShareLocation shareLocation = ShareLocation.undefined)

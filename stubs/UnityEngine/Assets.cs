@@ -40,7 +40,8 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
-        // Stand-in: no file is written.
-        public static void CaptureScreenshot(string filename) { }
+        // Stand-in: nothing is rendered here, so the file (a path under the persistent data path, as on a phone) holds a blank picture.
+        public static void CaptureScreenshot(string filename) =>
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, filename), new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false).EncodeToPNG());
     }
 }
