@@ -243,7 +243,6 @@ public class DeckTests
     }
 
     // B5: view the current deck, every card listed with its count and the deck's name as the title, then back to the editor.
-    // (Sharing a deck picture has no button object here, and the game's FinishShareScreenPicture is empty.)
     [Fact]
     public void ViewTheCurrentDeck()
     {
