@@ -252,9 +252,11 @@ public class BattleTests
 
         // Concede; at the result door the share button hands the result's picture and message to the device, and the game stays there.
         Players.Concede();
+        string shared = null;
+        NativeShare.OpenShareSheet = (text, file) => shared = text;
         GameHost.Tap("shareButton");
         GameHost.Wait(2f);
-        Assert.Equal("My battle against " + GameMenuManager.matchData.opponentId, NativeShare.LastSharedText);
+        Assert.Equal("My battle against " + GameMenuManager.matchData.opponentId, shared);
         Assert.Contains("mainText: \"Defeat\"", GameHost.Screen());
         Assert.NotNull(GameObject.Find("BattleManager"));
         GameHost.Tap("10,10");
