@@ -18,6 +18,7 @@ public static class GameHost
     public static void Start(string saveFolder)
     {
         device = saveFolder;
+        PhotonNetwork.Disconnect();   // a game before this one on the host has ended, and its Photon connection with it
         EngineLoop.Reset();
         Directory.CreateDirectory(saveFolder);
         Application.persistentDataPath = saveFolder;
