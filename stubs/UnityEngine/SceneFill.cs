@@ -143,8 +143,10 @@ namespace UnityEngine
                 if (match != null) return owner != null && owner.asset ? null : match;
             }
             if (depth >= MaxDepth || owner == null) return null;
-            // A GameObject / Transform field takes the owner's child of its name when there is one (e.g. a layout group), with its fields.json entry.
-            if ((isGo || isTransform) && ChildNamed(owner.transform, f.Name) is Transform existing && ft.IsInstanceOfType(isGo ? (object)existing.gameObject : existing))
+            // A field takes the owner's child of its name when there is one (e.g. a layout group; a component field, a bare group,
+            // which then carries the component), with its fields.json entry.
+            if (ChildNamed(owner.transform, f.Name) is Transform existing
+                && (isGo || isTransform ? ft.IsInstanceOfType(isGo ? (object)existing.gameObject : existing) : existing.gameObject.components.Count == 1))
                 return Carrying(existing.gameObject, ft, depth, f.DeclaringType.Name + "." + f.Name);
             GameObject child = new GameObject(f.Name, ft == typeof(RectTransform), owner.asset);
             Transform parent = owner.transform;
