@@ -25,7 +25,7 @@ namespace UnityEngine
     //    (left null in a prefab, which cannot point into the scene);
     //  - else a new child of the owner named after the field (with that component; inside the prefab for a prefab), placed
     //    under a group child when DataFolder/layout.json names one ({"DeclaringType.field": "group"}, or "group/inner"); a new
-    //    group carries what fields.json gives "DeclaringType.group" (e.g. a scroll view whose content is the field's object).
+    //    group that no field holds carries what fields.json gives "DeclaringType.group" (e.g. a scroll view over the field's object).
     // data/fields.json {"DeclaringType.field": {"ComponentType": {"member": value}}}: the object made for that field (child, list
     //    item or prefab) carries those components with those members set; a string for a GameObject / Transform / component
     //    member names the nearest ancestor of that name, else the scene root of that name, else the object's child of that name. For a list field, an array of
