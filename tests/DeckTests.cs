@@ -284,5 +284,15 @@ public class DeckTests
         GameHost.Tap("descriptionButtonSprite");
         GameHost.Wait(1f);
         Assert.Equal(0, Count("miniDescHolderPrefab(Clone)"));
+
+        // The album scrolls: a drag up from its second row (the lowest on screen) builds its last row (Ogryn ... Leman Russ)
+        // and brings it on screen.
+        Assert.DoesNotContain("nameText: \"Leman Russ\"", album);
+        Transform second = UnityEngine.Object.FindObjectsOfType<Transform>().Where(o => o.name == "albumCardPrefab(Clone)").ElementAt(4);
+        GameHost.Drag(At(second), AtWorld(second.position.x, second.position.y + 8f));
+        GameHost.Wait(1f);
+        Transform lemanRuss = UnityEngine.Object.FindObjectsOfType<Transform>().First(o => o.name == "albumCardPrefab(Clone)"
+            && o.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text == "Leman Russ"));
+        Assert.InRange(Camera.main.WorldToScreenPoint(lemanRuss.position).y, 0f, UnityEngine.Screen.height);
     }
 }

@@ -150,6 +150,7 @@ namespace UnityEngine
                 return Carrying(existing.gameObject, ft, depth, f.DeclaringType.Name + "." + f.Name);
             GameObject child = new GameObject(f.Name, ft == typeof(RectTransform), owner.asset);
             Transform parent = owner.transform;
+            List<Transform> newGroups = new List<Transform>();
             // data/layout.json {"DeclaringType.field": "group"}: the field's object sits in a group under its owner ("group/inner": in a group's group).
             if (Layout().TryGetValue(f.DeclaringType.Name + "." + f.Name, out string group))
                 foreach (string name in group.Split('/'))
@@ -159,13 +160,14 @@ namespace UnityEngine
                     {
                         inner = new GameObject(name, false, owner.asset).transform;
                         inner.Link(parent);
-                        // A group that no field holds carries its own fields.json entry (a field's object gets it as the field).
-                        if (f.DeclaringType.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
-                            SetFields(inner.gameObject, f.DeclaringType.Name + "." + name);
+                        if (f.DeclaringType.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null) newGroups.Add(inner);
                     }
                     parent = inner;
                 }
             child.transform.Link(parent);
+            // A group that no field holds carries its own fields.json entry (a field's object gets it as the field), once the
+            // field's object is inside it, so that the entry can name it (a scroll view's content).
+            foreach (Transform g in newGroups) SetFields(g.gameObject, f.DeclaringType.Name + "." + g.name);
             return Carrying(child, ft, depth, f.DeclaringType.Name + "." + f.Name);
         }
 
