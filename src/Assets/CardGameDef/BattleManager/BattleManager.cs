@@ -169,7 +169,7 @@ public partial class BattleManager : MonoBehaviour {
         }
         
         this.cardSelected = cardSelected;
-        if (!cardSelected.hasActiveAbility) {
+        if (cardSelected == null || !cardSelected.hasActiveAbility) {
             activeSkillDesc.gameObject.SetActive(false);
             return;
         }
