@@ -210,7 +210,7 @@ public class CardCollectionManager : MonoBehaviour, CardListHolderBase {
         for (int i = 0; i < cardsToBrowseInArmy.Count; i++) {
             if (newLibraryRowCount % 5 == 0) {
                 float nextY = yOffset - ySeparation * i;
-                if (nextY < yLimit || currentLibraryIndex > i) {
+                if (nextY < yLimit || currentLibraryIndex + (libraryRows.Count > 0 ? 5 : 0) > i) {
                     continue;
                 }
                 libRow = Instantiate(libraryRowPrefab.Load() as LibraryRow);
@@ -283,9 +283,9 @@ public class CardCollectionManager : MonoBehaviour, CardListHolderBase {
                 .ToList();
         }
         for (int i = allCardsToBrowse.Count - 1; i >= 0; i--) {
-            string locName = string.IsNullOrEmpty(allCardsToBrowse[i].cardScript.GetLocalizedCardName()) ? allCardsToBrowse[i].cardScript.GetLocalizedCardName() :
+            string locName = string.IsNullOrEmpty(allCardsToBrowse[i].cardScript.GetLocalizedCardName()) ? string.Empty :
                 allCardsToBrowse[i].cardScript.GetLocalizedCardName().ToLower();
-            string locEffect = string.IsNullOrEmpty(allCardsToBrowse[i].cardScript.GetLocalizedCombinedCardDesc()) ? allCardsToBrowse[i].cardScript.GetLocalizedCombinedCardDesc()
+            string locEffect = string.IsNullOrEmpty(allCardsToBrowse[i].cardScript.GetLocalizedCombinedCardDesc()) ? string.Empty
                 : allCardsToBrowse[i].cardScript.GetLocalizedCombinedCardDesc().ToLower();
             string locArmy = GameStaticData.CardArmyToString(allCardsToBrowse[i].cardScript.cardArmy).ToLower();
             string locRace = GameStaticData.CardRaceToString(allCardsToBrowse[i].cardScript).ToLower();
