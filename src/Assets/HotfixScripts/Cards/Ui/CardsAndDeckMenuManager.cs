@@ -22,6 +22,7 @@ public class CardsAndDeckMenuManager : BaseMenu
 	{
 		CustomDebug.Log("Setup cards menu");
 		setupMenus = 0;
+		currentSubMenu = CardsSubMenu.Undefined;
 		cardsManager.gameObject.SetActive(false);
 		ClickCardsDeck();
 	}
@@ -89,7 +90,7 @@ public class CardsAndDeckMenuManager : BaseMenu
 		}
 		else
 		{
-			cardsManager.SetupMenuPost();
+			collectionManager.SetupMenuPost();
 		}
 
 		collectionManager.SetCurrentTitle();
