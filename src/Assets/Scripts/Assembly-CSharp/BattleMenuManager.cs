@@ -90,6 +90,8 @@ public class BattleMenuManager : BaseMenu
 
     bool freeCrateReceived;
 
+    bool cratesOffsetApplied = false;
+
     List<BasicCardUI> deckCards;
 
     public override void SetupMenu()
@@ -294,9 +296,13 @@ public class BattleMenuManager : BaseMenu
         else
         {
             loginCrate.gameObject.SetActive(false);
-            float offset = 1.4f;
-            questCrate.transform.position = new Vector2(questCrate.transform.position.x, questCrate.transform.position.y + offset);
-            assortedCrate.transform.position = new Vector2(assortedCrate.transform.position.x, assortedCrate.transform.position.y + offset);
+            if (!cratesOffsetApplied)
+            {
+                cratesOffsetApplied = true;
+                float offset = 1.4f;
+                questCrate.transform.position = new Vector2(questCrate.transform.position.x, questCrate.transform.position.y + offset);
+                assortedCrate.transform.position = new Vector2(assortedCrate.transform.position.x, assortedCrate.transform.position.y + offset);
+            }
         }
 
         if (UpdateQuestCrate())
