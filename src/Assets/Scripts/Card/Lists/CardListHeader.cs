@@ -27,7 +27,7 @@ public class CardListHeader : MonoBehaviour
             int cCount = _deckData.CardCount();
             deckCardCountText.text = cCount + "/30";
             bool cardCountFull = (cCount == 30);
-            deckCardCountText.fontMaterial = cardCountFull ? cardCountTextMatNormal : cardCountTextMatFull;
+            deckCardCountText.fontMaterial = cardCountFull ? cardCountTextMatFull : cardCountTextMatNormal;
         }
     }
 
