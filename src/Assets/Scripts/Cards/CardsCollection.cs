@@ -16,7 +16,7 @@ public class CardsCollection : ScriptableObject
             uniqueCards.Clear();
             for (int i = 0; i < cardLibrary.Count; i++)
             {
-                if (!uniqueCards.ContainsKey(cardLibrary[i].uniqueId))
+                if (cardLibrary[i] != null && !uniqueCards.ContainsKey(cardLibrary[i].uniqueId))
                 {
                     uniqueCards.Add(cardLibrary[i].uniqueId, cardLibrary[i]);
                 }
