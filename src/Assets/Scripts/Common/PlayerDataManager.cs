@@ -296,7 +296,7 @@ public partial class PlayerDataManager : MonoBehaviour
                 CustomDebug.LogError("$$$ GrantStarterDeck returned no cards");
             }
 
-            callback(true, null);
+            callback(grantDeckSuccess, grantDeckError);
         });
 
     }
