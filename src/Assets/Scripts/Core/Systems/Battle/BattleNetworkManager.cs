@@ -33,6 +33,7 @@ public class BattleNetworkManager : MonoBehaviour
         if (singletonManager != null) // To avoid loosing GM
         {
             DestroyImmediate(this.gameObject);
+            return;
         }
         else
         {
@@ -254,7 +255,7 @@ public class BattleNetworkManager : MonoBehaviour
                         return;
                     }
                 }
-                if (battleManager.IsAgainstOnlineBot())
+                if (battleManager != null && battleManager.IsAgainstOnlineBot())
                 {
                     CustomDebug.Log("SuccessfulReconnection with online bot opponent");
                     battleManager.SuccessfulReconnection(true);
