@@ -16,11 +16,16 @@ public class CameraShake : MonoBehaviour {
     public float randomness = 90;
  
     private Vector3 originalPos;
+    private Vector3[] originalPositions;
     private ScreenShakeInfo savedScreenShakeInfo;
 
     private void Awake()
     {
         originalPos = mainCamera[0].transform.position;
+        originalPositions = new Vector3[mainCamera.Length];
+        for (int i = 0; i < mainCamera.Length; i++) {
+            originalPositions[i] = mainCamera[i].transform.position;
+        }
     }
  
     private void Start()
@@ -63,7 +68,7 @@ public class CameraShake : MonoBehaviour {
         // In a coroutine so we reposition at the end of a frame (in case the calling of this function is by a delegate that hasn't yet had a chance to register)
         yield return new WaitForSeconds(0.1f);
         for (int i=0; i < mainCamera.Length; i++) {
-            mainCamera[i].transform.position = originalPos;
+            mainCamera[i].transform.position = originalPositions[i];
         }
     }
  
