@@ -70,6 +70,7 @@ public class EventLeaderboardPopup : PopupMenu
         titleText.Term = "MainMenu/Leaderboards/LodgeTopLabel";
         clanleaderboardButton.pressedState = true;
         prevclanleaderboardButton.pressedState = false;
+        ClearLeaderboard();
         FillInLeaderboardContainer(clanEntries, leaderboardContainer, true);
     }
 	
