@@ -500,7 +500,7 @@ public partial class PlayerDataManager : MonoBehaviour {
             if(this == null)
                 return;
 
-            ProcessNewSeasonData(result);
+            ProcessGuildDataChange(result);
 
 			if(callbackOnSuccess != null) {
 				callbackOnSuccess();
