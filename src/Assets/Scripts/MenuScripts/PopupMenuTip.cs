@@ -22,16 +22,18 @@ public class PopupMenuTip : PopupMenu
 
     public void OnCloseMiniTip()
     {
+        GameMenuManager closingManager = manager;
         manager = null;
-        if (manager)
+        if (closingManager)
         {
-            manager.CloseMenuTip();
+            closingManager.CloseMenuTip();
         }
 
+        BattleManager closingBattleManager = battleManager;
         battleManager = null;
-        if (battleManager)
+        if (closingBattleManager)
         {
-            battleManager.CloseMenuTip();
+            closingBattleManager.CloseMenuTip();
         }
     }
 }
