@@ -56,7 +56,7 @@ public class FullOwnedCardCollection
         OwnedCard cardToRemove = ownedCards.Where(x => x.cardScript.uniqueId == cardId).FirstOrDefault();
         CustomDebug.Log("Removing card " + cardId + ", numCopies " + cardToRemove?.numberOfCopies);
 
-        if (cardToRemove != null && cardToRemove.numberOfCopies > numCards)
+        if (cardToRemove != null && cardToRemove.numberOfCopies >= numCards)
         {
             cardToRemove.numberOfCopies -= numCards;
         }
