@@ -23,8 +23,6 @@ public class BalanceChangesPopup : PopupMenu
             messageText.text = newsData.message;
             messageText.gameObject.SetActive(true);
         }
-        else
-            messageText.gameObject.SetActive(false);
         ClearSlots();
 
         if (newsData.balanceChangeSeries != null)
