@@ -44,10 +44,10 @@ public class EventFactionsUI : MonoBehaviour
         this.faction1Points = faction1Points;
         this.faction2Points = faction2Points;
 
-        if (faction1Points <= 0 || faction2Points <= 0)
+        if (faction1Points <= 0 && faction2Points <= 0)
         {
-            faction1Points = 1;
-            faction2Points = 1;
+            this.faction1Points = 1;
+            this.faction2Points = 1;
         }
 
         SetFactionBars();
