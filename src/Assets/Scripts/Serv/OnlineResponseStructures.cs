@@ -136,7 +136,7 @@ public class PublicPlayerProfileData
                 return cosmeticCollection[i];
             }
 
-            if (cosmeticCollection[i].type == cosmeticType && returnCosmetic.type != cosmeticType)
+            if (returnCosmetic == null || (cosmeticCollection[i].type == cosmeticType && returnCosmetic.type != cosmeticType))
             {
                 returnCosmetic = cosmeticCollection[i];
             }
