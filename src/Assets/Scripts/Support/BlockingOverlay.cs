@@ -27,8 +27,11 @@ public class BlockingOverlay:MonoBehaviour
         {
             if (singletonOverlay != null)
             {
-                if (!dontDestroy)
+                if (singletonOverlay != this)
+                {
                     DestroyImmediate(this.gameObject);
+                    return;
+                }
             }
             else
                 singletonOverlay = this;
