@@ -103,11 +103,12 @@ public class CurrencyUI : MonoBehaviour, ItemUiInterface
             descriptionHolder.transform.localPosition = Vector2.zero;
             float moveValue = leftMove ? -2f : 2f;
             float delay = skipDelay ? 0 : 0.2f;
-            descriptionMove = descriptionHolder.transform.DOLocalMoveX(moveValue, 0.2f).SetDelay(delay).SetEase(Ease.OutQuad);
+            descriptionMove = descriptionHolder.transform.DOLocalMoveX(moveValue, 0.2f).SetDelay(delay).SetEase(Ease.OutQuad).OnComplete(() => { if (done != null) done(); });
         }
         else
         {
             descriptionHolder.gameObject.SetActive(false);
+            if (done != null) done();
         }
     }
     public void HideDescription()
