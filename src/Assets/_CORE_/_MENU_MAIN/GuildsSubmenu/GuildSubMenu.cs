@@ -359,14 +359,22 @@ public class GuildSubMenu : MonoBehaviour
     {
         string guildId = manager.manager.playerData.playerGuildId;
         manager.shade.SwitchShade(true, false);
-        playerData.OnGuildAskLeadership(guildId, () => { ChangeLeaderProcess(); }, null);
+        playerData.OnGuildAskLeadership(guildId, () => { ChangeLeaderProcess(); }, () =>
+        {
+            askLeaderButton.inactiveState = false;
+            manager.shade.SwitchShade(false, false);
+        });
     }
 
     private void ForceAskGuildLeadership()
     {
         string guildId = manager.manager.playerData.playerGuildId;
         manager.shade.SwitchShade(true, false);
-        playerData.OnGuildForceAskLeadership(guildId, () => { ChangeLeaderProcess(); }, null);
+        playerData.OnGuildForceAskLeadership(guildId, () => { ChangeLeaderProcess(); }, () =>
+        {
+            askLeaderButton.inactiveState = false;
+            manager.shade.SwitchShade(false, false);
+        });
     }
 
     private void ChangeLeaderProcess()
@@ -465,7 +473,10 @@ public class GuildSubMenu : MonoBehaviour
             playerData.chatGlobalManager.SucribeNewChannel(id);
             manager.shade.SwitchShade(false, false);
             NotificationsCheck();
-        }, null
+        }, () =>
+        {
+            manager.shade.SwitchShade(false, false);
+        }
         );
     }
 
@@ -507,7 +518,10 @@ public class GuildSubMenu : MonoBehaviour
                         guildMembers.RefreshMembers();
                         manager.BlockRaycasts(true);
                     },
-                    null);
+                    () =>
+                    {
+                        manager.BlockRaycasts(true);
+                    });
                 }
                 else
                 {
