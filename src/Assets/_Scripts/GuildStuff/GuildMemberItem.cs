@@ -286,7 +286,10 @@ public class GuildMemberItem : MonoBehaviour
             originalMemberGuildRank = selectableMemberGuildRank;
             manager.guildMembers.RefreshMembers();
             SetEditMemberInfo();
-        }, null);
+        }, () =>
+        {
+            guildMenuManager.BlockRaycasts(true);
+        });
     }
 
     public void OpenItemEdit()
