@@ -76,6 +76,9 @@ public class ClockManager : MonoBehaviour {
     public void UnpauseClock () {
         clockPausedFlag = false;
         if (pauseStartTime > 0f) {
+            if (clockRunningFlag) {
+                nextStep += Time.time - pauseStartTime;
+            }
             pausedTime += Time.time - pauseStartTime;
             pauseStartTime = 0f;
         }
