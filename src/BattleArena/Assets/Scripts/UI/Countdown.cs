@@ -51,7 +51,7 @@ public class Countdown : MonoBehaviour {
             string timerString = string.Format("{0:0}:{1:00}", timeLeft.Minutes, timeLeft.Seconds);
             timerText.text = timerString;
 
-            if (!soundPlayedFlag && timeLeft.Seconds < 5f) {
+            if (!soundPlayedFlag && timeLeft.TotalSeconds < 5f) {
                 GetComponent<AudioSource>().Play();
                 soundPlayedFlag = true;
             }
