@@ -648,7 +648,7 @@ public class CardsMenuManager : BaseMenu, ICardMenuManager
         //if deck not properly complete, show complete deck popup
         if (temporaryEditableDeck.deckHero == null || temporaryEditableDeck.CardCount() < globalVars.deckSize)
         {//unlock popup
-            if (!UsingAllcollection())
+            if (temporaryEditableDeck.deckHero == null || !UsingAllcollection())
             {
                 CustomDebug.Log("Trying to exit edit mode with unfinished deck!!");
                 completeDeckPopup.gameObject.SetActive(true);
