@@ -351,12 +351,15 @@ public partial class PlayerDataManager : MonoBehaviour
                         callbackOnSuccess(null, battleLogData);
                     }
                 }
+                else
+                    callbackOnSuccess(null, null);
 
                 CustomDebug.Log("Finished recording practice match");
             },
             () =>
             {
                 CustomDebug.LogWarning("Error recording practice match");
+                callbackOnSuccess(null, null);
             }
         );
     }
