@@ -55,7 +55,7 @@ public class FriendsPopup : PopupMenu
                 CustomDebug.LogWarning("User for add friend not found: " + inputFieldUserName.text);
                 manager.DisplayMessage(I2.Loc.LocalizationManager.GetTermTranslation("MainMenu/Guild/InviteDescError1"), null);
             }
-            else
+            else if (result == PlayFabErrorCode.Success)
             {
                 manager.playerData.AddFriendToList(inputFieldUserName.text, id);
                 FillInFriendsContainer();
@@ -203,7 +203,7 @@ public class FriendsPopup : PopupMenu
     {
         if (!manager.playerData.chatGlobalManager.friendStates.ContainsKey(a.id))
         {
-            return 1;
+            return manager.playerData.chatGlobalManager.friendStates.ContainsKey(b.id) ? 1 : 0;
         }
         else if (!manager.playerData.chatGlobalManager.friendStates.ContainsKey(b.id))
         {
