@@ -670,12 +670,12 @@ public class GameStaticData
                             readName = true;
                             readBadge = readRegion = false;
                         }
-                        else if (tagData[j] == "B")
+                        else if (tagData[j] == "B" && j == Array.LastIndexOf(tagData, "B"))
                         {
                             readBadge = true;
                             readName = readRegion = false;
                         }
-                        else if (tagData[j] == "R")
+                        else if (tagData[j] == "R" && j == Array.LastIndexOf(tagData, "R"))
                         {
                             readRegion = true;
                             readName = readBadge = false;
