@@ -95,7 +95,8 @@ public class EventGuildUI : MonoBehaviour
 
         for (int i = 0; i < manager.playerData.guildsLeaderboard.Count; i++)
         {
-            if (manager.playerData.isInGuild && manager.playerData.guildsLeaderboard[i].PlayFabId == manager.playerData.guildGroupData.clanData.associatedId)
+            if (manager.playerData.isInGuild && manager.playerData.guildGroupData != null && manager.playerData.guildGroupData.clanData != null &&
+                manager.playerData.guildsLeaderboard[i].PlayFabId == manager.playerData.guildGroupData.clanData.associatedId)
             {
                 guildLeaderboardPosition = manager.playerData.guildsLeaderboard[i].Position;
                 break;
@@ -153,8 +154,19 @@ public class EventGuildUI : MonoBehaviour
             if (i >= rankGuildTexts.Length)
                 break;
 
-            rankGuildTexts[i].text = eventData.guildPrizesData[i].Position.ToString() + " " + LocalizationManager.GetTranslation("MainMenu/Events/Points");
-            currentPool = (eventData.guildPrizesData[i].Position <= guildEventPoints) ? i : currentPool;
+            if (eventData.guildPrizesData[i].Position < 0)
+            {
+                string topText = LocalizationManager.GetTranslation("MainMenu/Events/Top");
+                if (!string.IsNullOrEmpty(topText))
+                {
+                    rankGuildTexts[i].text = topText.Replace("{[0]}", eventData.guildPrizesData[i].TopPosition.ToString());
+                }
+            }
+            else
+            {
+                rankGuildTexts[i].text = eventData.guildPrizesData[i].Position.ToString() + " " + LocalizationManager.GetTranslation("MainMenu/Events/Points");
+            }
+            currentPool = (eventData.guildPrizesData[i].Position >= 0 && eventData.guildPrizesData[i].Position <= guildEventPoints) ? i : currentPool;
 
             InitCrateGuildReward(i, i);
         }
