@@ -2779,7 +2779,7 @@ public class GameMenuManager : MonoBehaviour
             menuTipPopup.transform.SetParent(popupHolder.transform);
         }
         menuTipPopup.Setup(this, tipText);
-        menuTipPopup.OpenPopupHorizontal(popupOpenTime, false);
+        StartCoroutine(menuTipPopup.OpenPopupHorizontal(popupOpenTime, false));
         StartCoroutine(MenuTipTimer());
     }
 
