@@ -211,6 +211,9 @@ public partial class PlayerDataManager : MonoBehaviour
                 {
                     CustomDebug.LogError("updateDecks error " + uploadResult.Error.Message + "\n" +
                                          uploadResult.Error.StackTrace);
+                    if (callback != null)
+                        callback(false, new PlayFabError { ErrorMessage = uploadResult.Error.Message });
+                    return;
                 }
 
                 deckData.syncedToServer = true;
