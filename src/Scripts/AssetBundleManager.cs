@@ -193,11 +193,11 @@ public class AssetBundleManager: MonoBehaviour
                 //We already have a bundle equal to that one. Check if new version aviable
                 if (findBundle.bundleData.bundleVersion < bundlesFromPlayfab.bundlesList[i].bundleVersion)
                 {
+                    if (!string.IsNullOrEmpty(findBundle.assetUrl)) {
+                        Caching.ClearAllCachedVersions(findBundle.bundleData.bundleId + findBundle.bundleData.bundleVersion.ToString());
+                    }
                     findBundle.bundleData.bundleVersion = bundlesFromPlayfab.bundlesList[i].bundleVersion;
                     findBundle.bundleData.bundleSize = bundlesFromPlayfab.bundlesList[i].bundleSize;
-                    if (!string.IsNullOrEmpty(findBundle.assetUrl)) {
-                        Caching.ClearAllCachedVersions(assetBundleCollection[i].bundleData.bundleId + assetBundleCollection[i].bundleData.bundleVersion.ToString());
-                    }
                     //New version. mark as not downloaded
                     findBundle.downloaded = false;
                 }
@@ -231,8 +231,10 @@ public class AssetBundleManager: MonoBehaviour
             if (assetBundleCollection[i].downloaded && !assetBundleCollection[i].processed && !assetBundleCollection[i].processing)
             {
                 if(assetBundleCollection[i].bundleData.mandatoryBundle)
+                {
                     DownloadBundle(assetBundleCollection[i], i, SetDownloadedAssetBundles);
-                return;
+                    return;
+                }
             }
         }
         ProcessAndInit();
@@ -341,8 +343,10 @@ public class AssetBundleManager: MonoBehaviour
             if (assetBundleCollection[i].downloaded && !assetBundleCollection[i].processed && !assetBundleCollection[i].processing)
             {
                 if (assetBundleCollection[i].bundleData.mandatoryBundle)
+                {
                     DownloadBundle(assetBundleCollection[i], i, DownloadPendingAssetBundles);
-                return;
+                    return;
+                }
             }
             else if (!assetBundleCollection[i].downloaded)
             {//We need to download this one
@@ -489,6 +493,7 @@ public class AssetBundleManager: MonoBehaviour
             bundleDownloadData.downloaded = false;
             if (downloadCallback != null)
             {
+                isDownloading = false;
                 downloadCallback.Invoke(info, 0);
             }
             else {
