@@ -9,6 +9,7 @@ namespace PlayFab
     public enum PlayFabErrorCode
     {
         Success = 0,
+        Unknown = 1,
         InvalidParams = 1000,
         AccountNotFound = 1001,
         AccountBanned = 1002,

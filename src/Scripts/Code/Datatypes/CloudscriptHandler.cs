@@ -143,9 +143,9 @@ public class CloudscriptHandler : MonoBehaviour
 
     bool ThereWasApiError(ExecuteCloudScriptResult result)
     {
-        if (result.Logs == null && result.Error != null)
+        if (result.Logs == null)
         {
-            return true;
+            return result.Error != null;
         }
 
         for (int counter = 0; counter < result.Logs.Count; counter++)
@@ -182,7 +182,7 @@ public class CloudscriptHandler : MonoBehaviour
                 }
                 else
                 {
-                    return PlayfabErrorFromErrorInfo(result);
+                    return result.Error != null ? PlayfabErrorFromErrorInfo(result) : new PlayFabError();
                 }
             }
         }
@@ -203,7 +203,7 @@ public class CloudscriptHandler : MonoBehaviour
     {
         return new PlayFab.PlayFabError
         {
-            Error = (PlayFabErrorCode)Enum.Parse(typeof(PlayFabErrorCode), result.Error.Error),
+            Error = Enum.IsDefined(typeof(PlayFabErrorCode), result.Error.Error) ? (PlayFabErrorCode)Enum.Parse(typeof(PlayFabErrorCode), result.Error.Error) : PlayFabErrorCode.Unknown,
             ErrorMessage = result.Error.StackTrace,
         };
     }
