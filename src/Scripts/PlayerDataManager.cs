@@ -554,11 +554,14 @@ public partial class PlayerDataManager : MonoBehaviour
 			{
 				CustomDebug.LogError("cancel inviteRequest error " + result.Error.Message + "\n" + result.Error.StackTrace);
 			}
-			JsonObject jsonObject = (JsonObject)result.FunctionResult;
-			object inputObject;
-			jsonObject.TryGetValue("GuildInvites", out inputObject);
-			GuildInvitesData guildInvitesData = JsonWrapper.DeserializeObject<GuildInvitesData>(JsonWrapper.SerializeObject(inputObject));
-			guildInvites = ((guildInvitesData != null) ? guildInvitesData.invites : new List<Invite>());
+			JsonObject jsonObject = (result != null) ? (result.FunctionResult as JsonObject) : null;
+			if (jsonObject != null)
+			{
+				object inputObject;
+				jsonObject.TryGetValue("GuildInvites", out inputObject);
+				GuildInvitesData guildInvitesData = JsonWrapper.DeserializeObject<GuildInvitesData>(JsonWrapper.SerializeObject(inputObject));
+				guildInvites = ((guildInvitesData != null) ? guildInvitesData.invites : new List<Invite>());
+			}
 			callback(PlayFabErrorCode.Success);
 		}, delegate(PlayFabError error)
 		{
