@@ -75,6 +75,8 @@ public class PrintManager : MonoBehaviour
         var pageNum = 1;
         var thereIsNextPage = true;
         currentCardIndex = 0;
+        currentGroupDisplayed = 0;
+        UpdateCardsDisplayed();
         while (thereIsNextPage)
         {
             yield return new WaitForSeconds(0.2f);
