@@ -110,7 +110,7 @@ public class CardDeck
         deckId = System.Guid.NewGuid().ToString();
         deckName = pDeckName;
         deckHero = deckToCopy.deckHero;
-        deckArmy = deckToCopy.deckHero.cardArmy;
+        deckArmy = deckToCopy.deckHero != null ? deckToCopy.deckHero.cardArmy : CardArmy.Neutral;
         badgeId = deckToCopy.badgeId;
         cardbackId = deckToCopy.cardbackId;
         warcryId = deckToCopy.warcryId;
