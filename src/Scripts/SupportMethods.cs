@@ -294,7 +294,8 @@ public static class SupportMethods
                 if (scriptResult.Logs[i].Level == "Error")
                 {
                     CloudscriptErrorData cloudscriptError = PlayFab.Json.JsonWrapper.DeserializeObject<CloudscriptErrorData>(PlayFab.Json.JsonWrapper.SerializeObject(scriptResult.Logs[i].Data));
-                    CustomDebug.LogError("Code: " + cloudscriptError.apiError.code + ", errorCode" + cloudscriptError.apiError.errorCode);
+                    if (cloudscriptError != null && cloudscriptError.apiError != null)
+                        CustomDebug.LogError("Code: " + cloudscriptError.apiError.code + ", errorCode" + cloudscriptError.apiError.errorCode);
                 }
             }
         }
