@@ -134,7 +134,7 @@ public class AiScripted {
             return false;
         }
 
-        return (actionCounter + 1 < turnData.scriptedActions.Count && turnData.scriptedActions[actionCounter].playerAction);
+        return (actionCounter < turnData.scriptedActions.Count && turnData.scriptedActions[actionCounter].playerAction);
     }
 
     private void ShowPlayerActionAnim(BattleManager manager, ScriptedAction playerAction) {
