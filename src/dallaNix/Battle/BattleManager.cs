@@ -381,6 +381,8 @@ public partial class BattleManager : MonoBehaviour
                 FinishResolvingAction(true);
                 yield break;
             }
+            FinishResolvingAction(false);
+            yield break;
         }
         if (battleAction.fromEnemyHand)
         {
