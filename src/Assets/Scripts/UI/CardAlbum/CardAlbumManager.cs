@@ -221,7 +221,7 @@ public class CardAlbumManager : MonoBehaviour, CardListHolderBase
             {
                 yAux = yOffset - (ySeparation) * (1 + i);
 
-                if (yAux < yLimit || currentLibraryIndex > i)
+                if (yAux < yLimit || currentLibraryIndex + (libraryRows.Count > 0 ? 4 : 0) > i)
                     continue;
 
                 newLibraryRow = Instantiate(libraryRowPrefab.Load() as LibraryRow);
