@@ -155,7 +155,7 @@ public class BasicCosmeticUI : MonoBehaviour, ItemUiInterface
         descriptionHolder.transform.localPosition = Vector2.zero;
         float moveValue = leftMove ? -2f : 2f;
         float delay = skipDelay ? 0 : 0.2f;
-        descriptionMove = descriptionHolder.transform.DOLocalMoveX(moveValue, 0.2f).SetDelay(delay).SetEase(Ease.OutQuad);
+        descriptionMove = descriptionHolder.transform.DOLocalMoveX(moveValue, 0.2f).SetDelay(delay).SetEase(Ease.OutQuad).OnComplete(() => { if (done != null) done(); });
     }
 
     public void ShowDescriptionInmediate(bool leftMove) 
