@@ -230,7 +230,9 @@ public class EditGuildMenu: MonoBehaviour
             if (closeEdit) manager.CloseGuildEdit();
             guildMenuManager.shade.SwitchShade(false);
         },
-        null);
+        () => {
+            guildMenuManager.shade.SwitchShade(false);
+        });
     }
 
 	
