@@ -76,7 +76,7 @@ public class LeaderboardPopup : PopupMenu
             int clanNumber = 0;
             string clanText = string.Empty;
             GameStaticData.FillClanTagsData(entry.Profile.Tags, out clanName, out clanId, out badgeIndex, out clanNumber, out clanText);
-            bool isPlayerClan = this.manager.playerData.isInGuild && this.manager.playerData.guildGroupData.clanData.name == clanName;
+            bool isPlayerClan = this.manager.playerData.isInGuild && this.manager.playerData.guildGroupData != null && this.manager.playerData.guildGroupData.clanData != null && this.manager.playerData.guildGroupData.clanData.name == clanName;
             leaderboardUIElement.InitializeClanItem(clanName, scoreText, clanId, this.manager.guildSprites.GetGuildBadge(badgeIndex), entry.Position + 1, isPlayerClan);
         }
         return leaderboardUIElement.GetComponent<RectTransform>();

@@ -97,7 +97,7 @@ public class EventLeaderboardPopup : PopupMenu
 	        string clanLeaderId = string.Empty;
 
             GameStaticData.FillClanTagsData(entry.Profile.Tags, out clanId, out clanName, out clanLevel, out memberCount, out clanLeaderId);
-            bool playerIsClanMember = manager.playerData.isInGuild && manager.playerData.guildGroupData.clanData.name == clanId;
+            bool playerIsClanMember = manager.playerData.isInGuild && manager.playerData.guildGroupData != null && manager.playerData.guildGroupData.clanData != null && manager.playerData.guildGroupData.clanData.name == clanId;
             cw.InitializeClanItem(clanId, statDisplay, clanName, manager.manager.guildSprites.GetGuildBadge(clanLevel), entry.Position+1, playerIsClanMember);
         }
         else

@@ -390,7 +390,7 @@ public class EventsMenuManager : BaseMenu
             return false;
         }
 
-        if (playerData.guildGroupData == null)
+        if (playerData.guildGroupData == null || playerData.guildGroupData.clanData == null)
         {
             CustomDebug.LogError("guild Group Data = null");
             return false;
