@@ -48,6 +48,16 @@ public class DeckTests
 
     static int Count(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Count(o => o.name == name);
 
+    // A drag up from the album's second row builds the rows below it; each card then stands in the album once.
+    static void ScrollTheAlbumUp(int secondRowIndex)
+    {
+        Transform second = UnityEngine.Object.FindObjectsOfType<Transform>().Where(o => o.name == "albumCardPrefab(Clone)").ElementAt(secondRowIndex);
+        GameHost.Drag(At(second), AtWorld(second.position.x, second.position.y + 8f));
+        GameHost.Wait(1f);
+        string[] ids = UnityEngine.Object.FindObjectsOfType<AlbumCard>().Where(a => a.cardUI != null && a.rawCardData != null).Select(a => a.rawCardData.uniqueId).ToArray();
+        Assert.Equal(ids.Distinct(), ids);
+    }
+
     static string AtWorld(float x, float y)
     {
         Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
@@ -114,6 +124,7 @@ public class DeckTests
         Assert.Contains("collectionManagerPrefab(Clone)", screen);
         Assert.Contains("nameText: \"Legionary\"", screen);
         Assert.DoesNotContain("nameText: \"Berzerker\"", screen);
+        ScrollTheAlbumUp(5);
 
         GameHost.Tap("armyButtons1");            // the World Eaters tab: the cards the player owns of that army
         GameHost.Wait(1f);
@@ -288,9 +299,7 @@ public class DeckTests
         // The album scrolls: a drag up from its second row (the lowest on screen) builds its last row (Ogryn ... Leman Russ)
         // and brings it on screen.
         Assert.DoesNotContain("nameText: \"Leman Russ\"", album);
-        Transform second = UnityEngine.Object.FindObjectsOfType<Transform>().Where(o => o.name == "albumCardPrefab(Clone)").ElementAt(4);
-        GameHost.Drag(At(second), AtWorld(second.position.x, second.position.y + 8f));
-        GameHost.Wait(1f);
+        ScrollTheAlbumUp(4);
         Transform lemanRuss = UnityEngine.Object.FindObjectsOfType<Transform>().First(o => o.name == "albumCardPrefab(Clone)"
             && o.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text == "Leman Russ"));
         Assert.InRange(Camera.main.WorldToScreenPoint(lemanRuss.position).y, 0f, UnityEngine.Screen.height);

@@ -298,6 +298,13 @@ public class MenuTests
         GameHost.Wait(1f);
         Assert.Contains("userLabel: \"Bears\"", GameHost.Screen());
         Assert.DoesNotContain("userLabel: \"Owls\"", GameHost.Screen());
+
+        // Back on this event's board, the last event's guilds are gone and each guild is listed once.
+        GameHost.Tap("clanleaderboardButton");
+        GameHost.Wait(1f);
+        board = GameHost.Screen();
+        Assert.DoesNotContain("userLabel: \"Bears\"", board);
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(board, "userLabel: \"Owls\""));
     }
 
     [Fact]
