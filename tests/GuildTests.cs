@@ -174,6 +174,17 @@ public class GuildTests
         screen = GameHost.Screen();
         Assert.DoesNotContain("memberName: \"Alice\"", screen);
         Assert.Contains("guildLabel: \"Wolves\"", screen);
+
+        // The guild is gone from the server when she joins it again: once she has read the error, the guild menu is not
+        // left shaded.
+        PlayFabServer.Guilds.Clear();
+        GameHost.Tap("itemSearchElementPrefab(Clone)");
+        GameHost.Wait(1f);
+        GameHost.Tap("itemSearchElementPrefab(Clone)/extraGuildContent");
+        GameHost.Wait(2f);
+        GameHost.Tap("messagePopup");
+        GameHost.Wait(1f);
+        Assert.False(UnityEngine.Object.FindObjectsOfType<GuildMenuManager>().Single().shade.gameObject.activeSelf);
     }
 
     [Fact]
