@@ -207,6 +207,21 @@ public class ShopTests
         Assert.Contains("\"DailyQuestVictories\":0", account.ReadOnlyData["DailyCounters"]);
     }
 
+    // Early in the campaign (no login crate yet) the menu lifts the other crates once: opening one leaves them in place.
+    [Fact]
+    public void EarlyInTheCampaignAnOpenedCrateLeavesTheQuestCrateInPlace()
+    {
+        StartVeteran(a =>
+        {
+            a.Statistics["Xp"] = 150;
+            a.ReadOnlyData["DailyCounters"] = "{\"DailyQuestVictories\":3}";
+            a.UserData["TipsData"] = "{\"campaignStageIndex\":2,\"firstDeckObtained\":true,\"activateNotificationsShowed\":true,\"menusViewed\":{\"Shop\":true,\"Battle\":true}}";
+        });
+        Vector3 questCrate = GameHost.Find("questCrate").transform.position;
+        OpenCrate("assortedCrate");
+        Assert.Equal(questCrate, GameHost.Find("questCrate").transform.position);
+    }
+
     [Fact]
     public void TheLevelUpCrateThenTheAchievementCrate()
     {
