@@ -7,7 +7,7 @@ using PlayFab.Internal;
 using UnityEngine;
 using Xunit;
 
-// Collection and decks (jobs B1-B6), run the way a player runs them: from the start, through the game's menus.
+// Collection and decks, run the way a player runs them: from the start, through the game's menus.
 public class DeckTests
 {
     static string NewFolder() => Path.Combine(Path.GetTempPath(), "deck-test-" + Guid.NewGuid().ToString("N"));
@@ -78,7 +78,7 @@ public class DeckTests
 
     static string Screen => GameHost.Screen();
 
-    // B6: a new player's first login grants the starter deck and makes it current; at a later login a deck with cards of
+    // A new player's first login grants the starter deck and makes it current; at a later login a deck with cards of
     // another army loses them and is filled again from the collection.
     [Fact]
     public void StarterDeckAtFirstLoginThenRefillAtNextLogin()
@@ -109,7 +109,7 @@ public class DeckTests
         Assert.Equal(30, CardCount(refilled));
     }
 
-    // B1: the cards button opens the decks menu; its collection tab browses the cards by army, owned or all, mana and
+    // The cards button opens the decks menu; its collection tab browses the cards by army, owned or all, mana and
     // name, and a card opens in the big view.
     [Fact]
     public void BrowseTheCollectionWithItsFilters()
@@ -163,7 +163,7 @@ public class DeckTests
         Assert.Contains("nameText: \"Destroyer\"", bigView);
     }
 
-    // B3: a new deck: from the deck list's empty slot, pick Khârn, drag thirty cards from the album into the deck (and one
+    // A new deck: from the deck list's empty slot, pick Khârn, drag thirty cards from the album into the deck (and one
     // back out), save it; it is stored and made current. Then the starter deck is chosen again as the current deck.
     [Fact]
     public void NewDeckWithAWarlordIsSavedAndMadeCurrent()
@@ -218,7 +218,7 @@ public class DeckTests
         Assert.Equal(starterId, Me.UserData["CurrentDeck"]);
     }
 
-    // B4: duplicate the current deck and save the copy; delete it after confirming. The last deck can't be deleted.
+    // Duplicate the current deck and save the copy; delete it after confirming. The last deck can't be deleted.
     [Fact]
     public void DuplicateADeckThenDeleteIt()
     {
@@ -253,7 +253,7 @@ public class DeckTests
         Assert.Equal(2, Count("deckNameText"));            // the starter deck and the empty slot again
     }
 
-    // B5: view the current deck, every card listed with its count and the deck's name as the title, then back to the editor.
+    // View the current deck, every card listed with its count and the deck's name as the title, then back to the editor.
     [Fact]
     public void ViewTheCurrentDeck()
     {
@@ -273,7 +273,7 @@ public class DeckTests
         Assert.Contains("deckCardCountText: \"30/30\"", Screen);
     }
 
-    // B2: the deck editor's card album shows the cards the deck's warlord can take, with the copies already in the deck;
+    // The deck editor's card album shows the cards the deck's warlord can take, with the copies already in the deck;
     // its button shows and hides each card's mini description.
     [Fact]
     public void CardAlbumShowsCopiesInDeckAndMiniDescriptions()

@@ -5,8 +5,8 @@ using PlayFab.Internal;
 using UnityEngine;
 using Xunit;
 
-// D8 as far as the Photon stand-in reaches: it holds one client, so no human opponent ever joins; the in-battle
-// reconnect, the opponent's disconnect, forfeit and desync need one (see the report). The player's own connection can drop.
+// Disconnects, as far as the Photon stand-in reaches: it holds one client, so no human opponent ever joins; the in-battle
+// reconnect, the opponent's disconnect, forfeit and desync need one. The player's own connection can drop.
 public class DisconnectTests
 {
     static string NewFolder() => Path.Combine(Path.GetTempPath(), "disconnect-test-" + Guid.NewGuid().ToString("N"));

@@ -8,7 +8,7 @@ using PlayFab.Internal;
 using UnityEngine;
 using Xunit;
 
-// Guilds, chat, friends and profiles (jobs E1-E5), played through the host with taps and typing.
+// Guilds, chat, friends and profiles, played through the host with taps and typing.
 public class GuildTests
 {
     // A player on a device of their own who has played the tutorial and the campaign and chosen a name (kept on the

@@ -6,7 +6,7 @@ using PlayFab.Internal;
 using UnityEngine;
 using Xunit;
 
-// Menu jobs (F1-F8) run the way a player runs them: typed taps on the game's buttons through GameHost.
+// The menus, run the way a player runs them: typed taps on the game's buttons through GameHost.
 public class MenuTests
 {
     static string NewFolder() => Path.Combine(Path.GetTempPath(), "menu-test-" + Guid.NewGuid().ToString("N"));
