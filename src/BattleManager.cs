@@ -692,7 +692,7 @@ public partial class BattleManager : MonoBehaviour
             playerAction.tgtd = true;
         }
         else playerAction.tgtd = false;
-        if (battleAction.actionType == BattleActionType.playCardFromHand) playerAction.pos = (int)battleAction.actionValue;
+        if (battleAction.actionType == BattleActionType.playCardFromHand) playerAction.pos = battleAction.actionValue;
         return playerAction;
     }
 

@@ -34,7 +34,7 @@ public class ShopTab : MonoBehaviour
 			// Instantiate the items in the menu
 			if(prefab != null)
 			{
-				tabContents = Instantiate(prefab) as GameObject;
+				tabContents = Instantiate(prefab);
 				tabContents.transform.SetParent(this.transform);
 				tabContents.transform.localScale = Vector3.one;
 				tabContents.transform.localPosition = Vector3.zero;

@@ -360,7 +360,7 @@ public class ShopmenuManager : BaseMenu
         }
         GameObject prefab =  asset.Load() as GameObject;
         
-        GameObject instance = Instantiate(prefab, transform.position, Quaternion.identity) as GameObject;
+        GameObject instance = Instantiate(prefab, transform.position, Quaternion.identity);
         instance.transform.SetParent(bigCardDisplay.transform);
     }
 

@@ -47,7 +47,7 @@ public class BattleCommsManager : MonoBehaviour
     public void RemoteSendPlayerAction(PlayerAction actionToSend)
     {
         //Send to everybody, we need this mesage in any case.
-        photonView.RPC("ReceivePlayerAction", PhotonTargets.All, (int)actionToSend.typ, actionToSend.act, actionToSend.tget, actionToSend.tgtd, actionToSend.pos, actionToSend.num);
+        photonView.RPC("ReceivePlayerAction", PhotonTargets.All, actionToSend.typ, actionToSend.act, actionToSend.tget, actionToSend.tgtd, actionToSend.pos, actionToSend.num);
     }
 
     public void ResendLostActions()

@@ -180,7 +180,7 @@ public class BasicCardUI : MonoBehaviour, ItemUiInterface {
 
 		if(isHero && showLore && heroLoreObject != null) {
 			if(heroLore == null) {
-				heroLore = GameObject.Instantiate(heroLoreObject) as GameObject;
+				heroLore = GameObject.Instantiate(heroLoreObject);
 				heroLore.transform.SetParent(transform);
 				heroLore.transform.localPosition = Vector3.zero;
 				heroLore.gameObject.SetActive(false);

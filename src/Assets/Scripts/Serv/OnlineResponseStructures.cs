@@ -44,7 +44,7 @@ public class PublicPlayerProfileData
     public PublicPlayerProfileData(PlayerDataManager playerData, string botName)
     {
 		// Generic rating difference between in game player and bot
-		int ratingDifference = (int)botName.ToCharArray().Length % playerData.botProfilesData.Count;
+		int ratingDifference = botName.Length % playerData.botProfilesData.Count;
 
         // Custom algorithm to generate the same character for each bot profile
         char[] characterSeed = botName.ToCharArray();

@@ -374,7 +374,7 @@ public class CrateRewardPopup : PopupMenu
     {
         if (GameStaticData.disableParticles)
             return;
-        GameObject anim = Instantiate(animPrefab, movableItem.transform.position, Quaternion.identity)as GameObject;
+        GameObject anim = Instantiate(animPrefab, movableItem.transform.position, Quaternion.identity);
         anim.transform.SetParent(movableItem.transform);
         anim.transform.localScale = Vector3.one;
     }

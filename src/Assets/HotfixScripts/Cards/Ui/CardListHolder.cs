@@ -28,7 +28,7 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
                 _cardToDisplay = Instantiate((manager.playerData.cardUiPrefab.Load() as BasicCardUI));
                 _cardToDisplay.transform.SetParent(transform);
                 _cardToDisplay.transform.localScale = 1.6f*Vector3.one;
-                _cardToDisplay.transform.position = (Vector2)new Vector2(-1f, 0);
+                _cardToDisplay.transform.position = new Vector2(-1f, 0);
                 _cardToDisplay.SetSortingLayer("Hand");
                 _cardToDisplay.SetLayer(20);
             }

@@ -185,7 +185,7 @@ public class ClockManager : MonoBehaviour {
     }
 
     private void UpdateNextStepTime (PeriodCode period) {
-        var timeLimit = (float)manager.scenarioVariables.clockTimeLimit;
+        var timeLimit = manager.scenarioVariables.clockTimeLimit;
         switch (period) {
             case PeriodCode.oClock:
                 nextStep = startTime + pausedTime + timeLimit*manager.scenarioVariables.clockPeriod1Percentage;

@@ -1137,7 +1137,7 @@ public class CardScript : EntityScript {
 				GameObject targetPrefab = (targeted) ? manager.battleAnims.playSpellTargetedAnim : manager.battleAnims.playSpellNonTargetAnim;
 				float timeBeforeDissolving = (targeted) ? manager.globalVars.timeBeforeDissolveTargetSpellCard : manager.globalVars.timeBeforeDissolveNonTargetSpellCard;
 				if(targetPrefab != null){
-					playCardAnim = (Instantiate(targetPrefab, transform.position, Quaternion.identity) as GameObject);
+					playCardAnim = Instantiate(targetPrefab, transform.position, Quaternion.identity);
 					yield return new WaitForSeconds(timeBeforeDissolving);
 				}
 			}

@@ -67,8 +67,8 @@ public class EventFactionsUI : MonoBehaviour
             return;
         }
 
-        float percentage2 = (float)faction2Points / (float)total;
-        float percentage1 = (float)faction1Points / (float)total;
+        float percentage2 = (float)faction2Points / total;
+        float percentage1 = (float)faction1Points / total;
 
         faction1Bar.GetComponentInChildren<SpriteRenderer>().color = Color.green;
         faction2Bar.GetComponentInChildren<SpriteRenderer>().color = Color.red;
