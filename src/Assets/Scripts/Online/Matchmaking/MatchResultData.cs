@@ -10,7 +10,7 @@ public class MatchResultData
     public bool showAdAfterMatch;
     public bool showAdPopupDirectly;
     public int grantedCurrency;
-    public int playedLocation; // SF-377 Now based on division instead of NetworkController.RankedTier
+    public int playedLocation; // Now based on division instead of NetworkController.RankedTier
     public long battleElapsedTime; // Duration in Milliseconds
     public int endXp; // XP the player has after this match
     public SpecificPlayerResult playerResultData;

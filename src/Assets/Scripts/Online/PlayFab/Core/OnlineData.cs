@@ -27,7 +27,7 @@ public class OnlineData
 
     public static System.Version GetPlayerGameVersion(GetPlayerCombinedInfoResultPayload userInfo)
     {
-        // SF-581. For those data not existing, return lowest possible version in order to always force an update
+        // For those data not existing, return lowest possible version in order to always force an update
         string gameProfileRevision = GetPlayerOnlineDataString(userInfo, PlayerDataKey.ProfileVersion);
         if(string.IsNullOrEmpty(gameProfileRevision))
         {
@@ -222,7 +222,7 @@ public class OnlineData
         return HasKey(userInfo.UserReadOnlyData, PlayerDataKey.LastOpponentInfo);
     }
 
-    // SF-800 Read legacy event data from online user data profile 
+    // Read legacy event data from online user data profile 
     public static PlayerTimedEventData GetPlayerEventData(GetPlayerCombinedInfoResultPayload userInfo)
     {
         if (HasKey(userInfo.UserReadOnlyData, PlayerDataKey.ActiveEvent))
