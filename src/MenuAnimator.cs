@@ -15,10 +15,9 @@ public class MenuAnimator : MonoBehaviour
 
     private void FadeInItem(AnimItem animItem)
     {
-        SpriteRenderer[] componentsInChildren = animItem.item.GetComponentsInChildren<SpriteRenderer>();
-        if (componentsInChildren != null)
+        SpriteRenderer[] spriteRendererArray = animItem.item.GetComponentsInChildren<SpriteRenderer>();
+        if (spriteRendererArray != null)
         {
-            SpriteRenderer[] spriteRendererArray = componentsInChildren;
             for (int i = 0; i < spriteRendererArray.Length; i++)
             {
                 SpriteRenderer spriteRenderer = spriteRendererArray[i];
@@ -27,10 +26,9 @@ public class MenuAnimator : MonoBehaviour
                 spriteRenderer.DOFade(startAlpha, animItem.animTime).SetEase(Ease.InCirc).SetDelay(animItem.delay);
             }
         }
-        TextMeshPro[] componentsInChildren1 = animItem.item.GetComponentsInChildren<TextMeshPro>();
-        if (componentsInChildren1 != null)
+        TextMeshPro[] textMeshProArray = animItem.item.GetComponentsInChildren<TextMeshPro>();
+        if (textMeshProArray != null)
         {
-            TextMeshPro[] textMeshProArray = componentsInChildren1;
             for (int j = 0; j < textMeshProArray.Length; j++)
             {
                 TextMeshPro textMeshPro = textMeshProArray[j];

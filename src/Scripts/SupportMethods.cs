@@ -93,8 +93,7 @@ public static class SupportMethods
 
     public static string GetLocalizedTierText(int tier)
     {
-        string tierString = LocalizationManager.GetTranslation("MainMenu/Leagues/Tier" +  tier);
-        return tierString;
+        return LocalizationManager.GetTranslation("MainMenu/Leagues/Tier" +  tier);
     }
 
     public static string GetCreatedByText(string cardName)

@@ -269,11 +269,9 @@ public partial class BattleManager : MonoBehaviour
 
     public void AddDrawSpecificCard(bool isPlayer, int priority, CardScript targetCard, bool checkIfCasterInPlay, CardScript casterCard, bool blockPlayerActions = false)
     {
-        CardScript card = targetCard;
-
         var playerDraw = new BattleAction(BattleActionType.drawCard, checkIfCasterInPlay, casterCard, blockPlayerActions);
         playerDraw.isPlayer = isPlayer;
-        playerDraw.targetCard = card;
+        playerDraw.targetCard = targetCard;
 
         AddAutoActionToQueue(playerDraw, priority);
     }
@@ -421,8 +419,7 @@ public partial class BattleManager : MonoBehaviour
 
         PlaySoundAsset(soundAsset);
 
-        float length = soundAsset.clip.length + 0.3f;
-        return length;
+        return soundAsset.clip.length + 0.3f;
     }
 
     bool AllUnitsInPlay(List<CardScript> cards)
@@ -593,8 +590,7 @@ public partial class BattleManager : MonoBehaviour
         if (availableTargets.Count > 0)
         {
             int index = matchData.GetRandomInt(0, availableTargets.Count);
-            CardScript target = availableTargets[index];
-            return target;
+            return availableTargets[index];
         }
         else
         {

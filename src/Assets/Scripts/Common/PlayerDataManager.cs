@@ -734,8 +734,7 @@ public partial class PlayerDataManager : MonoBehaviour
         RawCardScript hero = fullHeroCollection.Find(x => x.uniqueId == onlineDeckData.Hero);
         if (hero == null)
         {
-            CardDeck invalidDeck = new CardDeck(customDeck, hero, fullCardCollection, customDeck.cardID.Length);
-            return invalidDeck;
+            return new CardDeck(customDeck, hero, fullCardCollection, customDeck.cardID.Length);
         }
 
         CardDeck newDeck = new CardDeck(customDeck, hero, fullCardCollection, customDeck.cardID.Length);

@@ -126,8 +126,7 @@ public partial class PlayerDataManager : MonoBehaviour
 
     public PrebuiltDeck GetClosedDeckById(string deckId)
     {
-        PrebuiltDeck deck = fullEventAvailableDecks.Where(x => x != null && x.deckId == deckId).FirstOrDefault();
-        return deck;
+        return fullEventAvailableDecks.Where(x => x != null && x.deckId == deckId).FirstOrDefault();
     }
 
     public bool GetHeroFaction(string playerHeroId)
@@ -661,9 +660,7 @@ public partial class PlayerDataManager : MonoBehaviour
         jsonResult.TryGetValue("PlayerSeason", out resultValue);
         playerSeason = JsonWrapper.DeserializeObject<PlayerSeason>(JsonWrapper.SerializeObject(resultValue));
 
-        List<ObtainableItemReward> claimedPrizes = ProcessReturnedItemsData(result);
-
-        return claimedPrizes;
+        return ProcessReturnedItemsData(result);
     }
 
 
@@ -702,9 +699,7 @@ public partial class PlayerDataManager : MonoBehaviour
         jsonResult.TryGetValue("UserPromotions", out resultValue);
         userPromotionList = JsonWrapper.DeserializeObject<UserPromotionsList>(JsonWrapper.SerializeObject(resultValue));
 
-        List<ObtainableItemReward> claimedPrizes = ProcessReturnedItemsData(result);
-
-        return claimedPrizes;
+        return ProcessReturnedItemsData(result);
     }
 
     public void ClaimAchievement(AchievementProgress achievementProgress,

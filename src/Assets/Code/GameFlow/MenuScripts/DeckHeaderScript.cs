@@ -100,14 +100,12 @@ public class DeckHeaderScript : MonoBehaviour
 
     private int CountCardsInList(RawCardScript[] cardList)
     {
-        int cards = cardList.Where(x => x != null).Count();
-        return cards;
+        return cardList.Where(x => x != null).Count();
     }
 
     private RawCardScript[] TrimDataList(RawCardScript[] cardList)
     {
-        RawCardScript[] newList = cardList.Where(x => x != null).ToArray();
-        return newList;
+        return cardList.Where(x => x != null).ToArray();
     }
 
     public void SetMidVisible(bool visible)

@@ -173,8 +173,7 @@ public class CardAlbumManager : MonoBehaviour, CardListHolderBase
             return 0;
         }
 
-        var cards = cardDeck.cardLibrary.Where(card => { return card == rawCard; }).Count();
-        return cards;
+        return cardDeck.cardLibrary.Where(card => { return card == rawCard; }).Count();
     }
 
     public void UpdateCardsToBrowse()
