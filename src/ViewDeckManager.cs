@@ -97,18 +97,18 @@ public class ViewDeckManager : MonoBehaviour
 		}
 		for (var k = 0; k < cardCollection.ownedCards.Count; k++)
 		{
-			var cardListItem2 = Instantiate(deckCardlistItem);
-			cardListItem2.transform.parent = deckViewHolder.transform;
+			var cardListItem = Instantiate(deckCardlistItem);
+			cardListItem.transform.parent = deckViewHolder.transform;
 			var column = ((k + 1) / 13);
 			var row = ((k + 1) % 13);
 			var x = column * 4.1f;
 			var y = ((k + 1) % 13) * -0.6f;
 			var moveAmount = new Vector3(x, y, 0);
-			cardListItem2.transform.localPosition = baseCardPositions + moveAmount;
-			cardListItem2.transform.localScale = Vector3.one;
-			cardListItem2.SetupCard(this, cardCollection.ownedCards[k].cardScript, column, row, cardSprites,
+			cardListItem.transform.localPosition = baseCardPositions + moveAmount;
+			cardListItem.transform.localScale = Vector3.one;
+			cardListItem.SetupCard(this, cardCollection.ownedCards[k].cardScript, column, row, cardSprites,
 				cardCollection.ownedCards[k].numberOfCopies > 1, false);
-			cardListItem2.gameObject.SetActive(true);
+			cardListItem.gameObject.SetActive(true);
 		}
 	}
 
@@ -119,8 +119,8 @@ public class ViewDeckManager : MonoBehaviour
 			return;
 		}
 
-		float num = (0.17f * row - 1f) * -1f;
-		cardToDisplay.transform.localPosition = new Vector3(cardPositions[column], num, cardToDisplay.transform.localPosition.z);
+		float yPos = (0.17f * row - 1f) * -1f;
+		cardToDisplay.transform.localPosition = new Vector3(cardPositions[column], yPos, cardToDisplay.transform.localPosition.z);
 		cardToDisplay.gameObject.SetActive(displayY);
 		if (displayY)
 		{

@@ -20,9 +20,8 @@ public class AssetBundleData
     {
         get
         {
-            uint opti = (uint)bundleVersion;
-            Hash128 hashToren = new Hash128(opti, opti, opti, opti);
-            return hashToren;
+            uint version = (uint)bundleVersion;
+            return new Hash128(version, version, version, version);
         }
     }
 }
@@ -516,7 +515,7 @@ public class AssetBundleManager: MonoBehaviour
          for (int i = 0; i < bundleAssetNames.Length; i++) {
             if (bundleAssetNames[i].Contains("cardlist"))
             {
-                RawCardScript card = (RawCardScript)bundle.LoadAsset<RawCardScript>(bundleAssetNames[i]);
+                RawCardScript card = bundle.LoadAsset<RawCardScript>(bundleAssetNames[i]);
                 if (card == null)
                 {
                     CustomDebug.LogWarning("Can't find card for asset " + bundleAssetNames[i]);
@@ -535,7 +534,7 @@ public class AssetBundleManager: MonoBehaviour
                 }
             }
             else if (bundleAssetNames[i].Contains("herolist")) {
-                RawCardScript card = (RawCardScript)bundle.LoadAsset<RawCardScript>(bundleAssetNames[i]);
+                RawCardScript card = bundle.LoadAsset<RawCardScript>(bundleAssetNames[i]);
                 if (card == null)
                 {
                     CustomDebug.LogWarning("Can't find hero for asset " + bundleAssetNames[i]);
@@ -555,7 +554,7 @@ public class AssetBundleManager: MonoBehaviour
             }
             else if (bundleAssetNames[i].Contains("cosmetics"))
             {
-                CosmeticItem cosmetic = (CosmeticItem)bundle.LoadAsset<CosmeticItem>(bundleAssetNames[i]);
+                CosmeticItem cosmetic = bundle.LoadAsset<CosmeticItem>(bundleAssetNames[i]);
                 if (cosmetic == null)
                 {
                     CustomDebug.LogWarning("Can't find cosmetic for asset " + bundleAssetNames[i]);
@@ -574,7 +573,7 @@ public class AssetBundleManager: MonoBehaviour
             }
             else if (bundleAssetNames[i].Contains("eventdecks"))
             {
-                PrebuiltDeck deck = (PrebuiltDeck)bundle.LoadAsset<PrebuiltDeck>(bundleAssetNames[i]);
+                PrebuiltDeck deck = bundle.LoadAsset<PrebuiltDeck>(bundleAssetNames[i]);
                 if (deck == null)
                 {
                     CustomDebug.LogWarning("Can't find deck for asset " + bundleAssetNames[i]);

@@ -19,8 +19,8 @@ public partial class PlayerDataManager : MonoBehaviour
 	public void CollectLoginBonusReward(Action<List<ObtainableItemReward>> callbackOnSuccess, Action customActionAfterError = null)
 	{
 		CustomDebug.Log("CollectLoginBonusReward");
-		object obj = new { };
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.OnGetLoginBonus, obj, delegate(ExecuteCloudScriptResult result)
+		object args = new { };
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.OnGetLoginBonus, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -28,10 +28,10 @@ public partial class PlayerDataManager : MonoBehaviour
 			}
 			this.ProcessDailyCounters(result);
 			this.gameAnalytics.SendClaimLoginBonus();
-			List<ObtainableItemReward> obj2 = this.ProcessReturnedItemsData(result);
+			List<ObtainableItemReward> rewards = this.ProcessReturnedItemsData(result);
 			if (callbackOnSuccess != null)
 			{
-				callbackOnSuccess(obj2);
+				callbackOnSuccess(rewards);
 			}
 		}, customActionAfterError);
 	}
@@ -130,39 +130,38 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public string GetRandomTip()
 	{
-		int num = 1;
-		int num2 = -1;
-		Tips tips = null;
-		foreach (Tips tips2 in this.tips)
+		int heroLevel = 1;
+		int bestMaxHeroLevel = -1;
+		Tips chosenTips = null;
+		foreach (Tips candidate in this.tips)
 		{
-			if (tips2.maxHeroLevel >= num && tips2.maxHeroLevel > num2)
+			if (candidate.maxHeroLevel >= heroLevel && candidate.maxHeroLevel > bestMaxHeroLevel)
 			{
-				num2 = tips2.maxHeroLevel;
-				tips = tips2;
+				bestMaxHeroLevel = candidate.maxHeroLevel;
+				chosenTips = candidate;
 			}
 		}
-		if (tips != null)
+		if (chosenTips != null)
 		{
-			string text = tips.tips[global::UnityEngine.Random.Range(0, tips.tips.Count)];
-			return text;
+			return chosenTips.tips[global::UnityEngine.Random.Range(0, chosenTips.tips.Count)];
 		}
 		return string.Empty;
 	}
 
-	public void OnGuildCreate(string guildName, string guildDescriptionm, bool openedClan, int selectedBadge, int selectedRegion, Action callbackOnSuccess, Action customActionAfterError = null)
+	public void OnGuildCreate(string guildName, string guildDescription, bool openedClan, int selectedBadge, int selectedRegion, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		int num = ((!openedClan) ? 1 : 0);
-		object obj = new
+		int guildType = ((!openedClan) ? 1 : 0);
+		object args = new
 		{
 			SgdName = guildName,
-			SgdDescription = guildDescriptionm,
-			Type = num,
+			SgdDescription = guildDescription,
+			Type = guildType,
 			SgdBadge = selectedBadge,
 			SgdRegion = selectedRegion,
 			NewGuild = true,
 			TitleId = PlayFabSettings.TitleId
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.createGuild, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.createGuild, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -179,11 +178,11 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnGuildLeave(string guildID, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			TitleId = PlayFabSettings.TitleId
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.leaveGuild, obj, delegate
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.leaveGuild, args, delegate
 		{
 			if (this == null)
 			{
@@ -205,12 +204,12 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnGuildAskLeadership(string guildID, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			SGDID = guildID,
 			TitleId = PlayFabSettings.TitleId
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.askForGuildLeader, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.askForGuildLeader, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -226,12 +225,12 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnGuildForceAskLeadership(string guildID, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			SGDID = guildID,
 			TitleId = PlayFabSettings.TitleId
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.changeGuildLeader, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.changeGuildLeader, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -247,11 +246,11 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void GuildCheckSpots(string guildID, Action<int> callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			SGDID = guildID
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onCheckOtherGuild, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onCheckOtherGuild, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -275,12 +274,12 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnGuildJoin(string guildID, bool fromInvite, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			SGDID = guildID,
 			FromInvite = fromInvite
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.joinGuild, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.joinGuild, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -314,7 +313,7 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnGuildDataChange(string announcement, string description, int badgeId, int region, int accesibility, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			SGDAnnouncement = announcement,
 			SGDDescription = description,
@@ -323,7 +322,7 @@ public partial class PlayerDataManager : MonoBehaviour
 			TypeGuild = accesibility,
 			TitleId = PlayFabSettings.TitleId
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.changeGuildData, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.changeGuildData, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -339,18 +338,18 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	private void ProcessGuildDataChange(ExecuteCloudScriptResult result)
 	{
-		object inputObject = null;
-		object inputObject2 = null;
+		object sgdDataJson = null;
+		object guildDataJson = null;
 		if (result != null && result.FunctionResult != null)
 		{
 			JsonObject jsonObject = (JsonObject)result.FunctionResult;
 			if (jsonObject != null)
 			{
-				jsonObject.TryGetValue("SGDData", out inputObject);
-				jsonObject.TryGetValue("GuildData", out inputObject2);
+				jsonObject.TryGetValue("SGDData", out sgdDataJson);
+				jsonObject.TryGetValue("GuildData", out guildDataJson);
 			}
 		}
-		ProcessNewGuildData(inputObject, inputObject2);
+		ProcessNewGuildData(sgdDataJson, guildDataJson);
 	}
 
 	private void ProcessBlockResult(ExecuteCloudScriptResult result)
@@ -391,13 +390,13 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnPositionChange(int newPosition, string playerId, string playerName, bool promoted, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			TargetPlayFabId = playerId,
 			NewRole = newPosition,
 			TitleId = PlayFabSettings.TitleId
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.changePlayerRole, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.changePlayerRole, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -414,11 +413,11 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnKickMember(string kickedPlayerId, string kickedPlayerName, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			AccountId = kickedPlayerId
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.kickMember, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.kickMember, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -435,21 +434,21 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnSendChatMessage(string guildId, string text)
 	{
-		object obj = new
+		object args = new
 		{
 			Id = guildId,
 			Message = text
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onChatMessageSend, obj);
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onChatMessageSend, args);
 	}
 
 	public void OnBlockPlayer(string playerId, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			AccountId = playerId
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onBlockPlayer, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onBlockPlayer, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -465,11 +464,11 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnReportPlayer(string playerId, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			AccountId = playerId
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onReportPlayer, obj, delegate
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onReportPlayer, args, delegate
 		{
 			if (this == null)
 			{
@@ -521,11 +520,11 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnInviteUserToGuild(string playerId, string playerName, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			AccountId = playerId
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.invitePlayerToGuild, obj, delegate
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.invitePlayerToGuild, args, delegate
 		{
 			if (this == null)
 			{
@@ -571,12 +570,12 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnSendRally(string title, string message, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			MessageContainer = message,
 			Title = title
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onSendRally, obj, delegate
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onSendRally, args, delegate
 		{
 			if (this == null)
 			{
@@ -591,13 +590,13 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	public void OnChangeCosmetics(string badge, string cardback, string warcry, Action callbackOnSuccess, Action customActionAfterError = null)
 	{
-		object obj = new
+		object args = new
 		{
 			Badge = badge,
 			Cardback = cardback,
 			Warcry = warcry
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.changeCosmetics, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.changeCosmetics, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -637,9 +636,9 @@ public partial class PlayerDataManager : MonoBehaviour
 			}
 			initialDuplicatesAlreadyProcessed = true;
 		}
-		bool num = pendingCardsToSell.Keys.Count == 0 && !isSellingCards;
+		bool sellingWasIdle = pendingCardsToSell.Keys.Count == 0 && !isSellingCards;
 		AddMoreDuplicatesToSell(cardsToSell);
-		if (num)
+		if (sellingWasIdle)
 		{
 			StartCoroutine(SellSpareCardsRecursive(fromInit));
 		}
@@ -711,11 +710,11 @@ public partial class PlayerDataManager : MonoBehaviour
 			CustomDebug.LogWarning("Trying to Sell Bulk Card when !IsLoggedIn");
 			return;
 		}
-		object obj = new
+		object args = new
 		{
 			CardsToSell = cardsToSell
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.sellCard, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.sellCard, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{
@@ -744,14 +743,14 @@ public partial class PlayerDataManager : MonoBehaviour
 			{
 				object inputObject;
 				jsonObject.TryGetValue("Amount", out inputObject);
-				int num = JsonWrapper.DeserializeObject<int>(JsonWrapper.SerializeObject(inputObject));
-				if (num > 0)
+				int gemsEarned = JsonWrapper.DeserializeObject<int>(JsonWrapper.SerializeObject(inputObject));
+				if (gemsEarned > 0)
 				{
 					if (spareAtSessionStart)
 					{
-						playerGems += num;
+						playerGems += gemsEarned;
 					}
-					gameAnalytics.SendGemsTransaction(num, playerGems, true, string.Empty);
+					gameAnalytics.SendGemsTransaction(gemsEarned, playerGems, true, string.Empty);
 				}
 			}
 		}
@@ -768,31 +767,31 @@ public partial class PlayerDataManager : MonoBehaviour
 
 	private Dictionary<string, int> GetFilteredSpareCardsToSell(int numberOfCardsToInclude, ref Dictionary<string, int> wholeList)
 	{
-		int num = 0;
-		Dictionary<string, int> dictionary = new Dictionary<string, int>();
+		int taken = 0;
+		Dictionary<string, int> batch = new Dictionary<string, int>();
 		foreach (string key in wholeList.Keys)
 		{
-			if (num >= numberOfCardsToInclude)
+			if (taken >= numberOfCardsToInclude)
 			{
 				break;
 			}
-			dictionary.Add(key, wholeList[key]);
-			num++;
+			batch.Add(key, wholeList[key]);
+			taken++;
 		}
-		foreach (string key2 in dictionary.Keys)
+		foreach (string cardId in batch.Keys)
 		{
-			wholeList.Remove(key2);
+			wholeList.Remove(cardId);
 		}
-		return dictionary;
+		return batch;
 	}
 
 	public void SetPromotion(string promotionId)
 	{
-		object obj = new
+		object args = new
 		{
 			PromotionId = promotionId
 		};
-		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onSetPromotion, obj, delegate(ExecuteCloudScriptResult result)
+		cloudscriptHandler.ExecuteCustomCloudscript(CloudHandle.onSetPromotion, args, delegate(ExecuteCloudScriptResult result)
 		{
 			if (this == null)
 			{

@@ -55,13 +55,13 @@ public class CardCollectionManager : MonoBehaviour, CardListHolderBase {
     public GameObject unveiledText;
 
     private void Awake() {
-        var pdmg = GameObject.Find("PlayerDataManager");
-        if (pdmg == null) {
+        var playerDataObject = GameObject.Find("PlayerDataManager");
+        if (playerDataObject == null) {
             CustomDebug.LogWarning("Can't find PlayerDataManager from CardAlbumManager. Loading Intro scene");
             SceneManager.LoadScene("Intro");
             return;
         }
-        playerData = pdmg.GetComponent<PlayerDataManager>();
+        playerData = playerDataObject.GetComponent<PlayerDataManager>();
         filterButton.switchedState = false;
         libraryRows = new List<LibraryRow>();
         initialDeltaY = listTransform.sizeDelta.y;
@@ -133,8 +133,7 @@ public class CardCollectionManager : MonoBehaviour, CardListHolderBase {
             CustomDebug.LogWarning("GetCardCopiesInDeck with cardDeck.cardLibrary == null");
             return 0;
         }
-        int sum = cardDeck.cardLibrary.Where(card => card == rawCard).Count();
-        return sum;
+        return cardDeck.cardLibrary.Where(card => card == rawCard).Count();
     }
 
     public void UpdateCardsToBrowse() {
@@ -164,21 +163,20 @@ public class CardCollectionManager : MonoBehaviour, CardListHolderBase {
         }
         for (int i = 0; i < playerData.fullCardCollection.Count; i++) {
             if (copy.ownedCards.Find(x => x.cardScript.uniqueId == playerData.fullCardCollection[i].uniqueId) == null) {
-                if (ShowCardInFullCollection(playerData.fullCardCollection[i])) {
+                if (IsShownInFullCollection(playerData.fullCardCollection[i])) {
                     copy.ownedCards.Add(new OwnedCard(playerData.fullCardCollection[i], 0, false));
                 }
             }
         }
 
-        List<OwnedCard> collection = copy.ownedCards.Where(cardOwned => cardOwned != null
-                                                                         && cardOwned.cardScript != null
-                                                                         && armyFilter.Contains(cardOwned.cardScript.cardArmy)
-                                                                         && cardOwned.numberOfCopies >= 0).ToList();
-        return collection;
+        return copy.ownedCards.Where(cardOwned => cardOwned != null
+                                                   && cardOwned.cardScript != null
+                                                   && armyFilter.Contains(cardOwned.cardScript.cardArmy)
+                                                   && cardOwned.numberOfCopies >= 0).ToList();
     }
 
     // Take out rewards from regular album
-    private bool ShowCardInFullCollection(RawCardScript card) {
+    private bool IsShownInFullCollection(RawCardScript card) {
         if (!card.notInAlbum) {
             return true;
         }
@@ -228,23 +226,22 @@ public class CardCollectionManager : MonoBehaviour, CardListHolderBase {
     }
 
     private List<CardArmy> GetArmyList(CardArmy armyFilter) {
-        List<CardArmy> availableArmies2 = new List<CardArmy>();
+        List<CardArmy> armies = new List<CardArmy>();
 
         if (armyFilter == 0) {
-            availableArmies2.AddRange(GameStaticData.neutralArmies);
+            armies.AddRange(GameStaticData.neutralArmies);
         } else {
-            availableArmies2.Add(armyFilter);
+            armies.Add(armyFilter);
         }
-        return availableArmies2;
+        return armies;
     }
 
     private List<OwnedCard> GetCardsToBrowseInArmy(List<OwnedCard> allCardsToBrowse, CardArmy armyFilter) {
-        List<OwnedCard> newCardsToBrowse = allCardsToBrowse
+        return allCardsToBrowse
             .Where(cardOwned => cardOwned.cardScript.cardArmy == armyFilter)
             .OrderBy(cardOwned => cardOwned.cardScript.manaCost)
             .ThenBy(cardOwned => cardOwned.cardScript.cardName)
             .ToList();
-        return newCardsToBrowse;
     }
 
     private List<OwnedCard> GetCardsToBrowse(List<CardArmy> armyFilter, bool editingDeckOrder = false) {

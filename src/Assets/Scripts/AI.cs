@@ -182,9 +182,9 @@ public class AI {
             {
                 attackActions.Add(new AvailableAction(PlayerActions.attack, actingCard, defendingUnits[i]));
 
-                var actionaux2s = attackActions.Where((action) => action.actionType == PlayerActions.attack).ToList();
-                if (actionaux2s.Count == 1)
-                    actionaux2s[0].actionScore += 10;
+                var attackActionsSoFar = attackActions.Where((action) => action.actionType == PlayerActions.attack).ToList();
+                if (attackActionsSoFar.Count == 1)
+                    attackActionsSoFar[0].actionScore += 10;
             }
         }
 
@@ -359,7 +359,7 @@ public class AI {
 
         else if (unitHealed.currentMaxHealth > 0)
         {
-            value = ((float)unitHealed.GetValueInPlay()) * ((float)(usefulHealing) / ((float)unitHealed.currentMaxHealth));
+            value = unitHealed.GetValueInPlay() * ((float)(usefulHealing) / ((float)unitHealed.currentMaxHealth));
             value += unitHealed.rawCardData.extraScoreFromHealing;
         }
         else

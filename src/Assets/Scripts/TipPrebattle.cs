@@ -89,9 +89,9 @@ public class TipPrebattle : MonoBehaviour
 		
 		if (audioSource != null && GameStaticData.soundFxOn)
 		{
-			SoundAsset sa = GameStaticData.GetStaticSound(ButtonSounds.prebattleTipOpen);
-			if (sa != null && sa.clip != null){
-				audioSource.PlayOneShot(sa.clip, sa.volume);
+			SoundAsset sound = GameStaticData.GetStaticSound(ButtonSounds.prebattleTipOpen);
+			if (sound != null && sound.clip != null){
+				audioSource.PlayOneShot(sound.clip, sound.volume);
 				}
 		}
 		
@@ -110,9 +110,9 @@ public class TipPrebattle : MonoBehaviour
 		
 		if (audioSource != null && GameStaticData.soundFxOn)
 		{
-			SoundAsset sa = GameStaticData.GetStaticSound(ButtonSounds.prebattleTipClose);
-			if (sa != null && sa.clip != null){
-				audioSource.PlayOneShot(sa.clip, sa.volume);
+			SoundAsset sound = GameStaticData.GetStaticSound(ButtonSounds.prebattleTipClose);
+			if (sound != null && sound.clip != null){
+				audioSource.PlayOneShot(sound.clip, sound.volume);
 				}
 		}
 		

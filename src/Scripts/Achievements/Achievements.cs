@@ -130,7 +130,7 @@ public class Achievements
 		achievementProgress.currentRank = currentRank;
 		achievementProgress.currentProgress = GetCurrentAchievementProgress(achievement, playerData);
 		achievementProgress.currentTarget = GetAchievementTarget(achievement, achievementProgress.currentRank);
-		achievementProgress.showProgress = GetShowAchievementProgress(achievement, achievementProgress.currentRank);
+		achievementProgress.showProgress = ShouldShowAchievementProgress(achievement, achievementProgress.currentRank);
 		return achievementProgress;
 	}
 
@@ -437,7 +437,7 @@ public class Achievements
 	/// <returns><c>true</c>, if achievement progress should be shown, <c>false</c> otherwise.</returns>
 	/// <param name="achievementType">Achievement type.</param>
 	/// <param name="currentRank">Current rank.</param>
-	private static bool GetShowAchievementProgress(AvailableAchievements achievementType, int currentRank)
+	private static bool ShouldShowAchievementProgress(AvailableAchievements achievementType, int currentRank)
 	{
 		return true;
 	}

@@ -54,7 +54,7 @@ public class BattleMenuCrate : MonoBehaviour
         subText.gameObject.SetActive(true);
     }
 
-    private System.TimeSpan ts;
+    private System.TimeSpan timeLeft;
 
     public void ClickCrate()
     {
@@ -146,9 +146,9 @@ public class BattleMenuCrate : MonoBehaviour
     {
         if (timerActive && !readyToOpen)
         {
-            ts = System.TimeSpan.FromMilliseconds(refTime - manager.playerData.currentServerTime);
+            timeLeft = System.TimeSpan.FromMilliseconds(refTime - manager.playerData.currentServerTime);
 
-            if (ts.TotalMilliseconds < 0)
+            if (timeLeft.TotalMilliseconds < 0)
             {
                 Debug.LogWarning("Finished waiting for crate " + mainTextLoc.Term);
 
@@ -160,7 +160,7 @@ public class BattleMenuCrate : MonoBehaviour
                 {
                     subTextLoc.enabled = false;
                 }
-                subText.text = GetTimeString(ts);
+                subText.text = GetTimeString(timeLeft);
             }
         }
     }

@@ -539,8 +539,8 @@ public partial class BattleManager : MonoBehaviour
 
     private CardScript CreateCard(GameObject newCardPrefab, RawCardScript rawCardData, bool isPlayerY, CardArmy mainArmy, Faction faction)
     {
-        GameObject cardRef1 = Instantiate(newCardPrefab);
-        CardScript cardRef = cardRef1.GetComponent<CardScript>();
+        GameObject cardObject = Instantiate(newCardPrefab);
+        CardScript cardRef = cardObject.GetComponent<CardScript>();
         cardRef.gameObject.SetActive(false);
         cardRef.SetRawCardData(this, rawCardData, cardSprites);
         cardRef.CardSetup(this, cardSprites, isPlayerY, mainArmy, faction);

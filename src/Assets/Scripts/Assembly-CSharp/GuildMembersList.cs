@@ -117,14 +117,14 @@ public class GuildMembersList : MonoBehaviour
         {
             return;
         }
-        int num = 0;
+        int shownCount = 0;
         foreach (var guildMember in entries)
         {
-            CreateEntryMember(guildMember, leaderboardContainer, ChatPlayerStatus.Default, num);
-            num++;
+            CreateEntryMember(guildMember, leaderboardContainer, ChatPlayerStatus.Default, shownCount);
+            shownCount++;
         }
 		
-		for (int i = memberItems.Count - 1; i >= num; i--)
+		for (int i = memberItems.Count - 1; i >= shownCount; i--)
         {
             Destroy(memberItems[i].gameObject);
             memberItems.RemoveAt(i);
@@ -175,10 +175,10 @@ public class GuildMembersList : MonoBehaviour
         this.membersWantingPracticeList = new Dictionary<string, bool>();
         for (int i = 0; i < this.sortedMembers.Count; i++)
         {
-            bool flag = this.manager.playerData.practiceMatchesList.Find((ChatMessageData x) => x.playerId == this.sortedMembers[i].id) != null;
+            bool wantsPractice = this.manager.playerData.practiceMatchesList.Find((ChatMessageData x) => x.playerId == this.sortedMembers[i].id) != null;
             if (!this.membersWantingPracticeList.ContainsKey(this.sortedMembers[i].id))
             {
-                this.membersWantingPracticeList.Add(this.sortedMembers[i].id, flag);
+                this.membersWantingPracticeList.Add(this.sortedMembers[i].id, wantsPractice);
             }
             else
             {

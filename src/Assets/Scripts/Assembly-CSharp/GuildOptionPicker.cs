@@ -80,11 +80,11 @@ public class GuildOptionPicker : MonoBehaviour
             return;
         }
         
-        int num = 0;
+        int index = 0;
         foreach (var entry in entries)
         {
-            CreateEntry(entry, container, num);
-            num++;
+            CreateEntry(entry, container, index);
+            index++;
         }
     }
 

@@ -2415,7 +2415,7 @@ public class GameMenuManager : MonoBehaviour
         waitingToRegisterFlag = false;
     }
 
-    private bool ShowNoMandatoryBundlesPopup()
+    private bool ShouldShowNoMandatoryBundlesPopup()
     {
         return playerData.tipsData.campaignStageIndex > 3 || playerData.isInGuild;
     }

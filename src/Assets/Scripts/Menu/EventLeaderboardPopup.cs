@@ -76,11 +76,11 @@ public class EventLeaderboardPopup : PopupMenu
 	
 	private RectTransform CreateEntry(PlayerLeaderboardEntry entry, Transform container, int index = -1, bool isClan = false)
 	{
-        LeaderboardUIElement cw = null;
-        cw = Instantiate(leaderBoardElementPrefab);
-        cw.gameObject.SetActive(true);
-        cw.transform.SetParent(container, false);
-        cw.transform.SetSiblingIndex(index);
+        LeaderboardUIElement entryUI = null;
+        entryUI = Instantiate(leaderBoardElementPrefab);
+        entryUI.gameObject.SetActive(true);
+        entryUI.transform.SetParent(container, false);
+        entryUI.transform.SetSiblingIndex(index);
 
         string statDisplay = entry.StatValue.ToString();
     	if(formatScoreDelegate != null)
@@ -98,14 +98,14 @@ public class EventLeaderboardPopup : PopupMenu
 
             GameStaticData.FillClanTagsData(entry.Profile.Tags, out clanId, out clanName, out clanLevel, out memberCount, out clanLeaderId);
             bool playerIsClanMember = manager.playerData.isInGuild && manager.playerData.guildGroupData != null && manager.playerData.guildGroupData.clanData != null && manager.playerData.guildGroupData.clanData.name == clanId;
-            cw.InitializeClanItem(clanId, statDisplay, clanName, manager.manager.guildSprites.GetGuildBadge(clanLevel), entry.Position+1, playerIsClanMember);
+            entryUI.InitializeClanItem(clanId, statDisplay, clanName, manager.manager.guildSprites.GetGuildBadge(clanLevel), entry.Position+1, playerIsClanMember);
         }
         else
         {
-            cw.Initialize(entry.DisplayName, entry.Position+1, statDisplay, (entry.PlayFabId == PlayerDataManager.singletonManager.playFabId));
+            entryUI.Initialize(entry.DisplayName, entry.Position+1, statDisplay, (entry.PlayFabId == PlayerDataManager.singletonManager.playFabId));
         }
             
-		return cw.GetComponent<RectTransform>();
+		return entryUI.GetComponent<RectTransform>();
 	}
     private void ClearLeaderboard()
     {
@@ -121,15 +121,15 @@ public class EventLeaderboardPopup : PopupMenu
         {
             return;
         }
-        int cont = 0;
+        int index = 0;
         foreach(var entry in entries)
         {
             if(isClan && entry.StatValue == 0)
             {
                 continue;
             }
-            CreateEntry(entry, container, cont, isClan);
-            cont++;
+            CreateEntry(entry, container, index, isClan);
+            index++;
         }
     }
 

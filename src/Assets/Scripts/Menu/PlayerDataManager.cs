@@ -147,8 +147,8 @@ public partial class PlayerDataManager : MonoBehaviour {
             guildData = new GuildData();
         }
 
-        var ll = OnlineData.GetPlayerOnlineData<LevelData>(userInfo, PlayerDataKey.LevelData, false);
-        currentLevel = ll != null ? ll.currentLevel : 1;
+        var levelData = OnlineData.GetPlayerOnlineData<LevelData>(userInfo, PlayerDataKey.LevelData, false);
+        currentLevel = levelData != null ? levelData.currentLevel : 1;
 
         var guildInvitesData = OnlineData.GetPlayerOnlineData<GuildInvitesData>(userInfo, PlayerDataKey.GuildInvites, false);
         guildInvites = guildInvitesData != null ? guildInvitesData.invites : new List<Invite>();

@@ -56,7 +56,7 @@ public class GuildMemberItem : MonoBehaviour
 	{
         manager = mgr;
         SetAllData(member, state);
-        shouldHideEdit = HideEditGuildProfile(selectableMemberGuildRank);
+        shouldHideEdit = ShouldHideEditGuildProfile(selectableMemberGuildRank);
         SetMemberRank(selectableMemberGuildRank);
         bg.gameObject.SetActive(true);
         practiceObj.SetActive(false);
@@ -72,10 +72,10 @@ public class GuildMemberItem : MonoBehaviour
     {
         var different = guildMember.id != member.id || (int)selectableMemberGuildRank != member.position; //is the member I receive (newer group) different from me?
         SetAllData(member, state);
-        if (shouldHideEdit != HideEditGuildProfile(selectableMemberGuildRank))
+        if (shouldHideEdit != ShouldHideEditGuildProfile(selectableMemberGuildRank))
         {
             different = true;
-            shouldHideEdit = HideEditGuildProfile(selectableMemberGuildRank);
+            shouldHideEdit = ShouldHideEditGuildProfile(selectableMemberGuildRank);
         }
         if (different)
         {
@@ -161,7 +161,7 @@ public class GuildMemberItem : MonoBehaviour
         memberGuildRankWithEditButton.text = LocalizationManager.GetTermTranslation("MainMenu/Guild/Position" + position);
     }
 
-    private bool HideEditGuildProfile(GuildMemberRank otherPlayerRank)
+    private bool ShouldHideEditGuildProfile(GuildMemberRank otherPlayerRank)
     {
         if (isPlayer || (myGuildMember != null && playerData.IsMyMemberLegionary) || (myGuildMember != null && myGuildMember.position > (int)otherPlayerRank))
             return true;

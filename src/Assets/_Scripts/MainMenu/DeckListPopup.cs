@@ -51,7 +51,7 @@ public class DeckListPopup : MonoBehaviour
 		{
 			Destroy ( container.GetChild ( i ).gameObject );
 		}
-        int i2 = 0;
+        int entryIndex = 0;
         List<int> cardInstances = new List<int>();
         List<RawCardScript> cardInstanceList = new List<RawCardScript>();
         foreach (RawCardScript card in entries)
@@ -69,8 +69,8 @@ public class DeckListPopup : MonoBehaviour
         }
         foreach (RawCardScript card in cardInstanceList)
         {
-			CreateEntry ( card , container , cardInstances[i2] , i2);
-			i2++;
+			CreateEntry ( card , container , cardInstances[entryIndex] , entryIndex);
+			entryIndex++;
 		}
 	}
 

@@ -113,7 +113,7 @@ public class CloudscriptHandler : MonoBehaviour
         {
             request.SetParams(callParams);
         }
-        request.GeneratePlayStreamEvent = ShowInPlaystream(handle);
+        request.GeneratePlayStreamEvent = ShouldShowInPlaystream(handle);
 
         ExecuteServerCall(request, handle, callParams, callback, actionAfterError);
     }
@@ -327,7 +327,7 @@ public class CloudscriptHandler : MonoBehaviour
         ExecuteCustomCloudscript(handle, callParams, callback, actionAfterError);
     }
 
-    bool ShowInPlaystream(CloudHandle handle)
+    bool ShouldShowInPlaystream(CloudHandle handle)
     {
         switch (handle)
         {

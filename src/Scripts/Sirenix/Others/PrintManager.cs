@@ -45,7 +45,7 @@ public class PrintManager : MonoBehaviour
     {
         string dayDateString = System.DateTime.Now.ToString("yy-MM-dd");
 
-        fullCollection = ParseAllCards();
+        fullCollection = EmptyCardList();
         ownedCardsCollection = new FullOwnedCardCollection(ParseFullCardCollection());
         DisplayCollection();
         Camera.main.backgroundColor = individualScreenshots?individualColor:groupColor;
@@ -62,11 +62,9 @@ public class PrintManager : MonoBehaviour
         StartCoroutine(TakeScreenshots());
     }
 
-    private List<RawCardScript> ParseAllCards()
+    private List<RawCardScript> EmptyCardList()
     {
-        var allCardsLibrary = new List<RawCardScript>();
-
-        return allCardsLibrary;
+        return new List<RawCardScript>();
     }
 
     IEnumerator TakeScreenshots()

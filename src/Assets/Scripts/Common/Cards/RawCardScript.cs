@@ -394,7 +394,7 @@ public class RawCardScript : ObtainableItem {
         }
     }
 
-    void GetLoadedBundle()
+    void FetchLoadedBundle()
     {
         if (bundlesManager != null)
         {
@@ -494,7 +494,7 @@ public class RawCardScript : ObtainableItem {
                 return cardSpriteLoaded;
             }
 
-            GetLoadedBundle();
+            FetchLoadedBundle();
             if (loadedBundle == null)
             {
                 CustomDebug.LogError("Failed to load AssetBundle!");
@@ -524,7 +524,7 @@ public class RawCardScript : ObtainableItem {
                 return fullHeroSpriteLoaded;
             }
 
-            GetLoadedBundle();
+            FetchLoadedBundle();
             if (loadedBundle == null)
             {
                 CustomDebug.Log("Failed to load AssetBundle!");
@@ -554,7 +554,7 @@ public class RawCardScript : ObtainableItem {
                 return eventHeroSpriteLoaded;
             }
 
-            GetLoadedBundle();
+            FetchLoadedBundle();
             if (loadedBundle == null)
             {
                 CustomDebug.Log("Failed to load AssetBundle!");
@@ -580,7 +580,7 @@ public class RawCardScript : ObtainableItem {
             return soundsDictionary[sound];
         }
 
-        GetLoadedBundle();
+        FetchLoadedBundle();
         if (loadedBundle == null)
         {
             CustomDebug.Log("Failed to load AssetBundle!");

@@ -143,7 +143,7 @@ public class GuildSubMenu : MonoBehaviour
         }
         
 
-        SetAskingLeaderButton(ShowAskLeaderButton());
+        SetAskingLeaderButton(ShouldShowAskLeaderButton());
     }
     private void DisplayChatGuild()
     {
@@ -564,7 +564,7 @@ public class GuildSubMenu : MonoBehaviour
         guildMembers.ResetMembersSize();
     }
 
-    private bool ShowAskLeaderButton()
+    private bool ShouldShowAskLeaderButton()
     {
         if (guildGroupData.clanData.associatedId == "null")
         {

@@ -657,19 +657,19 @@ public class ChatGlobalManager : MonoBehaviour, IChatClientListener
     {
         if (!CheckIfDisconnected()) return;
 
-        List<string> list = new List<string>();
-        List<string> list2 = new List<string>();
+        List<string> friendsToAdd = new List<string>();
+        List<string> friendsToRemove = new List<string>();
         ChatPlayerStatus lodgeStatus = lodgeFriendStates.Count == 0 ? ChatPlayerStatus.Disconnected : ChatPlayerStatus.Connected;
 
         // Remove all values to the possible remove values list
         foreach (KeyValuePair<string, ChatPlayerStatus> item in lodgeFriendStates)
         {
-            list2.Add(item.Key);
+            friendsToRemove.Add(item.Key);
         }
 
         foreach (KeyValuePair<string, ChatPlayerStatus> item in friendStates)
         {
-            list2.Add(item.Key);
+            friendsToRemove.Add(item.Key);
         }
 
         // Check new ones
@@ -677,12 +677,12 @@ public class ChatGlobalManager : MonoBehaviour, IChatClientListener
         {
             if (!friendStates.ContainsKey(playerData.friendsData.friendList[i].id))
             {
-                list.Add(playerData.friendsData.friendList[i].id);
+                friendsToAdd.Add(playerData.friendsData.friendList[i].id);
                 friendStates.Add(playerData.friendsData.friendList[i].id, ChatPlayerStatus.Default);
             }
             else
             {
-                list2.Remove(playerData.friendsData.friendList[i].id);
+                friendsToRemove.Remove(playerData.friendsData.friendList[i].id);
             }
         }
 
@@ -696,12 +696,12 @@ public class ChatGlobalManager : MonoBehaviour, IChatClientListener
                     continue;
                 if (!lodgeFriendStates.ContainsKey(member.id))
                 {
-                    list.Add(member.id);
+                    friendsToAdd.Add(member.id);
                     lodgeFriendStates.Add(member.id, lodgeStatus);
                 }
                 else
                 {
-                    list2.Remove(member.id);
+                    friendsToRemove.Remove(member.id);
                 }
             }
         }
@@ -711,23 +711,23 @@ public class ChatGlobalManager : MonoBehaviour, IChatClientListener
         }
 
 
-        if (list.Count > 0)
+        if (friendsToAdd.Count > 0)
         {
-            chatClient.AddFriends(list.ToArray());
+            chatClient.AddFriends(friendsToAdd.ToArray());
         }
-        if (list2.Count > 0)
+        if (friendsToRemove.Count > 0)
         {
-            chatClient.RemoveFriends(list2.ToArray());
+            chatClient.RemoveFriends(friendsToRemove.ToArray());
         }
-        for (int i = 0; i < list2.Count; i++)
+        for (int i = 0; i < friendsToRemove.Count; i++)
         {
-            if (lodgeFriendStates.ContainsKey(list2[i]))
+            if (lodgeFriendStates.ContainsKey(friendsToRemove[i]))
             {
-                lodgeFriendStates.Remove(list2[i]);
+                lodgeFriendStates.Remove(friendsToRemove[i]);
             }
-            if (friendStates.ContainsKey(list2[i]))
+            if (friendStates.ContainsKey(friendsToRemove[i]))
             {
-                friendStates.Remove(list2[i]);
+                friendStates.Remove(friendsToRemove[i]);
             }
         }
     }

@@ -26,12 +26,12 @@ public class CosmeticsShopTab : ShopTab
         shopCards = new List<ShopCard>();
 
         int cardsPerY = 4;
-        int ccardsPerYards2 = 2;
+        int rowCount = 2;
 
         ShopCard shopCardPrefabScript = shopCardPrefab.Load() as ShopCard;
         BasicCosmeticUI basicCosmeticUIPrefabScript = manager.playerData.cosmeticUiPrefab.Load() as BasicCosmeticUI;
 
-        for (int cardRow = 0; cardRow < ccardsPerYards2; cardRow++)
+        for (int cardRow = 0; cardRow < rowCount; cardRow++)
         {
             for (int cardCol = 0; cardCol < cardsPerY; cardCol++)
             {

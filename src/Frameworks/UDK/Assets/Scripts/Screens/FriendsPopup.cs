@@ -184,10 +184,10 @@ public class FriendsPopup : PopupMenu
         ClearList();
 
         var index = 0;
-        var playerFiendList = manager.playerData.friendsData.friendList;
-        playerFiendList.Sort(SortByName);
-        playerFiendList.Sort(SortByConnected);
-        foreach (var friend in playerFiendList)
+        var playerFriendList = manager.playerData.friendsData.friendList;
+        playerFriendList.Sort(SortByName);
+        playerFriendList.Sort(SortByConnected);
+        foreach (var friend in playerFriendList)
         {
             CreateEntry(friend, friendsContainer, index);
             index++;

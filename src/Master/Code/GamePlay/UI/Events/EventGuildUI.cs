@@ -238,7 +238,7 @@ public class EventGuildUI : MonoBehaviour
 
         if (ShouldShowLeaderboard())
         {
-            SetupGuildBarlLeaderboard();
+            SetupGuildBarLeaderboard();
         }
         else
         {
@@ -267,7 +267,7 @@ public class EventGuildUI : MonoBehaviour
         SetGuildScoreBar(percentReached);
     }
 
-    private void SetupGuildBarlLeaderboard()
+    private void SetupGuildBarLeaderboard()
     {
         int currentPool = 1; //so it can show 3 prizes below
         float pointsToPrize = 100 - guildLeaderboardPosition;
