@@ -110,12 +110,12 @@ public class LeaderboardPopup : PopupMenu
         this.prevleaderboardButton.pressedState = false;
         this.loadingText.gameObject.SetActive(true);
         this.ClearLeaderboard();
+        this.lastAsyncCall = "GetLeadeboardClans";
         if (this.clanEntries != null)
         {
             this.FillInLeaderboardContainer(this.clanEntries, this.leaderboardContainer, true);
             return;
         }
-        this.lastAsyncCall = "GetLeadeboardClans";
         PlayerDataManager.singletonManager.GetLeadeboardClans((List<PlayerLeaderboardEntry> entries) => {
             if (this == null)
             {
@@ -139,12 +139,12 @@ public class LeaderboardPopup : PopupMenu
         this.prevleaderboardButton.pressedState = false;
         this.loadingText.gameObject.SetActive(true);
         this.ClearLeaderboard();
+        this.lastAsyncCall = "GetClanLeadeboardPreviousSeason";
         if (this.lastSeasonclanEntries != null)
         {
             this.FillInLeaderboardContainer(this.lastSeasonclanEntries, this.leaderboardContainer, true);
             return;
         }
-        this.lastAsyncCall = "GetClanLeadeboardPreviousSeason";
         PlayerDataManager.singletonManager.GetClanLeadeboardPreviousSeason((List<PlayerLeaderboardEntry> entries) => {
             if (this == null)
             {
@@ -168,12 +168,12 @@ public class LeaderboardPopup : PopupMenu
         this.prevleaderboardButton.pressedState = false;
         this.loadingText.gameObject.SetActive(true);
         this.ClearLeaderboard();
+        this.lastAsyncCall = "GetLeadeboardThisSeason";
         if (this.thisSeasonEntries != null)
         {
             this.FillInLeaderboardContainer(this.thisSeasonEntries, this.leaderboardContainer, false);
             return;
         }
-        this.lastAsyncCall = "GetLeadeboardThisSeason";
         PlayerDataManager.singletonManager.GetLeadeboardThisSeason((List<PlayerLeaderboardEntry> entries) => {
             if (this == null)
             {
@@ -197,12 +197,12 @@ public class LeaderboardPopup : PopupMenu
         this.prevleaderboardButton.pressedState = true;
         this.loadingText.gameObject.SetActive(true);
         this.ClearLeaderboard();
+        this.lastAsyncCall = "GetLeadeboardPreviousSeason";
         if (this.lastSeasonEntries != null)
         {
             this.FillInLeaderboardContainer(this.lastSeasonEntries, this.leaderboardContainer, false);
             return;
         }
-        this.lastAsyncCall = "GetLeadeboardPreviousSeason";
         PlayerDataManager.singletonManager.GetLeadeboardPreviousSeason((List<PlayerLeaderboardEntry> entries) => {
             if (this == null)
             {

@@ -59,7 +59,8 @@ public class EventLeaderboardPopup : PopupMenu
             manager.playerData.GetTopLeaderboard(manager.playerData.lastActiveEventData.EventStatName, delegate(List<PlayerLeaderboardEntry> result)
             {
                 manager.playerData.guildsLastLeaderboard = result;
-                FillInLeaderboardContainer(manager.playerData.guildsLastLeaderboard, leaderboardContainer, true);
+                if (prevclanleaderboardButton.pressedState)
+                    FillInLeaderboardContainer(manager.playerData.guildsLastLeaderboard, leaderboardContainer, true);
             }, 50);
         }
         
