@@ -32,10 +32,10 @@ public class AI {
                 playCardFromHand.actionType = BattleActionType.playCardFromHand;
                 playCardFromHand.actingCard = action.actingCard;
                 playCardFromHand.targetCard = action.targetCard;
-                playCardFromHand.fromEnemyHand = true;
+                playCardFromHand.fromEnemyHand = !action.actingCard.isPlayer;
                 playCardFromHand.targetPosition = action.actingCard.transform.position;
                 if (action.actingCard.cardType == CardTypeOptions.Minion)
-                    playCardFromHand.actionValue = manager.enemyMinionManager.GetNextSlotWithoutDisplacing();
+                    playCardFromHand.actionValue = manager.GetMinionManager(action.actingCard.isPlayer).GetNextSlotWithoutDisplacing();
                 playCardFromHand.displayInCemeteryFlag = true;
 
                 manager.AddAutoActionToQueue(playCardFromHand, manager.globalVars.playerActionPriority);
@@ -46,7 +46,7 @@ public class AI {
             case PlayerActions.activeAbility:
                 action.actingCard.SetupActiveAbility();
                 playCardFromHand.actionType = BattleActionType.playActiveAbility;
-                playCardFromHand.isPlayer = false;
+                playCardFromHand.isPlayer = action.actingCard.isPlayer;
                 playCardFromHand.displayInCemeteryFlag = true;
                 playCardFromHand.actingCard = action.actingCard;
                 playCardFromHand.targetCard = action.targetCard;
