@@ -460,11 +460,11 @@ public class LoginManager : MonoBehaviour
                         playerData.UploadUnsyncedDeck(playerData.currentPlayerDeck,
                             (bool result, PlayFabError uploadError) =>
                             {
-                                if (this == null)
+                                if (playerData == null)
                                     return;
                                 playerData.UpdateCurrentDeck(() =>
                                     {
-                                        if (this == null)
+                                        if (playerData == null)
                                             return;
                                         playerData.CreatePlayerSeason();
                                     });
