@@ -65,7 +65,7 @@ public class BalanceChangesPopup : PopupMenu
     void DisplayChangeItem(BalanceChangeItemData changedItem, int slotIndex, GameMenuManager manager)
     {
         RawCardScript rawCard = manager.playerData.fullCardCollection.Find(x => x.uniqueId == changedItem.ChangedCardId);
-        if (rawCard != null)
+        if (rawCard != null && rawCard.cardType != CardTypeOptions.Hero && rawCard.cardType != CardTypeOptions.HeroTrait)
         {
             cardSlots[slotIndex].SetRawCardData(rawCard, manager.cardSprites);
             cardSlots[slotIndex].DisplayChanges(changedItem.statsChanged);
