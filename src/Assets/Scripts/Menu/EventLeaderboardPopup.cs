@@ -60,7 +60,9 @@ public class EventLeaderboardPopup : PopupMenu
             {
                 manager.playerData.guildsLastLeaderboard = result;
                 if (prevclanleaderboardButton.pressedState)
+                {
                     FillInLeaderboardContainer(manager.playerData.guildsLastLeaderboard, leaderboardContainer, true);
+                }
             }, 50);
         }
         
